@@ -1,0 +1,17 @@
+namespace EvroNix.Windows
+{
+	/// <summary>
+	/// 显示警告信息类型
+	/// </summary>
+	public enum DialogInfoTypes : byte
+	{
+		/// <summary>
+		/// Values start at 1, so default(DialogInfoTypes) matches no member. Member names are shown
+		/// as dialog titles.
+		/// </summary>
+		提示 = 1,
+		警告 = 2,
+		错误 = 3,
+		确认 = 4
+	}
+}
