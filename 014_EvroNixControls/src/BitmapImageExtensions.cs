@@ -255,7 +255,7 @@ namespace EvroNix.Controls
         /// <param name="bitmap"></param>
         /// <param name="imgFormat"></param>
         /// <returns></returns>
-        public static byte[] BitmapToBytes(Bitmap bitmap, ImageFormat imgFormat = null) //将Bitmap转换为流
+        public static byte[] BitmapToBytes(this Bitmap bitmap, ImageFormat imgFormat = null) //将Bitmap转换为流
         {
             MemoryStream ms = null;
             try
@@ -287,7 +287,7 @@ namespace EvroNix.Controls
         /// </summary>
         /// <param name="Bytes"></param>
         /// <returns></returns>
-        public static Bitmap BytesToBitmap(byte[] Bytes)  //将流转换为Bitmap
+        public static Bitmap BytesToBitmap(this byte[] Bytes)  //将流转换为Bitmap
         {
             MemoryStream ms = null;
             try

@@ -1,4 +1,3 @@
-using Microsoft.Xaml.Behaviors;
 using System.Windows;
 using System.Windows.Controls;
 
