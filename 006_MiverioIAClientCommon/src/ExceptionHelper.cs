@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using Miverio.IA.Infrastructure.Core.CommonHelper;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 using Miverio.IA.LogService.LogLocal;
 
