@@ -1,0 +1,111 @@
+using Miverio.IA.Client.Common;
+using System;
+using System.Collections.Generic;
+
+namespace Miverio.IA.Client.Navigation
+{
+    /// <summary>
+    /// Base of every page and window model that NavigationService builds: identity, place in the
+    /// navigation tree, window settings and the life-cycle hooks the service calls.
+    /// </summary>
+    public class HViewModelBase : ViewModelBase
+    {
+        private double _height = double.NaN;
+        private double _width = double.NaN;
+        private HViewModelBase _currentPage;
+
+        public string Key { get; } = Guid.NewGuid().ToString();
+
+        public virtual string Name { get; set; }
+
+        public HViewModelBase Parent { get; set; }
+
+        public WindowModelBase Windowbase { get; set; }
+
+        public object Context { get; private set; }
+
+        public Uri Url { get; set; }
+
+        /// <summary>
+        /// The data handed to Navigate/OpenWindow.
+        /// </summary>
+        public object ExtraData { get; set; }
+
+        public Action GotoPage { get; set; }
+
+        public bool DisposeState { get; set; }
+
+        /// <summary>
+        /// Registered with isStatic: one instance is kept and shown again.
+        /// </summary>
+        public bool IsStationary { get; set; }
+
+        public bool IsShowTitle { get; set; } = true;
+
+        /// <summary>
+        /// True once Height or Width is set; otherwise a dialog sizes itself to its content.
+        /// </summary>
+        public bool HasSetSize { get; private set; }
+
+        public double Height
+        {
+            get { return _height; }
+            set { _height = value; HasSetSize = true; RaisePropertyChanged(); }
+        }
+
+        public double Width
+        {
+            get { return _width; }
+            set { _width = value; HasSetSize = true; RaisePropertyChanged(); }
+        }
+
+        /// <summary>
+        /// The page last navigated to inside this model.
+        /// </summary>
+        public HViewModelBase CurrentPage
+        {
+            get { return _currentPage; }
+            private set { _currentPage = value; RaisePropertyChanged(); }
+        }
+
+        /// <summary>
+        /// Opens windows and pages relative to this model.
+        /// </summary>
+        public NavigationService NavigationService => new NavigationService(Key);
+
+        public void SetContext(object context)
+        {
+            Context = context;
+        }
+
+        public virtual void InitParm(Dictionary<string, object> param = null)
+        {
+        }
+
+        public virtual void Initialized()
+        {
+        }
+
+        public virtual void InitStationaryContent()
+        {
+        }
+
+        public virtual void Navigate(HViewModelBase model, string frameName)
+        {
+            CurrentPage = model;
+        }
+
+        /// <summary>
+        /// Asked before this page is left; false keeps it.
+        /// </summary>
+        public virtual bool Navigated(HViewModelBase model)
+        {
+            return true;
+        }
+
+        public virtual void Clear()
+        {
+            CurrentPage = null;
+        }
+    }
+}

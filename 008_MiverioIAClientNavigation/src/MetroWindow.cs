@@ -1,0 +1,29 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace Miverio.IA.Client.Navigation
+{
+    /// <summary>
+    /// The client's window: a Window with the title-bar and caption-button settings its windows set.
+    /// </summary>
+    public class MetroWindow : Window
+    {
+        public bool CanShowMinButton { get; set; } = true;
+
+        public bool CanShowRestoreButton { get; set; } = true;
+
+        public Visibility ShowTitle { get; set; } = Visibility.Visible;
+
+        public Brush TitleBarBackground { get; set; }
+
+        public Brush TitleBarForeground { get; set; }
+
+        public Brush CloseButtonBackground { get; set; }
+
+        public Brush CloseButtonForeground { get; set; }
+
+        public Brush CloseButtonHoverBackground { get; set; }
+
+        public Brush CloseButtonHoverForeground { get; set; }
+    }
+}
