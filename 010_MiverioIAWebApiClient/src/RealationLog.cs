@@ -1,5 +1,4 @@
 using Miverio.IA.Client.Common;
-using Miverio.IA.Client.Common.ComputerInfo;
 using Miverio.IA.Infrastructure.Core;
 using Microsoft.Win32;
 using Newtonsoft.Json;

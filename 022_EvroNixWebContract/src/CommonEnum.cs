@@ -14,6 +14,8 @@ namespace EvroNix.Web.Contract
         正在连接 = 2,
         重新连接 = 3,
         扫码成功 = 4,
+        // Aliases named by WechatLoinSignalRClient; an aliased value's ToString may give either name.
+        Error = 连接断开, ConnectSuccess = 连接成功, Connecting = 正在连接, Reconnecting = 重新连接, WechatLogin = 扫码成功,
     }
 
     public enum BrainSignalRStatue
@@ -22,6 +24,8 @@ namespace EvroNix.Web.Contract
         连接成功 = 1,
         正在连接 = 2,
         重新连接 = 3,
+        // Aliases named by BrainSignalRClient (离线/链接中/链接成功) and UserAccountManager (OffLine/Online).
+        离线 = 连接断开, 链接成功 = 连接成功, 链接中 = 正在连接, OffLine = 离线, Online = 链接成功,
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using Miverio.IA.Infrastructure.Core.Extensions;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 using Miverio.IA.LogService.LogLocal;
 using Newtonsoft.Json;
