@@ -35,7 +35,7 @@ namespace Miverio.IA.Client.Common
             }
         }
 
-        public void Publish(MessageToken token, object sender, MessageEventArgs args)
+        public void Publish(MessageToken token, object sender = null, MessageEventArgs args = null)
         {
             MessageEventHandler[] handlers;
             lock (_handlers)
