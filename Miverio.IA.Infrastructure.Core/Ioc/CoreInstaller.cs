@@ -12,6 +12,7 @@ namespace Miverio.IA.Infrastructure.Core
     {
         public void Install(IWindsorContainer container, IConfigurationStore store)
         {
+            container.Register(Component.For<RelationshipDepict.Interface.IRelationshipDepict, RelationshipDepict.Interface.IAttachFileService>().ImplementedBy<LocalData.RelationshipDepictService>());
         }
     }
 }
