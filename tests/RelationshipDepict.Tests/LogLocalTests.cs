@@ -8,6 +8,7 @@ using Xunit;
 
 namespace RelationshipDepict.Tests
 {
+    [Collection("Day log")]
     public class LogLocalTests
     {
         static string TodayLog()
