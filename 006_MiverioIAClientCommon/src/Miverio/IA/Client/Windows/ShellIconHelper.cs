@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Miverio.IA.Client.Common;
 using System.Drawing;
+using Icon = System.Drawing.Icon;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;
 using System.Windows;
