@@ -17,6 +17,7 @@ using System.Windows.Forms;
 using Application = System.Windows.Application;
 using Control = System.Windows.Controls.Control;
 using Image = System.Windows.Controls.Image;
+using Icon = System.Drawing.Icon;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Thread = System.Threading.Thread;
 
