@@ -40,7 +40,7 @@ namespace RelationshipDepict.Dto
     {
         public string Id { get; set; }
         public string Name { get; set; }
-        public string Ico { get; set; }
+        public byte[] Ico { get; set; }
         public int StyleType { get; set; }
         public int Sort { get; set; }
         public bool IsSystemPreinstall { get; set; }

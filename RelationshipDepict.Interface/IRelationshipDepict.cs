@@ -8,7 +8,7 @@ namespace RelationshipDepict.Interface
     /// 本地数据服务（BrainMap.db）。图表 Id 为 t_rs_thinkingchart.Id；目标（主图）Id 为其发布记录的
     /// MasterDiagramId，未发布的图表以自身 DiagramId 为目标 Id。
     /// </summary>
-    public interface IRelationshipDepict : ISynergy, ISetting, IThinkingMap, IUser, IFriend
+    public interface IRelationshipDepict : ISynergy, ISetting, IThinkingMap, IUser, IFriend, IThinkingMapStyle
     {
         #region 图表
         List<ThinkingChartDto> GetAllChartByUserId(string userId);

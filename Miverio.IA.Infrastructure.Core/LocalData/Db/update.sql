@@ -41,3 +41,7 @@ CREATE TABLE IF NOT EXISTS t_rs_remindtime (Id TEXT, UserId TEXT, CloudRemindId 
 
 CREATE TABLE IF NOT EXISTS t_rs_friendtype (Id TEXT PRIMARY KEY, FromUserId TEXT, Name TEXT, CanEditAndDelete INTEGER, Createtime TEXT);
 CREATE TABLE IF NOT EXISTS t_rs_friend (Id TEXT PRIMARY KEY, FriendTypeId TEXT, FriendType TEXT, FromUserId TEXT, UserId TEXT, Remark TEXT);
+
+CREATE TABLE IF NOT EXISTS t_rs_thinkingmapstyle (Id TEXT PRIMARY KEY, Name TEXT, Ico BLOB, StyleType INTEGER, Sort INTEGER, IsSystemPreinstall INTEGER,
+  IsHide INTEGER DEFAULT 0, StyleData TEXT, CreateTime TEXT, ModifyTime TEXT, ApplyTime TEXT);
+CREATE TABLE IF NOT EXISTS t_rs_diagramdefaultstyle (DiagramId TEXT, StyleType INTEGER, StyleId TEXT, PRIMARY KEY (DiagramId, StyleType));
