@@ -353,7 +353,7 @@ namespace EvroNix.DataSynchronization
                     }
                     // Subscribers get RemindTimeChanged only when some returned reminder has an
                     // operation other than 默认.
-                    if (remindTimeDtos.Count(t => t.RemindTimeOperationEnum != RemindTimeOperateEnum.默认) > 0)
+                    if (remindTimeDtos.Count(t => (RemindTimeOperateEnum)t.RemindTimeOperationEnum != RemindTimeOperateEnum.默认) > 0)
                     {
                         MessageEventBus.Instance.Publish(MessageTokens.RemindTimeChanged, this, new MessageEventArgs()
                         {
