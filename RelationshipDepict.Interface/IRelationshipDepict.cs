@@ -102,6 +102,8 @@ namespace RelationshipDepict.Interface
     public interface IFriend
     {
         bool SynchronFriends(List<FriendTypeDto> friendTypes, List<FriendDto> friends, string userId);
+        List<FriendTypeDto> GetFriendTypes(string userId);
+        List<FriendDto> GetFriends(string userId);
     }
 
     /// <summary>

@@ -73,6 +73,14 @@ namespace Miverio.IA.Client.Navigation
         /// </summary>
         public NavigationService NavigationService => new NavigationService(Key);
 
+        /// <summary>
+        /// Queues the action on the UI thread and returns at once.
+        /// </summary>
+        public static void BeginInvokeOnUIThread(Action action)
+        {
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(action);
+        }
+
         public void SetContext(object context)
         {
             Context = context;
