@@ -185,7 +185,10 @@ namespace EvroNix.DataSynchronization
             return model;
         }
 
-        public ISyncModelBase FindBySyncId(string syncId)
+        /// <summary>
+        /// 缓存中的数据，没有时为 null。调用方按需要的类型取用（SyncUserModel、SyncScheduleModel ...），故为 dynamic
+        /// </summary>
+        public dynamic FindBySyncId(string syncId)
         {
             if (syncId != null && syncDatas.TryGetValue(syncId, out ISyncModelBase model))
             {
@@ -203,7 +206,7 @@ namespace EvroNix.DataSynchronization
             {
                 return syncDatas.Values.OfType<T>().ToList();
             }
-            return syncIds.Select(FindBySyncId).OfType<T>().ToList();
+            return syncIds.Select(t => (object)FindBySyncId(t)).OfType<T>().ToList();
         }
 
         /// <summary>

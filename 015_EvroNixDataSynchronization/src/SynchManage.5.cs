@@ -129,7 +129,7 @@ namespace EvroNix.DataSynchronization
         private SyncScheduleModel FindLocalSchedule(BrainScheduleResultDto cloud, IRelationshipDepict proxy)
         {
             List<string> ids = (cloud.LocalSIds ?? new List<string>()).ToList();
-            SyncScheduleModel local = ids.Select(FindBySyncId).OfType<SyncScheduleModel>().FirstOrDefault()
+            SyncScheduleModel local = ids.Select(t => (object)FindBySyncId(t)).OfType<SyncScheduleModel>().FirstOrDefault()
                 ?? GetSyncDatas<SyncScheduleModel>(null).FirstOrDefault(t => t.CloudScheduleId == cloud.Id);
             if (local != null)
             {
