@@ -20,7 +20,10 @@ namespace Miverio.IA.Client.Navigation
 
         public HViewModelBase Parent { get; set; }
 
-        public WindowModelBase Windowbase { get; set; }
+        /// <summary>
+        /// Present from construction: models set its commands before a window is opened for them.
+        /// </summary>
+        public WindowModelBase Windowbase { get; set; } = new WindowModelBase();
 
         public object Context { get; private set; }
 
@@ -114,6 +117,39 @@ namespace Miverio.IA.Client.Navigation
         public virtual void Clear()
         {
             CurrentPage = null;
+        }
+
+        private bool _isBusy;
+
+        /// <summary>
+        /// A long operation is running; views show it.
+        /// </summary>
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            set { _isBusy = value; RaisePropertyChanged(); }
+        }
+
+        /// <summary>
+        /// False: the window's own close button is not meant to close it.
+        /// </summary>
+        public bool AllowCloseWindow { get; set; } = true;
+
+        // Kept as an int so that loading this class needs no WPF assembly.
+        private int _resizeMode = (int)System.Windows.ResizeMode.CanResize;
+
+        public System.Windows.ResizeMode ResizeMode
+        {
+            get { return (System.Windows.ResizeMode)_resizeMode; }
+            set { _resizeMode = (int)value; }
+        }
+
+        /// <summary>
+        /// Shows the model registered under the name as this model's current page.
+        /// </summary>
+        public bool NavigateTo(string name)
+        {
+            return NavigationService.Navigate(new Uri("vta://" + name));
         }
     }
 }

@@ -8,6 +8,15 @@ namespace Miverio.IA.Client.Navigation
     /// </summary>
     public class MetroWindow : Window
     {
+        /// <summary>
+        /// Without content of its own the window shows its DataContext, the view model that
+        /// NavigationService opens it for, through the DataTemplate registered for that model.
+        /// </summary>
+        public MetroWindow()
+        {
+            SetBinding(ContentProperty, new System.Windows.Data.Binding());
+        }
+
         public bool CanShowMinButton { get; set; } = true;
 
         public bool CanShowRestoreButton { get; set; } = true;

@@ -30,7 +30,8 @@ namespace Miverio.IA.Client.Navigation
         /// <param name="view">对应的View类型</param>
         /// <param name="relativeUrl">标识ViewModel的名称</param>
         /// <param name="isStatic">静态加载标识</param>
-        public RegisterViewModelUrlAttribute(Type view = null, string relativeUrl = null, bool isStatic = false)
+        /// <param name="isInit">The main view model passes it; nothing reads it.</param>
+        public RegisterViewModelUrlAttribute(Type view = null, string relativeUrl = null, bool isStatic = false, bool isInit = false)
         {
             if (view != null)
             {
