@@ -312,7 +312,7 @@ namespace EvroNix.AttachFileManage
                     // warn about. The row is still refreshed.
                     if (!string.IsNullOrEmpty(file.FilePath))
                     {
-                        VTAMessageBox.ShowInfo("打开失败，文件已被移动或删除！", DialogInfoTypes.Warn);
+                        VTAMessageBox.ShowInfo("打开失败，文件已被移动或删除！", DialogInfoTypes.警告);
                     }
                     file.UiPropertyChanged();
                 }
@@ -330,7 +330,7 @@ namespace EvroNix.AttachFileManage
                 }
                 if (!String.IsNullOrEmpty(file.FilePath) && !File.Exists(file.FilePath))
                 {
-                    VTAMessageBox.ShowInfo("打开失败，文件已被移动或删除！", DialogInfoTypes.Warn);
+                    VTAMessageBox.ShowInfo("打开失败，文件已被移动或删除！", DialogInfoTypes.警告);
                     return;
                 }
                 AttachFileManage.Instance.OpenDirectory(file.FilePath);

@@ -91,7 +91,7 @@ namespace EvroNix.AttachFileManage
             // the WebClient confirms the cancel.
             var args = new FileProgressArgs()
             {
-                FileFinishState = FileFinishStates.cancel,
+                FileFinishState = FileFinishStates.Cancel,
                 FileName = currentDownloadFileName,
                 TransferredBytes = 100,
                 TotalBytes = 100,
@@ -118,7 +118,7 @@ namespace EvroNix.AttachFileManage
                     //成功取消过后的操作
                     var arg = new FileProgressArgs
                     {
-                        FileFinishState = FileFinishStates.cancel,//取消下载
+                        FileFinishState = FileFinishStates.Cancel,//取消下载
                         FileName = currentDownloadFileName
                     };
                     CompletedActionEvent?.Invoke(this, arg);
@@ -132,13 +132,13 @@ namespace EvroNix.AttachFileManage
                         // MoveTo throws if a file already exists at the final name; the catch
                         // returns and the finally deletes the temp file.
                         fileInfo.MoveTo(currentDownloadFileName);
-                        var args = new FileProgressArgs { FileFinishState = FileFinishStates.completed, FileName = currentDownloadFileName };
+                        var args = new FileProgressArgs { FileFinishState = FileFinishStates.Success, FileName = currentDownloadFileName };
                         CompletedActionEvent?.Invoke(this, args);
                         Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent,
                             new LightMessageArgs()
                             {
                                 Message = "下载成功",
-                                MessageImage = MessageImages.Info,
+                                MessageImage = MessageImages.Success,
                             }, new MessageEventArgs());
                     }
                 }

@@ -73,7 +73,7 @@ namespace EvroNix.AttachFileManage
         {
             NetConnectCommandHelper.Execute((sender) =>
             {
-                bool? result = VTAMessageBox.ShowConfirm("确认清空回收站？", DialogInfoTypes.WarningConfirm, "确认", "取消", true);
+                bool? result = VTAMessageBox.ShowConfirm("确认清空回收站？", DialogInfoTypes.确认, "确认", "取消", true);
                 if (result != true)
                 {
                     return;
@@ -108,7 +108,7 @@ namespace EvroNix.AttachFileManage
 
                     if (recycleFile != null)
                     {
-                        bool? result = VTAMessageBox.ShowConfirm("确认删除该文件？", DialogInfoTypes.WarningConfirm, "确认", "取消", true);
+                        bool? result = VTAMessageBox.ShowConfirm("确认删除该文件？", DialogInfoTypes.确认, "确认", "取消", true);
                         if (result != true)
                         {
                             return;

@@ -1,19 +1,8 @@
-using Miverio.IA.Client.Common.Events;
-using Miverio.IA.Client.Common.Mvvm;
-using Miverio.IA.Client.Common.Utils;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.WebApiClient.Core;
-using Miverio.IA.WebApiClient.Core.Exceptions;
-using RelationshipDepict;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Partner;
 using RelationshipDepict.Interface;
 using System.Windows;
 using System.Windows.Controls;
-using EvroNix.Controls.Dialogs;
-using EvroNix.Controls.UserControls;
-using EvroNix.Partner.Util.toPinYin;
-using EvroNix.PartnerDataManager;
 
 namespace EvroNix.Partner
 {

@@ -1,4 +1,4 @@
-namespace EvroNix.Web.Contract
+namespace EvroNix.Web.Contract.Dto
 {
     using System;
 
