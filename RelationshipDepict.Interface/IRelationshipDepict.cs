@@ -17,6 +17,8 @@ namespace RelationshipDepict.Interface
         OpenChartDto GetOpenChartDto(string chartId);
         OpenChartDto GetLatelyOpenChartDto(string masterChartId);
         void AddChart(ThinkingChartDto dto);
+        /// <summary>保存编辑器的图数据（DiagramData、Subject、修改人与时间，Thumbnail 非空时一并）；图表不存在时新增</summary>
+        void SaveChartData(ThinkingChartDto dto);
         ThinkingChartDto GetChartBaseInfoByMasterChartid(string masterChartId, string userId);
         void RemaneChart(string chartId, string name);
         bool ReNameChartByMasterDiagramId(string masterDiagramId, string name);
