@@ -41,6 +41,15 @@ namespace RelationshipDepict.Dto
         public List<ScheduleParticipantDto> Participants { get; set; } = new List<ScheduleParticipantDto>();
         public List<FileInfoDTO> ScheduleFiles { get; set; } = new List<FileInfoDTO>();
         public List<RemindTimeDto> RemindTimeDtos { get; set; } = new List<RemindTimeDto>();
+
+        /// <summary>
+        /// State 的取值（同 EvroNix.Schedules.ReadOnly.ScheduleStates）
+        /// </summary>
+        public static class StateOptions
+        {
+            /// <summary>待办：日历里规划、尚未开始的事项</summary>
+            public const int ToDo = 5;
+        }
     }
 
     public class ScheduleParticipantDto

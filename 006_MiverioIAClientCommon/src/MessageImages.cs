@@ -11,5 +11,9 @@ namespace Miverio.IA.Client.Common
         None = 0,
         Success = 1,
         Warning = 2,
+        Error = 3,
+        Hit = 4,
+        Notice = 5,
+        warning = Warning,
     }
 }

@@ -69,7 +69,7 @@ namespace EvroNix.Schedules.ReadOnly
             set
             {
                 schedule = value;
-                OnPropertyChanged();
+                OnPropertyChanged("Schedule");
             }
         }
 

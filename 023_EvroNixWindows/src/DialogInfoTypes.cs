@@ -12,6 +12,9 @@ namespace EvroNix.Windows
 		提示 = 1,
 		警告 = 2,
 		错误 = 3,
-		确认 = 4
+		确认 = 4,
+		Warning = 警告,
+		Hit = 提示,
+		Confirmation = 确认
 	}
 }

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Miverio.IA.Client.Common;
-using EvroNix.Controls.Controls;
 using EvroNix.Schedules.ReadOnly.Interface;
 using EvroNix.Schedules.ReadOnly.Model;
 using Telerik.Windows.Controls;

@@ -312,7 +312,7 @@ namespace EvroNix.Schedules.ReadOnly.Controls
         /// once here from IsEmpty, ActionStatus and IntervalTick, so later changes to those need
         /// another SetViewName call.
         /// </summary>
-        public MultiCbxBaseData(string id, bool IsSelected, sbyte ActionStatus, bool IsEmpty, long interval, object dtoData)
+        public MultiCbxBaseData(string id, bool IsSelected, sbyte ActionStatus, bool IsEmpty, long interval, object dtoData = null)
         {
             ID = id;
             IsCheck = IsSelected;

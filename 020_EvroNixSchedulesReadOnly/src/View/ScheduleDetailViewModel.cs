@@ -24,6 +24,7 @@ using System.IO;
 
 namespace EvroNix.Schedules.ReadOnly.View
 {
+    using AttachFileManage = global::EvroNix.AttachFileManage.AttachFileManage;
     public class ScheduleDetailViewModel : ScheduleViewModel, IScheduleTime
     {
         #region 参数

@@ -545,7 +545,7 @@ namespace EvroNix.Schedules.ReadOnly.View
             // The tree is patched in place on the UI thread instead of rebuilt, so expansion and
             // selection survive. Deletes run before adds, so a modified task is removed and then
             // re-inserted once.
-            ViewModelBase.InvokeOnUIThread(() =>
+            InvokeOnUIThread(() =>
             {
                 DeleteScheduleView(deleteScheduleModels);
                 AddScheduleView(addScheduleModels);
