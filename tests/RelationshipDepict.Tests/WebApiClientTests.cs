@@ -29,12 +29,20 @@ namespace RelationshipDepict.Tests
         public Func<string, (int Status, string Json)> Reply = path => (404, "{}");
         public readonly string OssFolder = Path.Combine(Path.GetTempPath(), "oss-" + Guid.NewGuid().ToString("N"));
 
-        public LocalApi()
+        // One port for the whole run: WebApiClient reads the addresses once, so every LocalApi answers there.
+        private static readonly int port = FreePort();
+
+        private static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            var free = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            return free;
+        }
+
+        public LocalApi()
+        {
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
             AppContext.SetData("mainwebsite", $"http://127.0.0.1:{port}/main");
