@@ -1,0 +1,137 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams.Extensions): graph source and node/link view models.
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using Telerik.Windows.Controls;
+
+namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
+{
+    /// <summary>A diagram node: position, size, selection, visibility, content.</summary>
+    public class NodeViewModelBase : ViewModelBase
+    {
+        private Point position;
+        private bool isSelected;
+        private Visibility visibility = Visibility.Visible;
+        private object content;
+
+        public Point Position
+        {
+            get { return position; }
+            set { position = value; OnPropertyChanged(nameof(Position)); }
+        }
+
+        public bool IsSelected
+        {
+            get { return isSelected; }
+            set { isSelected = value; OnPropertyChanged(nameof(IsSelected)); }
+        }
+
+        public Visibility Visibility
+        {
+            get { return visibility; }
+            set { visibility = value; OnPropertyChanged(nameof(Visibility)); }
+        }
+
+        public object Content
+        {
+            get { return content; }
+            set { content = value; OnPropertyChanged(nameof(Content)); }
+        }
+
+        public double Width { get; set; }
+        public double Height { get; set; }
+    }
+
+    /// <summary>A node with child nodes.</summary>
+    public class HierarchicalNodeViewModel : NodeViewModelBase
+    {
+        public ObservableCollection<HierarchicalNodeViewModel> Children { get; } = new ObservableCollection<HierarchicalNodeViewModel>();
+    }
+
+    /// <summary>A link between two nodes.</summary>
+    public class LinkViewModelBase<T> : ViewModelBase where T : NodeViewModelBase
+    {
+        private T source;
+        private T target;
+        private bool isSelected;
+        private Visibility visibility = Visibility.Visible;
+        private object content;
+
+        public LinkViewModelBase()
+        {
+        }
+
+        public LinkViewModelBase(T source, T target)
+        {
+            this.source = source;
+            this.target = target;
+        }
+
+        public T Source
+        {
+            get { return source; }
+            set { source = value; OnPropertyChanged(nameof(Source)); }
+        }
+
+        public T Target
+        {
+            get { return target; }
+            set { target = value; OnPropertyChanged(nameof(Target)); }
+        }
+
+        public bool IsSelected
+        {
+            get { return isSelected; }
+            set { isSelected = value; OnPropertyChanged(nameof(IsSelected)); }
+        }
+
+        public Visibility Visibility
+        {
+            get { return visibility; }
+            set { visibility = value; OnPropertyChanged(nameof(Visibility)); }
+        }
+
+        public object Content
+        {
+            get { return content; }
+            set { content = value; OnPropertyChanged(nameof(Content)); }
+        }
+    }
+
+    /// <summary>Keeps the nodes and links that a diagram shows.</summary>
+    public class ObservableGraphSourceBase<TNode, TLink> : ViewModelBase
+        where TLink : LinkViewModelBase<TNode>
+        where TNode : NodeViewModelBase
+    {
+        public RadObservableCollection<TNode> InternalItems { get; } = new RadObservableCollection<TNode>();
+        public RadObservableCollection<TLink> InternalLinks { get; } = new RadObservableCollection<TLink>();
+        public IEnumerable<TNode> Items => InternalItems;
+        public IEnumerable<TLink> Links => InternalLinks;
+
+        public virtual void AddNode(TNode node)
+        {
+            InternalItems.Add(node);
+        }
+
+        public virtual void AddLink(TLink link)
+        {
+            InternalLinks.Add(link);
+        }
+
+        public virtual bool RemoveItem(TNode node)
+        {
+            return InternalItems.Remove(node);
+        }
+
+        public virtual bool RemoveLink(TLink link)
+        {
+            return InternalLinks.Remove(link);
+        }
+
+        public virtual void Clear()
+        {
+            InternalLinks.Clear();
+            InternalItems.Clear();
+        }
+    }
+}

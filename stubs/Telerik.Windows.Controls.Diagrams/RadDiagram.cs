@@ -1,0 +1,238 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept and positioned, nothing is laid out or routed.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using Telerik.Windows.Diagrams.Core;
+
+namespace Telerik.Windows.Controls
+{
+    public enum MouseTool
+    {
+        PointerTool,
+        PanTool,
+        ConnectorTool,
+        TextTool
+    }
+
+    /// <summary>Base of shapes and connections.</summary>
+    public class RadDiagramItem : ContentControl, IDiagramItem
+    {
+        public static readonly DependencyProperty IsSelectedProperty =
+            DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(RadDiagramItem), new PropertyMetadata(false));
+        public bool IsSelected
+        {
+            get { return (bool)GetValue(IsSelectedProperty); }
+            set { SetValue(IsSelectedProperty, value); }
+        }
+
+        public static readonly DependencyProperty PositionProperty =
+            DependencyProperty.Register(nameof(Position), typeof(Point), typeof(RadDiagramItem), new PropertyMetadata(new Point()));
+        public Point Position
+        {
+            get { return (Point)GetValue(PositionProperty); }
+            set { SetValue(PositionProperty, value); }
+        }
+
+        public int ZIndex
+        {
+            get { return Panel.GetZIndex(this); }
+            set { Panel.SetZIndex(this, value); }
+        }
+
+        public virtual Rect Bounds => new Rect(Position, new Size(ActualWidth, ActualHeight));
+    }
+
+    public class RadDiagramShapeBase : RadDiagramItem, IShape
+    {
+        public double RotationAngle { get; set; }
+        public IList<IConnector> Connectors { get; } = new List<IConnector>();
+        public IEnumerable<IConnection> IncomingLinks => Graph?.Connections.Where(c => c.Target == this) ?? Enumerable.Empty<IConnection>();
+        public IEnumerable<IConnection> OutgoingLinks => Graph?.Connections.Where(c => c.Source == this) ?? Enumerable.Empty<IConnection>();
+        internal IGraph Graph { get; set; }
+        public Rect ActualBounds => Bounds;
+
+        public Rect GetActualBounds(bool includeRotation) => Bounds;
+    }
+
+    public class RadDiagramShape : RadDiagramShapeBase
+    {
+    }
+
+    public class RadDiagramConnection : RadDiagramItem, IConnection
+    {
+        public IShape Source { get; set; }
+        public IShape Target { get; set; }
+        public Point StartPoint { get; set; }
+        public Point EndPoint { get; set; }
+        public IList<Point> ConnectionPoints { get; } = new List<Point>();
+        public ConnectionType ConnectionType { get; set; }
+        public double BezierTension { get; set; }
+        public Geometry Geometry { get; set; }
+
+        public override Rect Bounds => new Rect(StartPoint, EndPoint);
+    }
+
+    public class RadDiagramConnector : Control, IConnector
+    {
+        public Point Offset { get; set; }
+        public IShape Shape { get; set; }
+    }
+
+    /// <summary>The diagram: an ItemsControl that keeps its shapes and connections.</summary>
+    public class RadDiagram : ItemsControl, IGraphInternal
+    {
+        private readonly List<IShape> shapes = new List<IShape>();
+        private readonly List<IConnection> connections = new List<IConnection>();
+        private object graphSource;
+
+        public RadDiagram()
+        {
+            ServiceLocator = new ServiceLocator();
+            ServiceLocator.Register<IToolService>(new ToolService(this, ServiceLocator));
+            RoutingService = new RoutingService();
+        }
+
+        public ServiceLocator ServiceLocator { get; private set; }
+        public DiagramContainerGenerator ContainerGenerator => new DiagramContainerGenerator(this);
+        public RoutingService RoutingService { get; private set; }
+        public IEnumerable<IShape> Shapes => shapes;
+        public IEnumerable<IConnection> Connections => connections;
+        public Point Position { get; set; }
+        public new bool IsMouseCaptured { get; set; }
+        public RectSelectionMode RectSelectionMode { get; set; }
+        public MouseTool ActiveTool { get; set; }
+        public Rect Viewport { get; private set; }
+        public double Zoom { get; set; } = 1;
+
+        /// <summary>The first selected item's content; setting it selects only the item holding that content.</summary>
+        public object SelectedItem
+        {
+            get { return SelectedItems.FirstOrDefault(); }
+            set
+            {
+                foreach (var item in shapes.Concat<IDiagramItem>(connections))
+                    item.IsSelected = value != null && (item.Content == value || item == value);
+            }
+        }
+        public IEnumerable<object> SelectedItems =>
+            shapes.Concat<IDiagramItem>(connections).Where(i => i.IsSelected).Select(i => i.Content ?? i);
+
+        public event EventHandler GraphSourceChanged;
+        public event RoutedEventHandler DiagramLayoutComplete;
+
+        /// <summary>The graph source: its nodes get shape containers, its links connection containers.</summary>
+        public object GraphSource
+        {
+            get { return graphSource; }
+            set
+            {
+                graphSource = value;
+                shapes.Clear();
+                connections.Clear();
+                Items.Clear();
+                var nodes = (value as dynamic)?.Items as System.Collections.IEnumerable;
+                var links = (value as dynamic)?.Links as System.Collections.IEnumerable;
+                if (nodes != null)
+                {
+                    foreach (var node in nodes)
+                        AddShape(GetShapeContainerForItemOverride(node), node);
+                }
+                if (links != null)
+                {
+                    foreach (var link in links)
+                        AddConnection(new RadDiagramConnection(), link);
+                }
+                GraphSourceChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private void AddShape(IShape shape, object content)
+        {
+            if (shape == null) return;
+            shape.Content = content;
+            var item = shape as RadDiagramShapeBase;
+            if (item != null) item.Graph = this;
+            shapes.Add(shape);
+            Items.Add(shape);
+        }
+
+        private void AddConnection(IConnection connection, object content)
+        {
+            connection.Content = content;
+            connections.Add(connection);
+            Items.Add(connection);
+        }
+
+        public bool PublishDiagramEvent(DiagramEvent diagramEvent, EventArgs args) => false;
+
+        public void DeselectAll()
+        {
+            foreach (var item in shapes.Concat<IDiagramItem>(connections))
+                item.IsSelected = false;
+        }
+
+        public Point GetTransformedPoint(Point point) => new Point(point.X / Zoom + Position.X, point.Y / Zoom + Position.Y);
+
+        public void UpdateRectSelection(Rect rect)
+        {
+        }
+
+        public void BringIntoView(Rect rect, bool animate)
+        {
+            Viewport = rect;
+            Position = rect.Location;
+        }
+
+        /// <summary>Brings the bounds of all shapes into view.</summary>
+        public void AutoFit()
+        {
+            var bounds = Rect.Empty;
+            foreach (var shape in shapes)
+                bounds.Union(shape.Bounds);
+            if (!bounds.IsEmpty)
+                BringIntoView(bounds, false);
+        }
+
+        /// <summary>No layout engine: raises DiagramLayoutComplete with the positions left as they are.</summary>
+        public void Layout(LayoutType type, object settings)
+        {
+            DiagramLayoutComplete?.Invoke(this, new RoutedEventArgs());
+        }
+
+        protected virtual void OnKeyDownHandled(object sender, KeyEventArgs e)
+        {
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            OnKeyDownHandled(this, e);
+        }
+
+        protected virtual IShape GetShapeContainerForItemOverride(object item)
+        {
+            return new RadDiagramShape();
+        }
+    }
+
+    /// <summary>Finds the container (shape or connection) made for a graph source item.</summary>
+    public class DiagramContainerGenerator
+    {
+        private readonly RadDiagram diagram;
+
+        internal DiagramContainerGenerator(RadDiagram diagram)
+        {
+            this.diagram = diagram;
+        }
+
+        public object ContainerFromItem(object item)
+        {
+            return diagram.Shapes.Cast<IDiagramItem>().Concat(diagram.Connections).FirstOrDefault(c => c == item || c.Content == item);
+        }
+    }
+}
