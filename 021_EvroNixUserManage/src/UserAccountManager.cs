@@ -124,14 +124,14 @@ namespace EvroNix.UserManage
                         {
                             Task.Run(() =>
                             {
-                                var b = WebApiClient.PostAsync<bool>(WebApiUrl.RecordClientInfo, null,  clientUseInfo, null, null, "");
+                                WebApiClient.PostAsync<bool>(WebApiUrl.RecordClientInfo, null,  clientUseInfo, null, null, "");
                             }).Wait(2000);
                         }
                         else
                         {
                             Task.Factory.StartNew(() =>
                             {
-                                var b = WebApiClient.PostAsync<bool>(WebApiUrl.RecordClientInfo, null,  clientUseInfo, null, null, "");
+                                WebApiClient.PostAsync<bool>(WebApiUrl.RecordClientInfo, null,  clientUseInfo, null, null, "");
                             });
                         }
                     }

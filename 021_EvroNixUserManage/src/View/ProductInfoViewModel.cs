@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AltaRa.Admin.Security;
-using AltaRa.Admin.Security.Enum;
+using ThinkingTools.Admin.Security.Enum;
 
 namespace EvroNix.UserManage.View
 {

@@ -1,10 +1,7 @@
 using Miverio.IA.Client.Common;
-using Miverio.IA.Client.Common.ExternalServices;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Infrastructure.Core.Logger;
 using System.Windows;
 using System.Windows.Controls;
-using EvroNix.UserManage.Shared;
 using EvroNix.UserManage.Controls;
 
 namespace EvroNix.UserManage.View
