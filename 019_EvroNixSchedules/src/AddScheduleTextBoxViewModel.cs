@@ -4,7 +4,6 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Cache;
 using Newtonsoft.Json;
-using NPinyinPro;
 using RelationshipDepict.Dto;
 using System;
 using System.Collections.Concurrent;
@@ -16,9 +15,10 @@ using System.Windows;
 using System.Windows.Controls;
 using EvroNix.DataSynchronization;
 using EvroNix.Schedules.Controls;
-using EvroNix.Schedules.Interface;
-using EvroNix.Schedules.Model;
+using EvroNix.Schedules.ReadOnly.Interface;
+using EvroNix.Schedules.ReadOnly.Model;
 using EvroNix.Schedules.View;
+using AddScheduleDetailViewModel = EvroNix.Schedules.ReadOnly.View.AddScheduleDetailViewModel;
 
 namespace EvroNix.Schedules
 {

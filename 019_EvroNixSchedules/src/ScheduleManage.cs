@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using System.Windows;
 using EvroNix.DataSynchronization;
 using EvroNix.Schedules.View;
+using EvroNix.Schedules.ReadOnly;
+using EvroNix.Schedules.ReadOnly.View;
 using EvroNix.Windows;
 
 namespace EvroNix.Schedules

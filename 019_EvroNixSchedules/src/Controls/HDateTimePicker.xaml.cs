@@ -5,8 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using EvroNix.Schedules.Interface;
-using EvroNix.Schedules.Model;
+using EvroNix.Schedules.ReadOnly.Controls;
+using EvroNix.Schedules.ReadOnly.Interface;
+using EvroNix.Schedules.ReadOnly.Model;
 using Telerik.Windows.Controls;
 
 namespace EvroNix.Schedules.Controls

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using EvroNix.DataSynchronization;
-using EvroNix.Schedules.Model;
+using EvroNix.Schedules.ReadOnly.View;
 using Telerik.Windows.Controls.ScheduleView;
 
 namespace EvroNix.Schedules.View

@@ -13,9 +13,9 @@ using Miverio.IA.LogService.LogLocal;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using Telerik.Windows.Controls;
-using EvroNix.Schedules.Model;
-using EvroNix.Schedules.Util;
-using Telerik.Windows.Controls.Navigation;
+using EvroNix.Schedules.ReadOnly;
+using EvroNix.Schedules.ReadOnly.Model;
+using EvroNix.Schedules.ReadOnly.Util;
 using EvroNix.DataSynchronization;
 using EvroNix.Web.Contract;
 

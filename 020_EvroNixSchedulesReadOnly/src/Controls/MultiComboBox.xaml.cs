@@ -312,7 +312,7 @@ namespace EvroNix.Schedules.ReadOnly.Controls
         /// once here from IsEmpty, ActionStatus and IntervalTick, so later changes to those need
         /// another SetViewName call.
         /// </summary>
-        public MultiCbxBaseData(string id, bool IsSelected, sbyte ActionStatus, bool IsEmpty, long interval, object dtoData = null)
+        public MultiCbxBaseData(string id, bool IsSelected, sbyte ActionStatus, bool IsEmpty, long interval, object dtoData)
         {
             ID = id;
             IsCheck = IsSelected;
@@ -322,6 +322,13 @@ namespace EvroNix.Schedules.ReadOnly.Controls
             IntervalTick = interval;
             DtoData = dtoData;
             SetViewName();
+        }
+        /// <summary>
+        /// 未关联提醒的选项；只给 id 和选中状态的是"无提醒"项(non)
+        /// </summary>
+        public MultiCbxBaseData(string id, bool IsSelected, sbyte ActionStatus = 0, bool non = true, long interval = 0)
+            : this(id, IsSelected, ActionStatus, non, interval, null)
+        {
         }
         /// <summary>
         /// 对应字典表的ID

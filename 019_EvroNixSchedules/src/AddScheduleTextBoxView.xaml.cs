@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace EvroNix.Schedules
+{
+    /// <summary>
+    /// 事项页的快速新建框：输入名称回车创建，时间和详细创建在右侧
+    /// </summary>
+    public partial class AddScheduleTextBoxView : UserControl
+    {
+        public AddScheduleTextBoxView()
+        {
+            InitializeComponent();
+        }
+    }
+}
