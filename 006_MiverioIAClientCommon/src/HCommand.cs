@@ -21,6 +21,22 @@ namespace Miverio.IA.Client.Common
         {
         }
 
+        /// <summary>
+        /// Publishes the tracking record (ByryingPoint) each time before the action runs. The
+        /// trailing optional parameter only keeps new HCommand(execute, null) on the constructor above.
+        /// </summary>
+        public HCommand(Action<object> execute, HCommandTracking tracking, bool publishTracking = true)
+            : this(o =>
+            {
+                if (publishTracking && tracking != null)
+                {
+                    MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs { Argument = tracking });
+                }
+                execute?.Invoke(o);
+            })
+        {
+        }
+
         public event EventHandler CanExecuteChanged
         {
             add { CommandManager.RequerySuggested += value; }

@@ -39,9 +39,10 @@ namespace Miverio.IA.Client.Common
         public static event Action<UserStatueExecuteEnum> AppDataChangedEvent;
 
         /// <summary>
-        /// Raised when the application closes; the argument is unused.
+        /// Asked when the application is about to close; the argument is unused. Null or false
+        /// from the handler keeps the application open.
         /// </summary>
-        public static Action<object> AppClosingEvent;
+        public static Func<object, bool?> AppClosingEvent;
 
         public static void AppDataChanged(UserStatueExecuteEnum state = UserStatueExecuteEnum.RefreshData)
         {
