@@ -1,5 +1,5 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams.Extensions): graph source and node/link view models.
-using System.Collections.Generic;
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows;
 using Telerik.Windows.Controls;
@@ -37,9 +37,6 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
             get { return content; }
             set { content = value; OnPropertyChanged(nameof(Content)); }
         }
-
-        public double Width { get; set; }
-        public double Height { get; set; }
     }
 
     /// <summary>A node with child nodes.</summary>
@@ -98,15 +95,22 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
         }
     }
 
+    /// <summary>What a diagram reads from its graph source.</summary>
+    public interface IGraphSource
+    {
+        IEnumerable Items { get; }
+        IEnumerable Links { get; }
+    }
+
     /// <summary>Keeps the nodes and links that a diagram shows.</summary>
-    public class ObservableGraphSourceBase<TNode, TLink> : ViewModelBase
+    public class ObservableGraphSourceBase<TNode, TLink> : ViewModelBase, IGraphSource
         where TLink : LinkViewModelBase<TNode>
         where TNode : NodeViewModelBase
     {
         public RadObservableCollection<TNode> InternalItems { get; } = new RadObservableCollection<TNode>();
         public RadObservableCollection<TLink> InternalLinks { get; } = new RadObservableCollection<TLink>();
-        public IEnumerable<TNode> Items => InternalItems;
-        public IEnumerable<TLink> Links => InternalLinks;
+        IEnumerable IGraphSource.Items => InternalItems;
+        IEnumerable IGraphSource.Links => InternalLinks;
 
         public virtual void AddNode(TNode node)
         {

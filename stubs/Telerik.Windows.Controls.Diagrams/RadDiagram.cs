@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
 
 namespace Telerik.Windows.Controls
@@ -14,9 +15,7 @@ namespace Telerik.Windows.Controls
     public enum MouseTool
     {
         PointerTool,
-        PanTool,
-        ConnectorTool,
-        TextTool
+        PanTool
     }
 
     /// <summary>Base of shapes and connections.</summary>
@@ -52,7 +51,6 @@ namespace Telerik.Windows.Controls
         public double RotationAngle { get; set; }
         public IList<IConnector> Connectors { get; } = new List<IConnector>();
         public IEnumerable<IConnection> IncomingLinks => Graph?.Connections.Where(c => c.Target == this) ?? Enumerable.Empty<IConnection>();
-        public IEnumerable<IConnection> OutgoingLinks => Graph?.Connections.Where(c => c.Source == this) ?? Enumerable.Empty<IConnection>();
         internal IGraph Graph { get; set; }
         public Rect ActualBounds => Bounds;
 
@@ -80,7 +78,6 @@ namespace Telerik.Windows.Controls
     public class RadDiagramConnector : Control, IConnector
     {
         public Point Offset { get; set; }
-        public IShape Shape { get; set; }
     }
 
     /// <summary>The diagram: an ItemsControl that keeps its shapes and connections.</summary>
@@ -135,16 +132,12 @@ namespace Telerik.Windows.Controls
                 shapes.Clear();
                 connections.Clear();
                 Items.Clear();
-                var nodes = (value as dynamic)?.Items as System.Collections.IEnumerable;
-                var links = (value as dynamic)?.Links as System.Collections.IEnumerable;
-                if (nodes != null)
+                var source = value as IGraphSource;
+                if (source != null)
                 {
-                    foreach (var node in nodes)
+                    foreach (var node in source.Items)
                         AddShape(GetShapeContainerForItemOverride(node), node);
-                }
-                if (links != null)
-                {
-                    foreach (var link in links)
+                    foreach (var link in source.Links)
                         AddConnection(new RadDiagramConnection(), link);
                 }
                 GraphSourceChanged?.Invoke(this, EventArgs.Empty);

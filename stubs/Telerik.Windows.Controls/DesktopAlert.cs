@@ -18,9 +18,6 @@ namespace Telerik.Windows.Controls
 {
     public enum AlertScreenPosition
     {
-        TopLeft,
-        TopRight,
-        BottomLeft,
         BottomRight
     }
 
@@ -61,15 +58,13 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    /// <summary>Shows alerts in a borderless topmost window at a screen corner.</summary>
+    /// <summary>Shows alerts in a borderless topmost window at the bottom right of the work area.</summary>
     public class RadDesktopAlertManager
     {
-        private readonly AlertScreenPosition position;
         private readonly double distance;
 
         public RadDesktopAlertManager(AlertScreenPosition position, double distanceBetweenAlerts)
         {
-            this.position = position;
             distance = distanceBetweenAlerts;
         }
 
@@ -83,8 +78,6 @@ namespace Telerik.Windows.Controls
                 return;
             var area = SystemParameters.WorkArea;
             double width = double.IsNaN(alert.Width) ? 360 : alert.Width, height = double.IsNaN(alert.Height) ? 200 : alert.Height;
-            bool left = position == AlertScreenPosition.TopLeft || position == AlertScreenPosition.BottomLeft;
-            bool top = position == AlertScreenPosition.TopLeft || position == AlertScreenPosition.TopRight;
             var window = new Window
             {
                 WindowStyle = WindowStyle.None,
@@ -93,8 +86,8 @@ namespace Telerik.Windows.Controls
                 Topmost = true,
                 Width = width,
                 Height = height,
-                Left = left ? area.Left + distance : area.Right - width - distance,
-                Top = top ? area.Top + distance : area.Bottom - height - distance,
+                Left = area.Right - width - distance,
+                Top = area.Bottom - height - distance,
                 Content = alert
             };
             window.Show();

@@ -8,7 +8,6 @@ namespace Telerik.Windows.Diagrams.Core
     /// <summary>An undoable diagram command.</summary>
     public interface ICommand
     {
-        string Name { get; set; }
         void Execute(object state = null);
         void Undo(object state = null);
         void Redo();
@@ -31,12 +30,7 @@ namespace Telerik.Windows.Diagrams.Core
     {
         public CommandEventArgs(ICommand command, ExecuteAction action)
         {
-            Command = command;
-            Action = action;
         }
-
-        public ICommand Command { get; private set; }
-        public ExecuteAction Action { get; private set; }
     }
 
     /// <summary>Runs a delegate on Execute/Redo and another on Undo.</summary>
@@ -53,7 +47,7 @@ namespace Telerik.Windows.Diagrams.Core
         }
 
         public string Name { get; set; }
-        public object State { get; private set; }
+        private object State { get; set; }
 
         public void Execute(object state = null)
         {

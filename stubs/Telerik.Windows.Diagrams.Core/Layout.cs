@@ -5,8 +5,7 @@ namespace Telerik.Windows.Diagrams.Core
 {
     public enum LayoutType
     {
-        Tree,
-        Sugiyama
+        Tree
     }
 
     public enum TreeLayoutType

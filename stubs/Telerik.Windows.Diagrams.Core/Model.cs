@@ -20,13 +20,10 @@ namespace Telerik.Windows.Diagrams.Core
 
     public interface IShape : IDiagramItem
     {
-        double Width { get; set; }
-        double Height { get; set; }
         double RotationAngle { get; set; }
         Point RenderTransformOrigin { get; set; }
         IList<IConnector> Connectors { get; }
         IEnumerable<IConnection> IncomingLinks { get; }
-        IEnumerable<IConnection> OutgoingLinks { get; }
         Rect GetActualBounds(bool includeRotation);
     }
 
@@ -44,9 +41,6 @@ namespace Telerik.Windows.Diagrams.Core
 
     public interface IConnector
     {
-        string Name { get; set; }
-        Point Offset { get; set; }
-        IShape Shape { get; set; }
     }
 
     public enum ConnectionType
@@ -79,15 +73,7 @@ namespace Telerik.Windows.Diagrams.Core
 
     public interface IHitTestService
     {
-        IShape ShapeUnderMouse { get; }
         IDiagramItem ItemUnderMouse { get; }
-        IEnumerable<IShape> GetTopShapesUnderPoint(Point point);
-        IEnumerable<IShape> GetShapesNearPoint(Point point, double delta);
-        IEnumerable<IDiagramItem> GetItemsNearPoint(Point point, double delta);
-        IDiagramItem GetTopItemNearPoint(Point point, double delta);
-        IEnumerable<IShape> GetShapesUnderRect(Rect rect);
-        IEnumerable<IConnection> GetConnectionsUnderRect(Rect rect);
-        IEnumerable<IDiagramItem> GetItemsUnderRect(Rect rect);
     }
 
     public enum DiagramEvent
@@ -101,14 +87,7 @@ namespace Telerik.Windows.Diagrams.Core
     {
         public PositionChangedEventArgs(Point oldPosition, Point newPosition, IEnumerable<IDiagramItem> items)
         {
-            OldPosition = oldPosition;
-            NewPosition = newPosition;
-            Items = items;
         }
-
-        public Point OldPosition { get; private set; }
-        public Point NewPosition { get; private set; }
-        public IEnumerable<IDiagramItem> Items { get; private set; }
     }
 
     public class CancelingPositionChangedEventArgs : PositionChangedEventArgs
@@ -116,7 +95,5 @@ namespace Telerik.Windows.Diagrams.Core
         public CancelingPositionChangedEventArgs(Point oldPosition, Point newPosition) : base(oldPosition, newPosition, null)
         {
         }
-
-        public bool Cancel { get; set; }
     }
 }

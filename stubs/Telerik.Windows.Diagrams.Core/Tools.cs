@@ -10,49 +10,31 @@ namespace Telerik.Windows.Diagrams.Core
         public PointerArgs(Point point, Point transformedPoint, bool isTouch)
         {
             Point = transformedPoint;
-            ScreenPoint = point;
         }
 
         public Point Point { get; private set; }
-        public Point ScreenPoint { get; private set; }
     }
 
     public class KeyArgs
     {
-        public KeyArgs(Key key)
-        {
-            Key = key;
-        }
-
-        public Key Key { get; private set; }
     }
 
     public interface ITool
     {
-        string Name { get; }
         bool IsActive { get; set; }
     }
 
     public interface IMouseListener
     {
         bool MouseDown(PointerArgs e);
-        bool MouseMove(PointerArgs e);
         bool MouseUp(PointerArgs e);
-    }
-
-    public interface IKeyboardListener
-    {
-        bool KeyDown(KeyArgs key);
-        bool KeyUp(KeyArgs key);
     }
 
     public interface IToolService
     {
-        IList<ITool> ToolList { get; }
         bool IsMouseDown { get; set; }
         bool IsControlDown { get; }
         void ActivatePrimaryTool();
-        bool MouseDown(PointerArgs e);
     }
 
     public static class DiagramCursors
@@ -61,7 +43,7 @@ namespace Telerik.Windows.Diagrams.Core
     }
 
     /// <summary>A tool that listens to the mouse and keyboard; does nothing by itself.</summary>
-    public abstract class ToolBase : ITool, IMouseListener, IKeyboardListener
+    public abstract class ToolBase : ITool, IMouseListener
     {
         protected ToolBase(string name)
         {
@@ -83,17 +65,15 @@ namespace Telerik.Windows.Diagrams.Core
             {
                 if (isActive == value) return;
                 isActive = value;
-                if (value) OnActivated(); else OnDeactivated();
+                if (!value) OnDeactivated();
             }
         }
 
-        protected virtual void OnActivated() { }
         protected virtual void OnDeactivated() { }
         public virtual bool MouseDown(PointerArgs e) => false;
         public virtual bool MouseMove(PointerArgs e) => false;
         public virtual bool MouseUp(PointerArgs e) => false;
         public virtual bool KeyDown(KeyArgs key) => false;
-        public virtual bool KeyUp(KeyArgs key) => false;
     }
 
     public class PrimaryMouseTool : ToolBase
