@@ -21,7 +21,7 @@ namespace EvroNix.Controls
         }
 
         public static readonly DependencyProperty CornerRadiusProperty =
-            DependencyProperty.Register(nameof(CornerRadius),typeof(CornerRadius),typeof(ImageRadioButton),new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(CornerRadius),typeof(CornerRadius),typeof(ImageRadioButton),new PropertyMetadata(default(CornerRadius)));
         public CornerRadius CornerRadius
         {
             get => (CornerRadius)GetValue(CornerRadiusProperty);

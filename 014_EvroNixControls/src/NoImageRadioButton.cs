@@ -9,7 +9,7 @@ namespace EvroNix.Controls
 	public class NoImageRadioButton : RadioButton
 	{
         public static readonly DependencyProperty CornerRadiusProperty =
-            DependencyProperty.Register(nameof(CornerRadius),typeof(CornerRadius),typeof(NoImageRadioButton),new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(CornerRadius),typeof(CornerRadius),typeof(NoImageRadioButton),new PropertyMetadata(default(CornerRadius)));
         public CornerRadius CornerRadius
         {
             get => (CornerRadius)GetValue(CornerRadiusProperty);
