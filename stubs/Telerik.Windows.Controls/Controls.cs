@@ -15,10 +15,12 @@ namespace Telerik.Windows.Controls
             get { return base.SelectedItem; }
             set
             {
-                var item = (value == null ? base.SelectedItem : value) as TreeViewItem
-                    ?? ItemContainerGenerator.ContainerFromItem(value ?? base.SelectedItem) as TreeViewItem;
-                if (item != null)
-                    item.IsSelected = value != null;
+                var target = value ?? base.SelectedItem;
+                if (target == null)
+                    return;
+                var container = target as TreeViewItem ?? ItemContainerGenerator.ContainerFromItem(target) as TreeViewItem;
+                if (container != null)
+                    container.IsSelected = value != null;
             }
         }
     }
