@@ -45,8 +45,15 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
         public ObservableCollection<HierarchicalNodeViewModel> Children { get; } = new ObservableCollection<HierarchicalNodeViewModel>();
     }
 
+    /// <summary>A link's ends, read without knowing the node type.</summary>
+    public interface ILinkViewModel
+    {
+        object Source { get; }
+        object Target { get; }
+    }
+
     /// <summary>A link between two nodes.</summary>
-    public class LinkViewModelBase<T> : ViewModelBase where T : NodeViewModelBase
+    public class LinkViewModelBase<T> : ViewModelBase, ILinkViewModel where T : NodeViewModelBase
     {
         private T source;
         private T target;
@@ -93,6 +100,9 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
             get { return content; }
             set { content = value; OnPropertyChanged(nameof(Content)); }
         }
+
+        object ILinkViewModel.Source => Source;
+        object ILinkViewModel.Target => Target;
     }
 
     /// <summary>What a diagram reads from its graph source.</summary>

@@ -1,7 +1,7 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept and positioned, nothing is laid out or routed.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -30,7 +30,12 @@ namespace Telerik.Windows.Controls
         }
 
         public static readonly DependencyProperty PositionProperty =
-            DependencyProperty.Register(nameof(Position), typeof(Point), typeof(RadDiagramItem), new PropertyMetadata(new Point()));
+            DependencyProperty.Register(nameof(Position), typeof(Point), typeof(RadDiagramItem), new PropertyMetadata(new Point(), (d, e) =>
+            {
+                var position = (Point)e.NewValue;
+                Canvas.SetLeft((UIElement)d, position.X);
+                Canvas.SetTop((UIElement)d, position.Y);
+            }));
         public Point Position
         {
             get { return (Point)GetValue(PositionProperty); }
@@ -89,6 +94,7 @@ namespace Telerik.Windows.Controls
 
         public RadDiagram()
         {
+            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Canvas)));
             ServiceLocator = new ServiceLocator();
             ServiceLocator.Register<IToolService>(new ToolService(this, ServiceLocator));
             RoutingService = new RoutingService();
@@ -122,12 +128,18 @@ namespace Telerik.Windows.Controls
         public event EventHandler GraphSourceChanged;
         public event RoutedEventHandler DiagramLayoutComplete;
 
-        /// <summary>The graph source: its nodes get shape containers, its links connection containers.</summary>
+        /// <summary>The graph source: each node gets a shape container, each link a connection; kept in step with its collections.</summary>
         public object GraphSource
         {
             get { return graphSource; }
             set
             {
+                var old = graphSource as IGraphSource;
+                if (old != null)
+                {
+                    ((INotifyCollectionChanged)old.Items).CollectionChanged -= OnGraphSourceCollectionChanged;
+                    ((INotifyCollectionChanged)old.Links).CollectionChanged -= OnGraphSourceCollectionChanged;
+                }
                 graphSource = value;
                 shapes.Clear();
                 connections.Clear();
@@ -135,30 +147,56 @@ namespace Telerik.Windows.Controls
                 var source = value as IGraphSource;
                 if (source != null)
                 {
-                    foreach (var node in source.Items)
-                        AddShape(GetShapeContainerForItemOverride(node), node);
-                    foreach (var link in source.Links)
-                        AddConnection(new RadDiagramConnection(), link);
+                    ((INotifyCollectionChanged)source.Items).CollectionChanged += OnGraphSourceCollectionChanged;
+                    ((INotifyCollectionChanged)source.Links).CollectionChanged += OnGraphSourceCollectionChanged;
+                    SyncWithGraphSource();
                 }
                 GraphSourceChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
-        private void AddShape(IShape shape, object content)
+        private void OnGraphSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (shape == null) return;
-            shape.Content = content;
-            var item = shape as RadDiagramShapeBase;
-            if (item != null) item.Graph = this;
-            shapes.Add(shape);
-            Items.Add(shape);
+            SyncWithGraphSource();
         }
 
-        private void AddConnection(IConnection connection, object content)
+        /// <summary>Drops containers whose item left the source and makes containers for new items (one per item).</summary>
+        private void SyncWithGraphSource()
         {
-            connection.Content = content;
-            connections.Add(connection);
-            Items.Add(connection);
+            var source = (IGraphSource)graphSource;
+            var nodes = source.Items.Cast<object>().ToList();
+            var links = source.Links.Cast<ILinkViewModel>().ToList();
+            foreach (var connection in connections.Where(c => !links.Contains(c.Content)).ToList())
+            {
+                connections.Remove(connection);
+                Items.Remove(connection);
+            }
+            foreach (var shape in shapes.Where(s => !nodes.Contains(s.Content)).ToList())
+            {
+                shapes.Remove(shape);
+                Items.Remove(shape);
+            }
+            foreach (var node in nodes.Where(n => !shapes.Any(s => s.Content == n)).ToList())
+            {
+                var shape = GetShapeContainerForItemOverride(node);
+                if (shape == null) continue;
+                shape.Content = node;
+                var item = shape as RadDiagramShapeBase;
+                if (item != null) item.Graph = this;
+                shapes.Add(shape);
+                Items.Add(shape);
+            }
+            foreach (var link in links.Where(l => !connections.Any(c => c.Content == l)))
+            {
+                var connection = new RadDiagramConnection
+                {
+                    Content = link,
+                    Source = shapes.FirstOrDefault(s => s.Content == link.Source),
+                    Target = shapes.FirstOrDefault(s => s.Content == link.Target)
+                };
+                connections.Add(connection);
+                Items.Add(connection);
+            }
         }
 
         public bool PublishDiagramEvent(DiagramEvent diagramEvent, EventArgs args) => false;
