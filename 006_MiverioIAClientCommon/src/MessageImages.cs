@@ -15,5 +15,8 @@ namespace Miverio.IA.Client.Common
         Hit = 4,
         Notice = 5,
         warning = Warning,
+        Information = Hit,
+        成功 = Success,
+        IconOK = Success,
     }
 }

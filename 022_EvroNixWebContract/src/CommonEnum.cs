@@ -89,7 +89,9 @@ namespace EvroNix.Web.Contract
         创建者 = 10,
         组织者 = 20,
         协作者 = 30,
-        围观者 = 40
+        围观者 = 40,
+        Owner = 创建者,
+        Editer = 协作者
     }
 
     /// <summary>

@@ -15,6 +15,10 @@ namespace EvroNix.Windows
 		确认 = 4,
 		Warning = 警告,
 		Hit = 提示,
-		Confirmation = 确认
+		Confirmation = 确认,
+		Warn = 警告,
+		Question = 确认,
+		中止 = 错误,
+		完成 = 提示
 	}
 }
