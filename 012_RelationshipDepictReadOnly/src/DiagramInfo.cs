@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using RelationshipDepict.Diagram.ViewModel;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Models;
-using RelationshipDepict.ReadOnly.Model;
 using Telerik.Windows.Diagrams.Core;
 
 namespace RelationshipDepict.ReadOnly

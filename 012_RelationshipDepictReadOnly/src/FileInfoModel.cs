@@ -11,6 +11,11 @@ namespace RelationshipDepict.ReadOnly
         public FileInfoModel()
         {
         }
+
+        /// <summary>
+        /// 是否在附件列表中显示
+        /// </summary>
+        public bool IsVisible { get; set; }
         /// <summary>
         /// 以传输数据对象，构造实体
         /// </summary>

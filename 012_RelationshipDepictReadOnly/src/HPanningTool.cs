@@ -1,4 +1,3 @@
-using RelationshipDepict.ReadOnly.Style;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Diagrams.Core;
@@ -82,9 +81,9 @@ namespace RelationshipDepict.ReadOnly
                 OrgTeamViewModel node = this.HitItem.Content as OrgTeamViewModel;
                 if (node != null)
                 {
-                    // Only nodes at ContentLevel count as subject shapes; other levels fall
+                    // Only the root (subject) node counts as the subject shape; other levels fall
                     // through to default handling.
-                    if ((int)node.Level == (int)NodeLevelEnum.ContentLevel)
+                    if ((int)node.Level == (int)NodeLevelEnum.Root)
                     {
                         this.hitSubjectShape = true;
                     }

@@ -1,4 +1,3 @@
-using RelationshipDepict.ReadOnly.DataInterface;
 using System;
 using System.Collections.Generic;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;

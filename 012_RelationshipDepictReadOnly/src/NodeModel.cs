@@ -1,5 +1,4 @@
 using RelationshipDepict.Interface;
-using RelationshipDepict.ReadOnly.DataInterface;
 using System.Collections.Generic;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 

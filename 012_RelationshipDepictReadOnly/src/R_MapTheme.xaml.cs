@@ -7,15 +7,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Shapes;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using Miverio.IA.Client.Common;
 using RelationshipDepict.Dto;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.Diagrams.Core;
-using Telerik.Windows.Media.Imaging;
 
 namespace RelationshipDepict.ReadOnly
 {

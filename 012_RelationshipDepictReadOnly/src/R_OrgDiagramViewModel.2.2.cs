@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Media;
 using Newtonsoft.Json;
 using Telerik.Windows.Diagrams.Core;
@@ -316,30 +317,30 @@ namespace RelationshipDepict.ReadOnly
                     {
                         foreach (var sel in selectItems)
                         {
-                            if (sel.Content is NodeInfoModel node)
+                            if (sel.Content is TextInfoModel node)
                             {
                                 // On redo the entry is overwritten with the node's current icons,
                                 // so undo always returns to the state just before the latest run.
-                                if (oldIconsDic.ContainsKey(node.OrgId))
+                                if (oldIconsDic.ContainsKey(node.Id))
                                 {
-                                    oldIconsDic[node.OrgId] = node.Icons;
+                                    oldIconsDic[node.Id] = node.Icons;
                                 }
                                 else
                                 {
-                                    oldIconsDic.Add(node.OrgId, node.Icons);
+                                    oldIconsDic.Add(node.Id, node.Icons);
                                 }
                                 node.DeleteIcons(objectType);
                                 // Statistics are refreshed once per node, inside the loop.
-                                DiagramSource.DataStatistics(false);
+                                DiagramSource.DataStatistics();
                             }
                         }
                     }, undo =>
                     {
                         foreach (var sel in selectItems)
                         {
-                            if (sel.Content is NodeInfoModel node && oldIconsDic.ContainsKey(node.OrgId))
+                            if (sel.Content is TextInfoModel node && oldIconsDic.ContainsKey(node.Id))
                             {
-                                node.Icons = oldIconsDic[node.OrgId];
+                                node.Icons = oldIconsDic[node.Id];
                             }
                         }
                     }

@@ -610,7 +610,7 @@ namespace RelationshipDepict.ReadOnly
         {
             DiagramSource.IsContextMenuEnabled = true;
 
-            DiagramSource.CommandBindingModels = new List<CommandBinding>();
+            DiagramSource.CommandBindingModels = InitEditorCommands();
             DiagramSource.ContextMenu = new ObservableCollection<ContextMenuItem>();
         }
 

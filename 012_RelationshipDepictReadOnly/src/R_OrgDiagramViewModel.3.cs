@@ -1,7 +1,6 @@
 namespace RelationshipDepict.ReadOnly
 {
     #region using
-    using Miverio.IA.Client.Auth;
     using Miverio.IA.Client.Common;
     using Miverio.IA.Client.IconResource;
     using Miverio.IA.Client.Navigation;
@@ -215,7 +214,7 @@ namespace RelationshipDepict.ReadOnly
                             var contain = outline.OutlineNodes.Intersect(nodes.Select(T => T.Id)).Count() == outline.OutlineNodes.Count;
 
                             if (contain) // 只有在同一个框架树中可以复制 那么概要快速创建肯定是成功的
-                                _ = DiagramSource.AddNodeItem(null, outline, false);
+                                DiagramSource.AddNodeItem(null, outline, false);
                             else
                             {
                                 // 未包含创建成挂靠主节点的打会概要

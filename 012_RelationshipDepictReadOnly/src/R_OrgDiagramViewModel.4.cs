@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Common;
 using RelationshipDepict.ReadOnly;
-using RelationshipDepict.ReadOnly.Controls.Canvas.IconCanvas;
 using RelationshipDepict.Dto;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
@@ -15,14 +14,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DragEventArgs = System.Windows.DragEventArgs;
-using Telerik.Windows.Controls.Diagrams.Extensions.FileFormatProviders.Json;
-using Telerik.Windows.Diagrams.Core.FileFormatProviders.Json;
-using Telerik.Windows.Diagrams.Core.Extensions;
 using Telerik.Windows.Controls.Diagrams.Extensions;
-using Telerik.Windows.Diagrams.Core.EditorTools;
-using Telerik.Windows.Controls.DragDrop;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
-using Telerik.Windows.Controls.Diagrams.Extensions.Abstract;
 using EvroNix.Schedules.ReadOnly;
 using EvroNix.Controls;
 using EvroNix.DataSynchronization;
@@ -31,9 +24,7 @@ using EvroNix.Windows;
 using System.Windows.Threading;
 using EvroNix.AttachFileManage;
 using System.Diagnostics.CodeAnalysis;
-using RelationshipDepict.ReadOnly.Model;
 using Miverio.IA.WebApiClient;
-using Miverio.IA.Client.Common.EventHandler;
 
 namespace RelationshipDepict.ReadOnly
 {
@@ -450,7 +441,7 @@ namespace RelationshipDepict.ReadOnly
                                 AuthorityAddResultDto result = SynchManage.Instance.AuthortityAdd(MasterId, item.SyncUser.SyncId, (TargetAuthorityEnum)authortityAddDto.Role) as AuthorityAddResultDto;
                                 if (!result.IsSuccess)
                                 {
-                                    VTAMessageBox.ShowInfo(result.Msg, type: DialogInfoTypes.Warn);
+                                    VTAMessageBox.ShowInfo(result.Msg, DialogInfoTypes.Warn);
                                     return;
                                 }
                             }

@@ -1,20 +1,12 @@
 using Miverio.IA.Client.Common;
-using Miverio.IA.Client.Config;
 using Miverio.IA.Client.IconResource;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Infrastructure.Log;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RelationshipDepict.ReadOnly.Mind;
-using RelationshipDepict.ReadOnly.Panels;
-using RelationshipDepict.ReadOnly.Services;
-using RelationshipDepict.ReadOnly.Utility;
-using RelationshipDepict.ReadOnly.Widgets;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
-using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels.Connect;
 using Telerik.Windows.Diagrams.Core;
 using System;
 using System.Collections.Concurrent;
@@ -23,21 +15,16 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows;
-using EvroNix.Controls.Picture;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using EvroNix.Schedules.ReadOnly.Specialized;
-using Miverio.IA.Client.Common.Model;
 using System.Runtime.CompilerServices;
 using EvroNix.Web.Contract;
 using EvroNix.DataSynchronization;
 using EvroNix.Schedules.ReadOnly;
 using EvroNix.Schedules.ReadOnly.Controls;
 using EvroNix.Schedules.ReadOnly.Model;
-using EvroNix.Schedules.ReadOnly.Services;
-using EvroNix.Schedules.ReadOnly.ViewModels;
-using Telerik.Windows.Controls.Navigation;
 
 namespace RelationshipDepict.ReadOnly
 {

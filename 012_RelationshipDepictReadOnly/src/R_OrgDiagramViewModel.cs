@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Telerik.Windows.Diagrams.Core;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Controls;
@@ -17,8 +18,6 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Common;
 using EvroNix.Web.Contract.Dto;
 using Miverio.IA.WebApiClient;
-using Miverio.IA.WebApiClient.DataAccess;
-using Miverio.IA.Client.Auth;
 using EvroNix.Web.Contract;
 using EvroNix.Windows;
 using EvroNix.AttachFileManage;
@@ -336,7 +335,7 @@ namespace RelationshipDepict.ReadOnly
                 else if (!string.IsNullOrEmpty(file.CloudFileId) && string.IsNullOrEmpty(file.FilePath))//导入过来的
                 {
                     var res = AttachFileManage.Instance.GetAttachFilesByIds(new List<string>() { file.Id })?.FirstOrDefault();
-                    if (string.IsNullOrEmpty(res?.Filepath))
+                    if (string.IsNullOrEmpty(res?.FilePath))
                     {
                         var path = GetLocalFileName(file.Name + file.Extension, file.Extension);
                         file.FilePath = path;
@@ -345,7 +344,7 @@ namespace RelationshipDepict.ReadOnly
                     }
                     else
                     {
-                        file.FilePath = res.Filepath;
+                        file.FilePath = res.FilePath;
                         if (File.Exists(file.FilePath))
                         {
                             AttachFileManage.Instance.OpenFile(file.FilePath);
@@ -645,6 +644,7 @@ namespace RelationshipDepict.ReadOnly
 
         private static void RegisterUICommand()
         {
+            RegisterRoutedCommands();
         }
         /// <summary>
         /// 判断是否可以保存样式

@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.ViewModel;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 using RelationshipDepict.Dto;
 using System;
@@ -9,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 using EvroNix.Controls;

@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Windows;

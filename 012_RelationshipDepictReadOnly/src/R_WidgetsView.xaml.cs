@@ -1,8 +1,6 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.ViewModel;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Config;
 using Miverio.IA.Infrastructure.Core.Security;
 using Newtonsoft.Json;
 using System;
@@ -13,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 

@@ -1,5 +1,4 @@
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.ViewModel;
 
 namespace RelationshipDepict.ReadOnly
 {

@@ -59,7 +59,7 @@ namespace RelationshipDepict.ReadOnly
         /// </summary>
         public System.Windows.Media.Color StrokeColor { get; set; } = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#c0504d");
 
-        public Models.StyleColorModel HStrokeColor { get; set; } = new Models.StyleColorModel((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#c0504d"));
+        public StyleColorModel HStrokeColor { get; set; } = new StyleColorModel((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#c0504d"));
 
         /// <summary>
         /// 获取data

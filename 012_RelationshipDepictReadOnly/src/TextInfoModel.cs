@@ -2,7 +2,6 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core;
 using Newtonsoft.Json;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface.ScheduleService;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

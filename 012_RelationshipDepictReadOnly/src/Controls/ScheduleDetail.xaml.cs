@@ -1,5 +1,5 @@
 using Miverio.IA.Client.Common;
-using RelationshipDepict.ReadOnly.Model;
+using EvroNix.Schedules.ReadOnly.Model;
 
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,178 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Media;
+using Telerik.Windows.Controls;
+
+namespace RelationshipDepict.ReadOnly
+{
+    /// <summary>
+    /// 节点图形的基类：OrgChartDiagram 为每个节点生成一个
+    /// </summary>
+    public class NodeShapeBase : RadDiagramShape
+    {
+        /// <summary>
+        /// 左上角横坐标
+        /// </summary>
+        public double X => Position.X;
+
+        /// <summary>
+        /// 左上角纵坐标
+        /// </summary>
+        public double Y => Position.Y;
+
+        /// <summary>
+        /// 只选中本图形：清除图中其他选择，再选中本节点
+        /// </summary>
+        public void SetSingSeleced()
+        {
+            RadDiagram diagram = FindDiagram();
+            diagram?.DeselectAll();
+            if (Content is OrgTeamViewModel node)
+            {
+                node.IsSelected = true;
+            }
+            IsSelected = true;
+        }
+
+        private RadDiagram FindDiagram()
+        {
+            DependencyObject current = this;
+            while (current != null && !(current is RadDiagram))
+            {
+                current = (current is Visual ? VisualTreeHelper.GetParent(current) : null) ?? LogicalTreeHelper.GetParent(current);
+            }
+            return current as RadDiagram;
+        }
+    }
+
+    /// <summary>
+    /// 文字节点图形
+    /// </summary>
+    public class TextShape : NodeShapeBase
+    {
+    }
+
+    /// <summary>
+    /// 虚拟（插入位置）节点图形
+    /// </summary>
+    public class VirtualShape : NodeShapeBase
+    {
+    }
+
+    /// <summary>
+    /// 概要节点图形：贴在所概括的节点外侧，标题框之外还有一段括线
+    /// </summary>
+    public class OutlineNodeShape : NodeShapeBase
+    {
+        /// <summary>
+        /// 括线与被概括节点之间的间距
+        /// </summary>
+        private const double Spacing = 10;
+
+        /// <summary>
+        /// 本轮布局后是否已定位
+        /// </summary>
+        public bool HasRefreshPosition { get; set; }
+
+        /// <summary>
+        /// 概括到的全部节点（含展开的下级）
+        /// </summary>
+        public List<string> FullOutlines { get; private set; }
+
+        /// <summary>
+        /// 标题框的范围（不含括线）
+        /// </summary>
+        public Rect GetSubjectBound => Bounds;
+
+        /// <summary>
+        /// 按所概括节点的范围重新定位：布局向右时放在右侧，向下时在下方，依此类推；
+        /// 括线的长度记在 OutlineRectWidth/OutlineRectHeight 上。
+        /// </summary>
+        public void RefreshPosition()
+        {
+            OutlineViewModel outline = Content as OutlineViewModel;
+            OrgChartDiagram diagram = outline == null ? null : FindOrgChart();
+            if (diagram?.Source == null)
+            {
+                return;
+            }
+            List<string> full = new List<string>();
+            NodeShapeBase maxEdge = null;
+            Rect rect = diagram.GetOutlineNodeRect(outline.OutlineNodes, ref full, ref maxEdge);
+            FullOutlines = full;
+            if (rect.IsEmpty)
+            {
+                return;
+            }
+            Size size = new Size(ActualWidth, ActualHeight);
+            switch (diagram.Source.LayoutType)
+            {
+                case Telerik.Windows.Diagrams.Core.TreeLayoutType.TreeLeft:
+                    outline.OutlineRectWidth = Spacing;
+                    outline.OutlineRectHeight = rect.Height;
+                    Position = new Point(rect.Left - Spacing * 2 - size.Width, rect.Top + (rect.Height - size.Height) / 2);
+                    break;
+                case Telerik.Windows.Diagrams.Core.TreeLayoutType.TreeDown:
+                    outline.OutlineRectWidth = rect.Width;
+                    outline.OutlineRectHeight = Spacing;
+                    Position = new Point(rect.Left + (rect.Width - size.Width) / 2, rect.Bottom + Spacing * 2);
+                    break;
+                case Telerik.Windows.Diagrams.Core.TreeLayoutType.TreeUp:
+                    outline.OutlineRectWidth = rect.Width;
+                    outline.OutlineRectHeight = Spacing;
+                    Position = new Point(rect.Left + (rect.Width - size.Width) / 2, rect.Top - Spacing * 2 - size.Height);
+                    break;
+                default:
+                    outline.OutlineRectWidth = Spacing;
+                    outline.OutlineRectHeight = rect.Height;
+                    Position = new Point(rect.Right + Spacing * 2, rect.Top + (rect.Height - size.Height) / 2);
+                    break;
+            }
+            outline.Position = Position;
+            HasRefreshPosition = true;
+        }
+
+        private OrgChartDiagram FindOrgChart()
+        {
+            DependencyObject current = this;
+            while (current != null && !(current is OrgChartDiagram))
+            {
+                current = (current is Visual ? VisualTreeHelper.GetParent(current) : null) ?? LogicalTreeHelper.GetParent(current);
+            }
+            return current as OrgChartDiagram;
+        }
+    }
+
+    /// <summary>
+    /// 按节点类型选择图形
+    /// </summary>
+    public static class ShapeSelector
+    {
+        public static NodeShapeBase GetShape(object item)
+        {
+            if (item is OutlineViewModel)
+            {
+                return new OutlineNodeShape();
+            }
+            if (item is VirtualModelNode)
+            {
+                return new VirtualShape();
+            }
+            if (item is OrgTeamViewModel)
+            {
+                return new TextShape();
+            }
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// 图数据源挂到图上时发出信号，等待图就绪的一方据此继续
+    /// </summary>
+    public static class ThinkMapManualResetEvent
+    {
+        public static ManualResetEvent _mre = new ManualResetEvent(false);
+    }
+}

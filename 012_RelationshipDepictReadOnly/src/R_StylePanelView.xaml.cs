@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace RelationshipDepict.ReadOnly
+{
+    /// <summary>
+    /// 样式栏（R_StylePanelViewModel 的视图）
+    /// </summary>
+    public partial class R_StylePanelView : UserControl
+    {
+        public R_StylePanelView()
+        {
+            InitializeComponent();
+        }
+    }
+}
