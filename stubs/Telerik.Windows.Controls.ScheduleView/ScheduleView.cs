@@ -7,7 +7,6 @@ using System.Windows.Markup;
 using Telerik.Windows.Controls.ScheduleView;
 
 [assembly: XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]
-[assembly: XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls.ScheduleView")]
 
 namespace Telerik.Windows.Controls.ScheduleView
 {
