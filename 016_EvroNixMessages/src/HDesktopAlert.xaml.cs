@@ -6,7 +6,6 @@ using Telerik.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Miverio.IA.Client.Navigation.Views;
 using Miverio.IA.Client.Navigation;
 using EvroNix.Quartz;
 using System.IO.Pipes;
