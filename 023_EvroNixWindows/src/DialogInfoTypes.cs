@@ -19,6 +19,10 @@ namespace EvroNix.Windows
 		Warn = 警告,
 		Question = 确认,
 		中止 = 错误,
-		完成 = 提示
+		完成 = 提示,
+		Info = 提示,
+		Alert = 警告,
+		Error = 错误,
+		Stop = 错误
 	}
 }
