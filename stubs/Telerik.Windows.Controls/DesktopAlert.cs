@@ -97,12 +97,13 @@ namespace Telerik.Windows.Controls
         {
             alert.CloseTimer?.Stop();
             var window = Window.GetWindow(alert);
+            // Closed is raised once, for an alert that was showing: 016 closes the alert again from its Closed handler.
             if (window != null)
             {
                 window.Content = null;
                 window.Close();
+                alert.RaiseClosed();
             }
-            alert.RaiseClosed();
         }
     }
 }
