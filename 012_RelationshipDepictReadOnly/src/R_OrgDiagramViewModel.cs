@@ -149,7 +149,7 @@ namespace RelationshipDepict.ReadOnly
                     bool isLoad = false;
                     switch (file.FileLoadState)
                     {
-                        case FileLoadStates.UpLoading:
+                        case FileLoadStates.Uploading:
                             // Cancelling an upload throws the attachment away entirely. It is
                             // removed from the item, deleted from the database, cloud and local
                             // cache, and other listeners are told it was deleted.
@@ -165,10 +165,10 @@ namespace RelationshipDepict.ReadOnly
                                 new MessageEventArgs());
                             isLoad = true;
                             break;
-                        case FileLoadStates.DownLoading:
+                        case FileLoadStates.Downloading:
                             // Cancelling a download keeps the attachment on the item. Only the
                             // transfer stops and the file's event handlers are detached. The file
-                            // then goes back to NotLoad, so it can be opened or downloaded again.
+                            // then goes back to None, so it can be opened or downloaded again.
                             AttachFileManage.Instance.CancleDownLoad(file.FilePath, file.CloudFileId);
                             file.RemoveEvents();
                             MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent,
@@ -181,7 +181,7 @@ namespace RelationshipDepict.ReadOnly
                     }
                     if (isLoad)
                     {
-                        file.FileLoaded(FileLoadStates.NotLoad);
+                        file.FileLoaded(FileLoadStates.None);
                     }
                 }
             }
@@ -205,19 +205,19 @@ namespace RelationshipDepict.ReadOnly
                     switch (file.FileLoadState)
                     {
 
-                        case FileLoadStates.UpLoadFail:
+                        case FileLoadStates.UploadFail:
                             // An upload failure only resets the state. The local file is kept.
-                            file.FileLoaded(FileLoadStates.NotLoad);
+                            file.FileLoaded(FileLoadStates.None);
                             break;
-                        case FileLoadStates.UpLoading:
-                        case FileLoadStates.DownLoading:
-                        case FileLoadStates.NotLoad:
+                        case FileLoadStates.Uploading:
+                        case FileLoadStates.Downloading:
+                        case FileLoadStates.None:
                             break;
                         case FileLoadStates.OpenFail:
                             // A failed open deletes the local copy. The next open then finds a
                             // cloud id with no file on disk and downloads it again.
                             File.Delete(file.FilePath);
-                            file.FileLoaded(FileLoadStates.NotLoad);
+                            file.FileLoaded(FileLoadStates.None);
                             break;
                         default:
                             break;

@@ -18,9 +18,5 @@ namespace EvroNix.AttachFileManage
         /// 本地文件打不开（下载不完整等）
         /// </summary>
         OpenFail,
-        NotLoad = None,
-        UpLoading = Uploading,
-        DownLoading = Downloading,
-        UpLoadFail = UploadFail,
     }
 }
