@@ -15,11 +15,12 @@ namespace Telerik.Windows.Diagrams.Core
         TreeRight,
         TreeLeft,
         TipOverTree,
-        TopDown,
-        DownTop,
-        LeftRight,
-        RightLeft,
-        UpToDown
+        // Other names the code uses for the same four trees (012 maps its layout settings by these).
+        TopDown = TreeDown,
+        DownTop = TreeUp,
+        LeftRight = TreeRight,
+        RightLeft = TreeLeft,
+        UpToDown = TreeDown
     }
 
     public class TreeLayoutSettings
