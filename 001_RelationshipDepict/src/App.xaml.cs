@@ -2,7 +2,6 @@ using Miverio.IA.Client.Common;
 using System.Windows;
 using Telerik.Windows.Controls;
 using System;
-using EvroNix.UserManage.Cache;
 using Miverio.IA.Client.Navigation;
 using EvroNix.Windows;
 

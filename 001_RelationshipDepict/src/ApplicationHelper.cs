@@ -18,7 +18,6 @@ using System.Data.Common;
 using System.IO.Pipes;
 using Miverio.IA.Infrastructure.Core.Cache;
 using Miverio.IA.Infrastructure.Core.Adapter;
-using Miverio.IA.Infrastructure.Core.Ioc;
 using Castle.Windsor;
 using Newtonsoft.Json;
 using EvroNix.UserManage;
@@ -35,6 +34,7 @@ using EvroNix.Quartz;
 using Miverio.IA.Client.Themes;
 using Microsoft.Win32;
 using ThinkingTools.Admin.Security.Model;
+using AltaRa.Admin.Security;
 
 namespace RelationshipDepict
 {

@@ -1179,7 +1179,7 @@ namespace RelationshipDepict
                     // nothing is deleted locally.
                     if (modelchart.HasSynergy)
                     {
-                        RelationshipDepict.ThinkingMap.NetConnectCommandHelper.Execute((sender) =>
+                        EvroNix.AttachFileManage.NetConnectCommandHelper.Execute((sender) =>
                         {
                             var delResult = SynchManage.Instance.AuthortityDelete(modelchart.MasterId, SystemContext.User.UserID);
                             if (!delResult.IsSuccess)
@@ -1229,7 +1229,7 @@ namespace RelationshipDepict
             if (model != null)
             {
 
-                RelationshipDepict.ThinkingMap.NetConnectCommandHelper.Execute((sender) =>
+                EvroNix.AttachFileManage.NetConnectCommandHelper.Execute((sender) =>
                 {
                     var result = VTAMessageBox.ShowConfirm("警告", "退出目标愿景时将同时删除本地文件！\r\n是否确认退出？", EvroNix.Windows.DialogInfoTypes.Stop, "确认退出");
                     if (result.HasValue && result.Value)

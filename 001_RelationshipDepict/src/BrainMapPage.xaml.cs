@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Miverio.IA.Client.Common.Messages;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Common;
 

@@ -2,7 +2,7 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using RelationshipDepict.Controls;
 using RelationshipDepict.Interface;
-using RelationshipDepict.UserControls;
+using Telerik.Windows.Controls;
 using System;
 using System.Linq;
 using System.Windows;

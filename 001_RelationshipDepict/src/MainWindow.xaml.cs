@@ -5,7 +5,6 @@ using Miverio.IA.LogService.LogLocal;
 using Miverio.IA.WebApiClient;
 using Newtonsoft.Json;
 using RelationshipDepict;
-using RelationshipDepict.UserControls;
 using System;
 using System.ComponentModel;
 using System.Drawing;

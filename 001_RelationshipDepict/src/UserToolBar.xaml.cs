@@ -1,7 +1,5 @@
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
-using RelationshipDepict.Dto.Entities;
-using RelationshipDepict.Dto.models;
 using RelationshipDepict.Interface;
 using RelationshipDepict.View.UserInfo;
 using System.IO;
@@ -14,7 +12,6 @@ using Miverio.IA.WebApiClient;
 using EvroNix.Web.Contract;
 using ListBox = System.Windows.Controls.ListBox;
 using MenuItem = System.Windows.Controls.MenuItem;
-using MessageBox = EvroNix.Controls.MessageBox;
 using Path = System.IO.Path;
 using TextBox = System.Windows.Controls.TextBox;
 using Thickness = System.Windows.Thickness;

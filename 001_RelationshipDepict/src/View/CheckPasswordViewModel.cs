@@ -2,7 +2,6 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Common;
 using RelationshipDepict.Interface;
 using RelationshipDepict.ServiceProxy;
-using RelationshipDepict.Model;
 using System;
 using System.Collections.Generic;
 using EvroNix.Windows;

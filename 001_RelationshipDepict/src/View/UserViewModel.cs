@@ -341,13 +341,13 @@ namespace RelationshipDepict.View
         /// <summary>
         /// 用户数据模型
         /// </summary>
-        private UserInfo _User;
+        private EvroNix.UserManage.Model.UserInfo _User;
         private AppUserInfo userLogin;
 
         /// <summary>
         /// 用户数据模型
         /// </summary>
-        public UserInfo User
+        public EvroNix.UserManage.Model.UserInfo User
         {
             get { return _User; }
             set

@@ -45,3 +45,6 @@ CREATE TABLE IF NOT EXISTS t_rs_friend (Id TEXT PRIMARY KEY, FriendTypeId TEXT, 
 CREATE TABLE IF NOT EXISTS t_rs_thinkingmapstyle (Id TEXT PRIMARY KEY, Name TEXT, Ico BLOB, StyleType INTEGER, Sort INTEGER, IsSystemPreinstall INTEGER,
   IsHide INTEGER DEFAULT 0, StyleData TEXT, CreateTime TEXT, ModifyTime TEXT, ApplyTime TEXT);
 CREATE TABLE IF NOT EXISTS t_rs_diagramdefaultstyle (DiagramId TEXT, StyleType INTEGER, StyleId TEXT, PRIMARY KEY (DiagramId, StyleType));
+
+-- The program version this schema belongs to: ExecutedDB runs the upgrade steps when it differs from the installed version.
+INSERT OR REPLACE INTO t_sys_setting (Key, Value) VALUES ('version', '1.0.0.0');

@@ -1,6 +1,6 @@
 using BrainMap.DependencyViewModel;
 using RelationshipDepict.View.Dialogs;
-using RelationshipDepict.View.Relationship;
+using EvroNix.Partner.View;
 using RelationshipDepict.View.UserInfo;
 using Miverio.IA.Client.Auth;
 using Miverio.IA.Client.Common;
@@ -19,17 +19,12 @@ using EvroNix.Controls;
 using EvroNix.DataSynchronization;
 using EvroNix.DataSynchronization.Model;
 using EvroNix.Windows;
-using RelationshipDepict.Dto.Service;
-using RelationshipDepict.Dto.Models.MqttTransfer;
-using RelationshipDepict.Dto.TransferModel;
 using Newtonsoft.Json;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.ThinkingMap;
 using System.Windows;
 using RelationshipDepict.Interface;
 using RelationshipDepict.ServiceProxy;
-using EvroNix.DataSynchronization.RulerModle;
-using RelationshipDepict.View.Mobile.HomePage;
 
 namespace RelationshipDepict.View.HomePage
 {
