@@ -313,6 +313,23 @@ namespace RelationshipDepict.ReadOnly
         }
 
         /// <summary>
+        /// 打开图表（首页打开图表时的数据）；有发布记录时导出带发布印记
+        /// </summary>
+        public void LoadChart(OpenChartDto chart)
+        {
+            LoadChart(new ThinkingChartDto
+            {
+                Id = chart.Id,
+                DiagramId = chart.DiagramId,
+                Name = chart.Name,
+                DiagramData = chart.DiagramData,
+                BindUser = chart.BindUser,
+                HasSynergy = chart.HasSynergy
+            }, chart.MasterId);
+            HasChangedToRelease = chart.MapRelease != null;
+        }
+
+        /// <summary>
         /// 由 Info 建图：根节点按 Sort，子节点按层级，连线后再加概要节点
         /// </summary>
         private void BuildFromInfo()
