@@ -189,10 +189,14 @@ namespace EvroNix.AttachFileManage
 
         #region 上传
         /// <summary>
-        /// 上传到 OSS（按内容摘要命名，已在的不再传）
+        /// 上传到 OSS（按内容摘要命名，已在的不再传）；本地文件不在时不传
         /// </summary>
         public Task<OssUploadResult> UploadFileToOSS(AttachFileInfoModel file)
         {
+            if (string.IsNullOrEmpty(file.FilePath) || !File.Exists(file.FilePath))
+            {
+                return Task.FromResult(new OssUploadResult());
+            }
             return Task.Run(() =>
             {
                 try

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using EvroNix.AttachFileManage;
 using EvroNix.DataSynchronization;
@@ -86,6 +87,27 @@ namespace RelationshipDepict.Tests
             Assert.Equal(new[] { "FileDelete", "GetTargetFileRecycleList", "RecoveryTargetFile" }, paths);
             Assert.Contains("fileId=cloud-1", api.Requests[0].Body);
             Assert.Contains("\"r1\"", api.Requests[2].Body);
+        }
+
+        [Fact]
+        public void AnUploadedFileIsRegisteredInTheCloudAndKeepsItsCloudId()
+        {
+            var local = Path.Combine(api.OssFolder, "plan.docx");
+            Directory.CreateDirectory(api.OssFolder);
+            File.WriteAllText(local, "plan");
+            var file = Add("plan", "m9");
+            file.FilePath = local;
+            api.Reply = path =>
+                path.EndsWith("/SampleData/QueryOSSInfo")
+                    ? (200, "{\"success\":true,\"result\":{\"accessKeyId\":\"id\",\"accessKeySecret\":\"secret\",\"securityToken\":\"sts\",\"endPoint\":\"oss.local\",\"bucketName\":\"files\",\"deadlineTime\":\"2030-01-01T00:00:00\"}}")
+                    : (200, "{\"success\":true,\"result\":{\"IsSuccess\":true,\"fileStorageDto\":{\"Id\":\"cloud-9\"}}}");
+
+            Assert.True(AttachFileManage.Instance.UploadFileToCloudAsync(file).Result);
+
+            Assert.Equal(FileLoadStates.UploadSuccess, file.FileLoadState);
+            Assert.Equal("cloud-9", Assert.Single(Listed()).CloudFileId);
+            Assert.Equal("plan", File.ReadAllText(Path.Combine(api.OssFolder, "files", "attachfile", user, "m9.docx")));
+            Assert.Contains("\"MD5\":\"m9\"", api.Requests.Single(r => r.Path.EndsWith("/SetUploadFinish")).Body);
         }
 
         [Fact]
