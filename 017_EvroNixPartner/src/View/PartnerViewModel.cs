@@ -93,7 +93,8 @@ namespace EvroNix.Partner.View
         public override void Initialized()
         {
             base.Initialized();
-            LoadFriends();
+            // 读本地库；读完经 DataChanged 显示
+            PartnerDataManage.Instance.LoadLocal();
             LoadVerifyMessages();
         }
 
