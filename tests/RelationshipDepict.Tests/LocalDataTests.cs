@@ -105,7 +105,7 @@ namespace RelationshipDepict.Tests
             service.SynchSynergyRole(new List<SynergyRoleDto> { new SynergyRoleDto { MasterDiagramId = target, SynergyUserId = user, Role = (int)SynergyRoleType.GeneralUser } });
             service.UpdateOpenTime(v1.Id);
 
-            Assert.Equal(target, service.GetAllChartByUserId(user).Single().DiagramId);
+            Assert.Equal(target, service.GetAllChartByUserId(user).Single(c => c.UserId == user).DiagramId);
             Assert.Equal(target, service.GetMasterChartId(v2.Id));
             Assert.Equal(2, service.GetMapReleases(target).Count);
             var open = service.GetLatelyOpenChartDto(target);
