@@ -18,11 +18,29 @@ namespace Miverio.IA.Client.Navigation
 
         public bool IsShowDialog { get; set; }
 
-        public Window Current { get; set; }
+        // Held as object, so that a model never shown in a window closes without loading WPF.
+        private object _current;
 
+        public Window Current
+        {
+            get { return (Window)_current; }
+            set { _current = value; }
+        }
+
+        /// <summary>
+        /// Closes the window the model was opened in; nothing when it has none.
+        /// </summary>
         public void Close()
         {
-            Current?.Close();
+            if (_current != null)
+            {
+                CloseCurrent();
+            }
+        }
+
+        private void CloseCurrent()
+        {
+            Current.Close();
         }
     }
 }

@@ -78,16 +78,7 @@ namespace RelationshipDepict.ThinkingMap
             Name = chart.Name;
             if (Diagram.Id != chart.DiagramId || Diagram.chartDto == null)
             {
-                Diagram.LoadChart(new ThinkingChartDto
-                {
-                    Id = chart.Id,
-                    DiagramId = chart.DiagramId,
-                    Name = chart.Name,
-                    DiagramData = chart.DiagramData,
-                    BindUser = chart.BindUser,
-                    HasSynergy = chart.HasSynergy,
-                    IsEncryption = chart.IsEncryption
-                }, chart.MasterId);
+                Diagram.LoadChart(chart);
             }
             return chart.DiagramId;
         }
