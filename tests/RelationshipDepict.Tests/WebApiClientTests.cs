@@ -30,7 +30,7 @@ namespace RelationshipDepict.Tests
         public readonly string OssFolder = Path.Combine(Path.GetTempPath(), "oss-" + Guid.NewGuid().ToString("N"));
 
         // One port for the whole run: WebApiClient reads the addresses once, so every LocalApi answers there.
-        private static readonly int port = FreePort();
+        internal static readonly int port = FreePort();
 
         private static int FreePort()
         {

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EvroNix.DataSynchronization;
+using EvroNix.Schedules.ReadOnly;
+using Miverio.IA.Client.Common;
+using Miverio.IA.WebApiClient;
+using Newtonsoft.Json.Linq;
+using RelationshipDepict.Dto;
+using RelationshipDepict.Interface;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// SynchManage between the cloud stand-in and the temporary BrainMap.db: the schedule upload
+    /// queue, the heartbeat's schedule and friend downloads, and a lost network. (Applying a downloaded
+    /// version, SyncRelease, builds a desktop alert whose avatar is a WPF ImageSource: not run here.)
+    /// </summary>
+    [Collection("SystemContext.User")]
+    public class SyncTests : IClassFixture<Cloud>
+    {
+        private readonly Cloud cloud;
+        private readonly IRelationshipDepict local = LocalData.Service;
+        private readonly string mobile = Cloud.NewMobile();
+        private readonly string me;
+
+        public SyncTests(Cloud cloud)
+        {
+            this.cloud = cloud;
+            me = cloud.Server.AddAccount(mobile, "pw", "Ann");
+            Cloud.SignIn(mobile, "pw");
+            SynchManage.Instance.Init();
+        }
+
+        private ScheduleDto NewSchedule(string name)
+        {
+            return new ScheduleDto
+            {
+                Name = name, MasterDiagramId = LocalData.NewId(), NodeId = LocalData.NewId(), State = 1, Creator = me, CreateTime = DateTime.Now,
+                Participants = new List<ScheduleParticipantDto> { new ScheduleParticipantDto { Id = LocalData.NewId(), UserId = me, UserRoleType = 10 } }
+            };
+        }
+
+        /// <summary>
+        /// Heartbeats until done() holds (a beat already running on the timer makes one of these a no-op).
+        /// </summary>
+        private static bool SyncUntil(Func<bool> done) => Cloud.Eventually(() => { SynchManage.Instance.HeartBeat(); return done(); });
+
+        [Fact]
+        public void PushedScheduleIsUploadedAndTakesTheCloudTime()
+        {
+            ScheduleDto dto = NewSchedule("写周报");
+            ScheduleManage.PushScheduleChanged(dto, ScheduleOperateEnum.Create);
+
+            Assert.True(Cloud.Eventually(() => local.GetScheduleDtoByScheduleId(dto.Id)?.ModifyTime != null && local.GetScheduleQueues(me).Count == 0));
+            JObject cloudCopy = cloud.Server.FindSchedule(dto.Id);
+            Assert.Equal("写周报", (string)cloudCopy["Name"]);
+            Assert.Equal(cloudCopy.Value<DateTime>("OperationTime"), local.GetScheduleDtoByScheduleId(dto.Id).ModifyTime);
+        }
+
+        [Fact]
+        public void ScheduleChangedOnTheServerComesDownByTheScheduleDownload()
+        {
+            string bob = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Bob");
+            string localId = LocalData.NewId();
+            cloud.Server.SaveSchedule(bob, JObject.FromObject(new
+            {
+                LocalSId = localId, Name = "评审方案", TargetId = "t1", NodeId = "n1", ScheduleState = 1, StartTime = "09:30:00",
+                scheduleParticipants = new[] { new { AccountId = bob, ScheduleRoleType = 10 }, new { AccountId = me, ScheduleRoleType = 20 } }
+            }));
+            string cloudId = (string)cloud.Server.FindSchedule(localId)["Id"];
+
+            Assert.True(SyncUntil(() => local.GetScheduleDtoByScheduleId(localId) != null));
+            ScheduleDto down = local.GetScheduleDtoByScheduleId(localId);
+            Assert.Equal((cloudId, "评审方案", bob, new TimeSpan(9, 30, 0)), (down.CloudScheduleId, down.Name, down.Creator, down.StartTime.Value));
+            Assert.True(down.IsChangedByOther);
+            Assert.Equal("评审方案", SynchManage.Instance.FindScheduleById(cloudId).Name);
+        }
+
+        [Fact]
+        public void FriendsSyncIntoTheLocalDatabase()
+        {
+            string carol = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Carol");
+            cloud.Server.AddFriend(me, carol);
+
+            Assert.True(SyncUntil(() => ((IFriend)local).GetFriends(me).Any(f => f.UserId == carol)));
+            Assert.Equal("Carol", (SynchManage.Instance.FindBySyncId(carol) as SyncUserModel)?.DisplayName);
+        }
+
+        [Fact]
+        public void LostNetworkKeepsTheQueueUntilTheConnectionIsBack()
+        {
+            var lost = new List<TemporaryMessageEnum>();
+            MessageEventHandler onMessage = (sender, args) => { if (sender is TemporaryMessageArg arg) lock (lost) lost.Add(arg.MessageEnum); };
+            MessageEventBus.Instance.Subscribe(MessageTokens.TemporaryMessageEvent, onMessage);
+            ScheduleDto dto = NewSchedule("离线事项");
+            NetWorkDetection.IsNetDisconnected = true;
+            try
+            {
+                ScheduleManage.PushScheduleChanged(dto, ScheduleOperateEnum.Create);
+
+                Assert.True(Cloud.Eventually(() => { lock (lost) return lost.Contains(TemporaryMessageEnum.NetWorkLost); }));
+                Assert.Single(local.GetScheduleQueues(me), q => q.ScheduleJson.Contains(dto.Id));
+                Assert.Contains(SynchManage.Instance.ScheduleConsumeQueue, q => q.Schedule.Id == dto.Id);
+                Assert.Null(cloud.Server.FindSchedule(dto.Id));
+            }
+            finally
+            {
+                NetWorkDetection.IsNetDisconnected = false;
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.TemporaryMessageEvent, onMessage);
+            }
+
+            SynchManage.Instance.UploadUnSyncedSchedules(true, UserStatueExecuteEnum.Login);
+            Assert.True(Cloud.Eventually(() => local.GetScheduleQueues(me).Count == 0));
+            Assert.Equal("离线事项", (string)cloud.Server.FindSchedule(dto.Id)["Name"]);
+        }
+    }
+}
