@@ -25,9 +25,15 @@ namespace RelationshipDepict.Tests
     /// instance made without running either, and its constants are read from metadata.
     /// </summary>
     [Collection("SystemContext.User")]
-    public class ClientTests
+    public class ClientTests : IClassFixture<Cloud>
     {
         private readonly IRelationshipDepict service = LocalData.Service;
+        private readonly Cloud cloud;
+
+        public ClientTests(Cloud cloud)
+        {
+            this.cloud = cloud;
+        }
 
         private static readonly Type Page = typeof(BrainMapPageViewModel);
 
@@ -251,6 +257,35 @@ namespace RelationshipDepict.Tests
             {
                 SystemContext.SuperPassword = null;
             }
+        }
+
+        /// <summary>
+        /// VersionInfoViewModel.CheckedUpdate (run at start and from the version dialog) against the
+        /// cloud stand-in's GetNewVersion: a newer release is offered with its notes and force flag,
+        /// the installed one is the newest, and no release leaves the check as it was.
+        /// </summary>
+        [Fact]
+        public void UpgradeCheckOffersANewerReleaseOfTheServer()
+        {
+            SystemContext.Product.InstalledVersion = new Version(1, 0, 0, 0);
+            VersionInfoViewModel Check() => (VersionInfoViewModel)RuntimeHelpers.GetUninitializedObject(typeof(VersionInfoViewModel));
+            object Release(string version, bool force) => new { version, updateTime = "2026-12-01", url = cloud.Server.BrainWebSite + "/files/setup", fileName = "setup.exe", updateContent = "新增模板中心", isforceUpdate = force };
+
+            cloud.Server.NewestClientVersion = Release("1.2.0.0", true);
+            var newer = Check();
+            Assert.True(newer.CheckedUpdate().Result);
+            Assert.Equal((VersionInfoViewModel.VesionState.Updated, "1.2.0.0"), (newer.State, newer.MaxVersion));
+            Assert.Contains("新增模板中心", newer.UpdateInfoText);
+
+            cloud.Server.NewestClientVersion = Release("1.0.0.0", true);
+            var same = Check();
+            Assert.False(same.CheckedUpdate().Result);
+            Assert.Equal((VersionInfoViewModel.VesionState.MaxVersion, "1.0.0.0"), (same.State, same.MaxVersion));
+
+            cloud.Server.NewestClientVersion = null;
+            var none = Check();
+            Assert.False(none.CheckedUpdate().Result);
+            Assert.Equal((VersionInfoViewModel.VesionState.Checking, null), (none.State, none.MaxVersion));
         }
     }
 }
