@@ -131,7 +131,7 @@ namespace Miverio.IA.Client.Navigation
         }
 
         /// <summary>
-        /// False: the window's own close button is not meant to close it.
+        /// False: the window's own close button does not close it (MetroWindow), only Windowbase.Close.
         /// </summary>
         public bool AllowCloseWindow { get; set; } = true;
 

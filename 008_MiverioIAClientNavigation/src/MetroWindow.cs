@@ -17,6 +17,18 @@ namespace Miverio.IA.Client.Navigation
             SetBinding(ContentProperty, new System.Windows.Data.Binding());
         }
 
+        /// <summary>
+        /// A model with AllowCloseWindow false is closed only through its Windowbase.Close.
+        /// </summary>
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            if (DataContext is HViewModelBase model && !model.AllowCloseWindow && !model.Windowbase.IsClosing)
+            {
+                e.Cancel = true;
+            }
+            base.OnClosing(e);
+        }
+
         public bool CanShowMinButton { get; set; } = true;
 
         public bool CanShowRestoreButton { get; set; } = true;

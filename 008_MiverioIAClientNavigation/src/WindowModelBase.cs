@@ -40,7 +40,13 @@ namespace Miverio.IA.Client.Navigation
 
         private void CloseCurrent()
         {
+            IsClosing = true;
             Current.Close();
         }
+
+        /// <summary>
+        /// Close was asked for (the window's own close button is refused while the model disallows it).
+        /// </summary>
+        public bool IsClosing { get; private set; }
     }
 }
