@@ -14,7 +14,7 @@ namespace RelationshipDepict.Tests
 {
     /// <summary>
     /// SynchManage between the cloud stand-in and the temporary BrainMap.db: the schedule upload
-    /// queue, the heartbeat's schedule and friend downloads, and a lost network. (Applying a downloaded
+    /// queue, the heartbeat's schedule, friend and version downloads, and a lost network. (Applying a downloaded
     /// version, SyncRelease, builds a desktop alert whose avatar is a WPF ImageSource: not run here.)
     /// </summary>
     [Collection("SystemContext.User")]
@@ -76,6 +76,17 @@ namespace RelationshipDepict.Tests
             Assert.Equal((cloudId, "评审方案", bob, new TimeSpan(9, 30, 0)), (down.CloudScheduleId, down.Name, down.Creator, down.StartTime.Value));
             Assert.True(down.IsChangedByOther);
             Assert.Equal("评审方案", SynchManage.Instance.FindScheduleById(cloudId).Name);
+        }
+
+        [Fact]
+        public void VersionPublishedOnTheServerIsTakenForDownload()
+        {
+            string bob = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Bob");
+            string target = LocalData.NewId(), version = LocalData.NewId();
+            cloud.Server.PublishVersion(bob, target, "团队目标", version, "v1", System.Text.Encoding.UTF8.GetBytes("{}"), me);
+
+            // The heartbeat finds the version and records its download before fetching it (applying it is WPF-bound).
+            Assert.True(SyncUntil(() => local.GetDeadLineDownloadData(0, DateTime.Now).Any(d => d.ObjectKey == version + "_" + target && d.UserId == me)));
         }
 
         [Fact]
