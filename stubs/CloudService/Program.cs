@@ -2,7 +2,6 @@
 //   dotnet run --project stubs/CloudService -- [port]
 // then point the client at it (AppContext "mainwebsite" = http://127.0.0.1:PORT/main, "brainwebsite" = http://127.0.0.1:PORT/brain).
 using System;
-using System.Threading;
 
 namespace CloudService
 {
@@ -16,9 +15,7 @@ namespace CloudService
                 Console.WriteLine($"mainwebsite={server.MainWebSite}");
                 Console.WriteLine($"brainwebsite={server.BrainWebSite}");
                 Console.WriteLine("Ctrl+C to stop.");
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                stop.Wait();
+                server.WaitForShutdown();
             }
         }
     }

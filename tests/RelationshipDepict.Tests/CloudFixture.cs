@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using CloudService;
 using Miverio.IA.Client.Common;
@@ -9,17 +10,21 @@ using RelationshipDepict.Interface;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The cloud stand-in (stubs/CloudService) in-process on LocalApi's port, where WebApiClient
-    /// looks (it reads the addresses once per run), and the temporary BrainMap.db.
+    /// The cloud stand-in (stubs/CloudService) in-process on one port for the whole run, where
+    /// WebApiClient looks (it reads the addresses once per run), the object-storage folder, and the
+    /// temporary BrainMap.db.
     /// </summary>
     public sealed class Cloud : IDisposable
     {
-        public readonly CloudServer Server = new CloudServer(LocalApi.port);
+        private static readonly int port = CloudServer.FreePort();
+        public static readonly string OssFolder = Path.Combine(Path.GetTempPath(), "oss-" + Guid.NewGuid().ToString("N"));
+        public readonly CloudServer Server = new CloudServer(port);
 
         public Cloud()
         {
             AppContext.SetData("mainwebsite", Server.MainWebSite);
             AppContext.SetData("brainwebsite", Server.BrainWebSite);
+            AppContext.SetData("osslocalfolder", OssFolder);
             _ = LocalData.Service;
         }
 

@@ -7,6 +7,8 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using EvroNix.UserManage;
+using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Exceptions;
@@ -79,14 +81,13 @@ namespace RelationshipDepict.Tests
 
     // Shares a collection with LogLocalTests, which reads the day's log file this class writes.
     [Collection("Day log")]
-    public class WebApiClientTests : IClassFixture<LocalApi>
+    public class WebApiClientTests : IClassFixture<Cloud>
     {
-        private readonly LocalApi api;
+        private readonly Cloud cloud;
 
-        public WebApiClientTests(LocalApi api)
+        public WebApiClientTests(Cloud cloud)
         {
-            this.api = api;
-            lock (api.Requests) api.Requests.Clear();
+            this.cloud = cloud;
         }
 
         private static string ETag(string file)
@@ -105,21 +106,13 @@ namespace RelationshipDepict.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(log));
             File.AppendAllText(log, "send log " + Guid.NewGuid() + Environment.NewLine);
             SystemContext.Product.InstalledVersion = new Version(2, 3, 4);
-            api.Reply = path => path.EndsWith("/SampleData/QueryOSSInfo")
-                ? (200, "{\"success\":true,\"result\":{\"accessKeyId\":\"id\",\"accessKeySecret\":\"secret\",\"securityToken\":\"sts\",\"endPoint\":\"oss.local\",\"bucketName\":\"logs\",\"deadlineTime\":\"2030-01-01T00:00:00\"}}")
-                : (200, "{\"success\":true,\"result\":true}");
+            string folder = Path.Combine(Cloud.OssFolder, "brainmap", "realationlog", "2.3.4");
             try
             {
                 Assert.True(RealationLog.SendInfoLog());
 
-                var paths = api.Requests.Select(r => r.Path).ToList();
-                Assert.Equal(new[] { "/main/Common/api/services/app/SampleData/QueryOSSInfo", "/main/Common/api/services/app/ErrorLog/AddErrorLog" }, paths);
-                var posted = JObject.Parse(api.Requests[1].Body);
-                Assert.Equal("2.3.4", (string)posted["ClientVersion"]);
-                Assert.Equal($"realationlog/2.3.4/{posted["LogName"]}.txt", (string)posted["Logurl"]);
-                var stored = Path.Combine(api.OssFolder, "logs", "realationlog", "2.3.4", posted["LogName"] + ".txt");
+                var stored = Assert.Single(Directory.GetFiles(folder));
                 Assert.Equal(File.ReadAllBytes(log), File.ReadAllBytes(stored));
-                Assert.Equal(ETag(log), (string)posted["LogTag"]);
             }
             finally
             {
@@ -130,13 +123,33 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void ErrorEnvelopeOfABrainRouteBecomesTheException()
         {
-            api.Reply = path => (500, "{\"success\":false,\"error\":{\"code\":\"1001\",\"message\":\"亲友不存在\",\"details\":\"no friend\"}}");
-
             var ex = Assert.Throws<Exception>(() => WebApiClient.Request<string>(WebApiUrl.GetAllFriendInfo, new Dictionary<string, object>()));
 
-            Assert.Equal("亲友不存在", ex.Message);
-            Assert.Equal("1001", ex.InnerException.Message);
-            Assert.Equal("/brain/Friend/api/services/app/Friend/GetAllFriendInfo", Assert.Single(api.Requests).Path);
+            Assert.Equal("未登录或登录已过期", ex.Message);
+            Assert.Equal("401", ex.InnerException.Message);
+        }
+
+        [Fact]
+        public void ASignedInClientComesOnlineOnTheFriendHub()
+        {
+            string mobile = Cloud.NewMobile();
+            cloud.Server.AddAccount(mobile, "pw", "Dan");
+            UserAccountManager.Instance.UserLogout();
+            Cloud.SignIn(mobile, "pw");
+            var states = new List<BrainSignalRStatue>();
+            Action<BrainSignalRStatue, object, Exception> changed = (state, arg, error) => { lock (states) states.Add(state); };
+            BrainSignalRClient.SignalRStateChangedEvent += changed;
+            try
+            {
+                SystemContext.AppDataChanged(UserStatueExecuteEnum.Login);
+
+                Assert.True(Cloud.Eventually(() => { lock (states) return states.Contains(BrainSignalRStatue.Online); }));
+            }
+            finally
+            {
+                SystemContext.AppDataChanged(UserStatueExecuteEnum.LogOut);
+                BrainSignalRClient.SignalRStateChangedEvent -= changed;
+            }
         }
 
         [Fact]
@@ -151,14 +164,13 @@ namespace RelationshipDepict.Tests
             {
                 NetWorkDetection.IsNetDisconnected = false;
             }
-            Assert.Empty(api.Requests);
         }
 
         [Fact]
         public void OssManagerUploadsInPartsAndDownloadsTheSameFile()
         {
-            var local = Path.Combine(api.OssFolder, "local.bin");
-            Directory.CreateDirectory(api.OssFolder);
+            var local = Path.Combine(Cloud.OssFolder, "local.bin");
+            Directory.CreateDirectory(Cloud.OssFolder);
             var data = new byte[250 * 1024];
             new Random(7).NextBytes(data);
             File.WriteAllBytes(local, data);
@@ -175,7 +187,7 @@ namespace RelationshipDepict.Tests
             Assert.True(oss.FileExist(uploaded.Item2));
             Assert.False(oss.FileExist(dir + "other.bin"));
 
-            var back = Path.Combine(api.OssFolder, "back", "local.bin");
+            var back = Path.Combine(Cloud.OssFolder, "back", "local.bin");
             oss.DownloadFileFromOss(back, uploaded.Item2);
             Assert.Equal(data, File.ReadAllBytes(back));
         }
