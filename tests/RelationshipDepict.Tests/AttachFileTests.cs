@@ -11,21 +11,32 @@ namespace RelationshipDepict.Tests
 {
     /// <summary>
     /// Attachments of a target through AttachFileManage and the list and recycle-bin view models, on
-    /// the temporary BrainMap.db; the recycle-bin routes are answered by LocalApi.
+    /// the temporary BrainMap.db, against the cloud stand-in and its object storage.
     /// </summary>
     [Collection("SystemContext.User")]
-    public class AttachFileTests : IClassFixture<LocalApi>
+    public class AttachFileTests : IClassFixture<Cloud>
     {
-        private readonly LocalApi api;
-        private readonly string user = LocalData.NewId();
+        private readonly Cloud cloud;
+        private readonly string mobile = Cloud.NewMobile();
+        private readonly string user;
         private readonly string master = LocalData.NewId();
 
-        public AttachFileTests(LocalApi api)
+        public AttachFileTests(Cloud cloud)
         {
-            this.api = api;
-            lock (api.Requests) api.Requests.Clear();
-            _ = LocalData.Service;
-            SystemContext.User = new AppUserInfo { UserID = user, AccessToken = "token" };
+            this.cloud = cloud;
+            cloud.Server.AddAccount(mobile, "pw", "Ann");
+            user = Cloud.SignIn(mobile, "pw").UserId;
+        }
+
+        private AttachFileInfoModel Uploaded(string name, string content)
+        {
+            var local = Path.Combine(Cloud.OssFolder, "local", Guid.NewGuid() + ".docx");
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.WriteAllText(local, content);
+            var file = Add(name, Guid.NewGuid().ToString("N"));
+            file.FilePath = local;
+            Assert.True(AttachFileManage.Instance.UploadFileToCloudAsync(file).Result);
+            return file;
         }
 
         private AttachFileInfoModel Add(string name, string md5, string cloudFileId = null)
@@ -60,12 +71,8 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void ADeletedFileGoesToTheRecycleBinAndIsRecovered()
         {
-            var file = Add("plan", "m1", "cloud-1");
+            var file = Uploaded("plan", "plan");
             SynchManage.Instance.DataSync(new SyncUserModel { SyncId = user, NikeName = "Ann" });
-            api.Reply = path =>
-                path.EndsWith("/BrainFileRecycle/GetTargetFileRecycleList")
-                    ? (200, "{\"success\":true,\"result\":[{\"RecycleId\":\"r1\",\"CloudFileId\":\"cloud-1\",\"Name\":\"plan\",\"Deleter\":\"" + user + "\",\"DeleteTime\":\"2030-01-01T08:00:00\"}]}")
-                    : (200, "{\"success\":true,\"result\":true}");
 
             // What AttachFileListViewModel's delete does for a file with a cloud copy.
             AttachFileServiceProxy.Instance.DeleteFileFromFileListManage(master, file.GetDto(), true);
@@ -76,38 +83,33 @@ namespace RelationshipDepict.Tests
             {
                 bin.RefreshFileList(master);
                 var recycled = Assert.Single(bin.RecycleFiles);
-                Assert.Equal("Ann", recycled.DeleterName);
+                Assert.Equal(("plan", "Ann"), (recycled.Name, recycled.DeleterName));
 
                 bin.RecoverCommand.Execute(recycled);
 
                 Assert.Empty(bin.RecycleFiles);
+                bin.RefreshFileList(master);
+                Assert.Empty(bin.RecycleFiles);
             }
-            Assert.Equal("cloud-1", Assert.Single(Listed()).CloudFileId);
-            var paths = api.Requests.Select(r => r.Path.Substring(r.Path.LastIndexOf('/') + 1)).ToArray();
-            Assert.Equal(new[] { "FileDelete", "GetTargetFileRecycleList", "RecoveryTargetFile" }, paths);
-            Assert.Contains("fileId=cloud-1", api.Requests[0].Body);
-            Assert.Contains("\"r1\"", api.Requests[2].Body);
+            Assert.Equal(file.CloudFileId, Assert.Single(Listed()).CloudFileId);
         }
 
         [Fact]
-        public void AnUploadedFileIsRegisteredInTheCloudAndKeepsItsCloudId()
+        public void AFileUploadedByOneClientIsDownloadedByAnother()
         {
-            var local = Path.Combine(api.OssFolder, "plan.docx");
-            Directory.CreateDirectory(api.OssFolder);
-            File.WriteAllText(local, "plan");
-            var file = Add("plan", "m9");
-            file.FilePath = local;
-            api.Reply = path =>
-                path.EndsWith("/SampleData/QueryOSSInfo")
-                    ? (200, "{\"success\":true,\"result\":{\"accessKeyId\":\"id\",\"accessKeySecret\":\"secret\",\"securityToken\":\"sts\",\"endPoint\":\"oss.local\",\"bucketName\":\"files\",\"deadlineTime\":\"2030-01-01T00:00:00\"}}")
-                    : (200, "{\"success\":true,\"result\":{\"IsSuccess\":true,\"fileStorageDto\":{\"Id\":\"cloud-9\"}}}");
-
-            Assert.True(AttachFileManage.Instance.UploadFileToCloudAsync(file).Result);
-
+            var file = Uploaded("plan", "the plan " + Guid.NewGuid());
             Assert.Equal(FileLoadStates.UploadSuccess, file.FileLoadState);
-            Assert.Equal("cloud-9", Assert.Single(Listed()).CloudFileId);
-            Assert.Equal("plan", File.ReadAllText(Path.Combine(api.OssFolder, "files", "attachfile", user, "m9.docx")));
-            Assert.Contains("\"MD5\":\"m9\"", api.Requests.Single(r => r.Path.EndsWith("/SetUploadFinish")).Body);
+            Assert.Equal(file.CloudFileId, Assert.Single(Listed()).CloudFileId);
+
+            string other = Cloud.NewMobile();
+            cloud.Server.AddAccount(other, "pw", "Bob");
+            Cloud.SignIn(other, "pw");
+            var target = Path.Combine(Cloud.OssFolder, "bob", "plan.docx");
+            AttachFileManage.Instance.DownloadFile(target, file.CloudFileId);
+
+            // The download lands under a temporary name and is moved to target when complete.
+            Assert.True(Cloud.Eventually(() => File.Exists(target)));
+            Assert.Equal(File.ReadAllText(file.FilePath), File.ReadAllText(target));
         }
 
         [Fact]
@@ -133,7 +135,6 @@ namespace RelationshipDepict.Tests
             }
 
             Assert.Contains("网络", shown.Message);
-            Assert.Empty(api.Requests);
             Assert.Empty(Listed());
         }
     }

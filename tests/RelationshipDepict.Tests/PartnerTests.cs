@@ -1,67 +1,82 @@
 using System.Linq;
+using EvroNix.DataSynchronization;
 using EvroNix.Partner;
+using EvroNix.UserManage;
+using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
 using Xunit;
 
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// Partner data through PartnerDataManage: the friend routes answered by LocalApi, the friends
-    /// synchronised into the temporary BrainMap.db and read back from it.
+    /// Partners through PartnerDataManage and the account manager, two clients taking turns against
+    /// the cloud stand-in; the friends synchronised into the temporary BrainMap.db and read back.
     /// </summary>
     [Collection("SystemContext.User")]
-    public class PartnerTests : IClassFixture<LocalApi>
+    public class PartnerTests : IClassFixture<Cloud>
     {
-        private readonly LocalApi api;
-        private readonly string user = LocalData.NewId();
-        private bool added;
+        private readonly Cloud cloud;
+        private readonly string annMobile = Cloud.NewMobile(), bobMobile = Cloud.NewMobile();
+        private readonly string ann, bob;
 
-        public PartnerTests(LocalApi api)
+        public PartnerTests(Cloud cloud)
         {
-            this.api = api;
-            lock (api.Requests) api.Requests.Clear();
-            _ = LocalData.Service;
-            SystemContext.User = new AppUserInfo { UserID = user, AccessToken = "token" };
-            // The cloud: one default group, holding Bob once he is added.
-            api.Reply = path =>
-            {
-                string route = path.Substring(path.LastIndexOf('/') + 1);
-                switch (route)
-                {
-                    case "SearchFriend":
-                        return (200, "{\"success\":true,\"result\":{\"AccountId\":\"bob\",\"NickName\":\"Bob\",\"Mobile\":\"13800000000\"}}");
-                    case "AddFriend":
-                        added = true;
-                        return (200, "{\"success\":true,\"result\":true}");
-                    case "GetAllFriendByAccount":
-                        string friends = added ? "{\"GroupId\":\"g1\",\"GroupName\":\"我的伙伴\",\"FriendId\":\"bob\",\"FriendNick\":\"\"}" : "";
-                        return (200, "{\"success\":true,\"result\":[{\"Id\":\"g1\",\"AccountID\":\"" + user + "\",\"TeamName\":\"我的伙伴\",\"IsHide\":true,\"Friends\":[" + friends + "]}]}");
-                    case "GetAllFriendInfo":
-                        return (200, "{\"success\":true,\"result\":[{\"AccountId\":\"bob\",\"NickName\":\"Bob\",\"Mobile\":\"13800000000\"}]}");
-                    default:
-                        return (404, "{}");
-                }
-            };
+            this.cloud = cloud;
+            ann = cloud.Server.AddAccount(annMobile, "pw", "Ann");
+            bob = cloud.Server.AddAccount(bobMobile, "pw", "Bob");
         }
 
         [Fact]
-        public void ASearchedUserAddedAsFriendShowsUpInThePartnerList()
+        public void APartnerRequestFromOneClientAgreedByAnotherMakesThemPartners()
         {
             var manage = PartnerDataManage.Instance;
+            Cloud.SignIn(annMobile, "pw");
             manage.InitData();
+            var found = manage.Search(bobMobile);
+            Assert.True(found.IsSuccess);
+            Assert.True(manage.AddFriend(found.Data.AccountId));
             Assert.Empty(manage.Partners);
 
-            var found = manage.Search("13800000000");
-            Assert.True(found.IsSuccess);
-            Assert.True(found.Data.CanAdd);
-            Assert.True(manage.AddFriend(found.Data.AccountId));
+            Cloud.SignIn(bobMobile, "pw");
+            manage.InitData();
+            var request = Assert.Single(manage.GetVerifyMessages());
+            Assert.Equal(ann, request.FromAccountID);
+            Assert.True(manage.Agree(request));
+            Assert.Equal("Ann", Assert.Single(manage.Partners).Name);
+            Assert.Empty(manage.GetVerifyMessages().Where(m => m.ActionState == 0));
 
-            var bob = Assert.Single(manage.Partners);
-            Assert.Equal(("Bob", "我的伙伴", "g1"), (bob.Name, bob.GroupName, bob.GroupId));
-            var add = api.Requests.Single(r => r.Path.EndsWith("/Friend/AddFriend"));
-            Assert.Contains("\"FriendId\":\"bob\"", add.Body);
-            Assert.Contains("\"GroupId\":\"g1\"", add.Body);
-            Assert.False(manage.Search("13800000000").Data.CanAdd);
+            Cloud.SignIn(annMobile, "pw");
+            manage.InitData();
+            var partner = Assert.Single(manage.Partners);
+            Assert.Equal(("Bob", "我的伙伴"), (partner.Name, partner.GroupName));
+            Assert.False(manage.Search(bobMobile).Data.CanAdd);
+        }
+
+        [Fact]
+        public void ANicknameChangedOnOneClientReachesItsPartnersClient()
+        {
+            cloud.Server.AddFriend(ann, bob);
+            Cloud.SignIn(bobMobile, "pw");
+            PartnerDataManage.Instance.InitData();
+            Assert.Equal("Ann", (SynchManage.Instance.FindBySyncId(ann) as SyncUserModel).NikeName);
+
+            UserAccountManager.Instance.UserLogout();
+            Cloud.SignIn(annMobile, "pw");
+            // What the sign-in event does for the account manager.
+            UserAccountManager.Instance.User.Login = SystemContext.User;
+            Assert.True(UserAccountManager.Instance.ChangeUserInfo(new ChangeUserDto { nickName = "Ann Lee" }, false).IsSuccess);
+
+            Cloud.SignIn(bobMobile, "pw");
+            try
+            {
+                // The heartbeat that Init starts for a signed-in client.
+                SynchManage.Instance.Init();
+                Assert.True(Cloud.Eventually(() => (SynchManage.Instance.FindBySyncId(ann) as SyncUserModel).NikeName == "Ann Lee"));
+            }
+            finally
+            {
+                SynchManage.Instance.SetSyncDateSuspend();
+            }
         }
     }
 }

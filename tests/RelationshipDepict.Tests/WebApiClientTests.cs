@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
-using System.Text;
-using System.Threading.Tasks;
 using EvroNix.UserManage;
 using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
@@ -14,71 +10,10 @@ using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.WebApiClient.Model;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace RelationshipDepict.Tests
 {
-    /// <summary>
-    /// A stand-in for the cloud API on 127.0.0.1 (a free port): every request is recorded and answered
-    /// with Reply(path). The client's addresses and the object-storage folder are set here, before
-    /// WebApiClient reads them once.
-    /// </summary>
-    public sealed class LocalApi : IDisposable
-    {
-        private readonly HttpListener listener = new HttpListener();
-        public readonly List<(string Path, string Body)> Requests = new List<(string Path, string Body)>();
-        public Func<string, (int Status, string Json)> Reply = path => (404, "{}");
-        public readonly string OssFolder = Path.Combine(Path.GetTempPath(), "oss-" + Guid.NewGuid().ToString("N"));
-
-        // One port for the whole run: WebApiClient reads the addresses once, so every LocalApi answers there.
-        internal static readonly int port = FreePort();
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var free = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return free;
-        }
-
-        public LocalApi()
-        {
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            AppContext.SetData("mainwebsite", $"http://127.0.0.1:{port}/main");
-            AppContext.SetData("brainwebsite", $"http://127.0.0.1:{port}/brain");
-            AppContext.SetData("osslocalfolder", OssFolder);
-            Task.Run(Serve);
-        }
-
-        private async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); } catch { return; }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
-                var path = context.Request.Url.AbsolutePath;
-                lock (Requests) Requests.Add((path, body));
-                var (status, json) = Reply(path);
-                var bytes = Encoding.UTF8.GetBytes(json);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            listener.Close();
-            if (Directory.Exists(OssFolder)) Directory.Delete(OssFolder, true);
-        }
-    }
-
     // Shares a collection with LogLocalTests, which reads the day's log file this class writes.
     [Collection("Day log")]
     public class WebApiClientTests : IClassFixture<Cloud>
@@ -97,7 +32,7 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
-        public void SendInfoLogStoresTodaysLogWithTheIssuedCredentialsAndPostsItsAddress()
+        public void SendInfoLogUploadsTodaysLogAndTheCloudRecordsIt()
         {
             // The day's log where RealationLog looks for it.
             var date = DateTime.Now.ToString("yyyy\\\\yyyyMM\\\\yyyyMMdd");
