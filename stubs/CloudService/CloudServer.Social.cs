@@ -108,7 +108,7 @@ namespace CloudService
                     {
                         FriendModifyTime = account.FriendTime,
                         BrainUserStateModelList = Ids(json, "accountIds").Where(accounts.ContainsKey)
-                            .Select(id => new { AccountId = id, IsUserLogin = accessTokens.ContainsValue(id), UserInfoModifyTime = accounts[id].ModifyTime })
+                            .Select(id => new { AccountId = id, IsUserLogin = online.ContainsValue(id), UserInfoModifyTime = accounts[id].ModifyTime })
                     });
                 case "friend/searchfriend":
                     string key = Arg(request, body, "searchKey");

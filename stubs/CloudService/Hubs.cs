@@ -1,14 +1,16 @@
 // Stand-in for the cloud's two SignalR hubs (not the maker's server): the friend hub a signed-in
-// client announces itself on, and the login hub a client waits on for a WeChat scan. Neither pushes
-// anything: the client registers no handler on the friend hub, and the scan that the login hub
-// would report needs WeChat.
+// client announces itself on (its connection is what shows the account online to its partners), and
+// the login hub a client waits on for a WeChat scan. Neither pushes anything: the client registers no
+// handler on the friend hub, and the scan that the login hub would report needs WeChat.
+using System;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
 
 namespace CloudService
 {
     /// <summary>
     /// BrainWebSite + WebApiUrl.FriendSingalRAddress: PostServiceAddAccount(accountId) after each
-    /// connect; true when the account is known.
+    /// connect; true when the account is known, which is then online until the connection ends.
     /// </summary>
     public sealed class FriendHub : Hub
     {
@@ -20,7 +22,13 @@ namespace CloudService
             this.server = server;
         }
 
-        public bool PostServiceAddAccount(string accountId) => server.IsAccount(accountId);
+        public bool PostServiceAddAccount(string accountId) => server.Online(Context.ConnectionId, accountId);
+
+        public override Task OnDisconnectedAsync(Exception exception)
+        {
+            server.Online(Context.ConnectionId, null);
+            return base.OnDisconnectedAsync(exception);
+        }
     }
 
     /// <summary>
