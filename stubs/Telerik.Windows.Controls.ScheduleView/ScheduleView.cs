@@ -1,5 +1,6 @@
-// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.ScheduleView): the schedule view control with its appointments, slots and view definitions; nothing is drawn.
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.ScheduleView): the schedule view control with its appointments, slots and view definitions; no calendar is drawn, the appointments are listed by subject.
 using System;
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -53,8 +54,21 @@ namespace Telerik.Windows.Controls
     }
 
     [ContentProperty(nameof(ViewDefinitions))]
-    public class RadScheduleView : Control
+    public class RadScheduleView : ListBox
     {
+        public RadScheduleView()
+        {
+            DisplayMemberPath = nameof(Appointment.Subject);
+        }
+
+        public static readonly DependencyProperty AppointmentsSourceProperty =
+            DependencyProperty.Register(nameof(AppointmentsSource), typeof(IEnumerable), typeof(RadScheduleView), new PropertyMetadata(null, (d, e) => ((RadScheduleView)d).ItemsSource = (IEnumerable)e.NewValue));
+        public IEnumerable AppointmentsSource
+        {
+            get { return (IEnumerable)GetValue(AppointmentsSourceProperty); }
+            set { SetValue(AppointmentsSourceProperty, value); }
+        }
+
         public static readonly DependencyProperty CurrentDateProperty =
             DependencyProperty.Register(nameof(CurrentDate), typeof(DateTime), typeof(RadScheduleView), new FrameworkPropertyMetadata(DateTime.Today, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
         public DateTime CurrentDate
@@ -64,7 +78,7 @@ namespace Telerik.Windows.Controls
         }
 
         public ObservableCollection<ViewDefinitionBase> ViewDefinitions { get; } = new ObservableCollection<ViewDefinitionBase>();
-        public object SelectedAppointment { get; set; }
+        public object SelectedAppointment { get { return SelectedItem; } set { SelectedItem = value; } }
         public Slot SelectedSlot { get; set; }
         public Slot MouseOverSlot { get; set; }
 

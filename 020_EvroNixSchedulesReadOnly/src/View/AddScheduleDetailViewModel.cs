@@ -516,6 +516,11 @@ namespace EvroNix.Schedules.ReadOnly.View
         }
 
 
+        /// <summary>
+        /// The priority icons the priority combo offers (group "优先级" of the cached flag icons).
+        /// </summary>
+        public List<IconModel> PriorityIcons => this.IconAllList.Where(x => x.Group == "优先级").ToList();
+
         public IconModel IconPriority
         {
             get => this._IconPriority;
