@@ -103,20 +103,23 @@ namespace EvroNix.DataSynchronization
             }
             proxy.SynchSchedule(dtos);
             string userId = SystemContext.User?.UserID;
-            bool remindChanged = false;
+            var remindChanged = new List<string>();
             foreach (ScheduleDto dto in dtos)
             {
                 var reminds = proxy.SynchRemindTimes(userId, SystemContext.MachineCode, new List<string>() { dto.Id }, dto.RemindTimeDtos);
-                remindChanged |= reminds.Any(t => t.RemindTimeOperationEnum != (sbyte)RemindTimeOperateEnum.默认);
                 if (dto.IsDeleted || dto.Participants.All(t => t.UserId != userId))
                 {
                     MessageEventBus.Instance.Publish(MessageTokens.RemindTimeDeleted, this, new MessageEventArgs() { Argument = dto.Id, EventType = "schedule" });
                 }
+                else if (reminds.Any(t => t.RemindTimeOperationEnum != (sbyte)RemindTimeOperateEnum.默认))
+                {
+                    remindChanged.Add(dto.Id);
+                }
             }
             ScheduleDataSync(dtos.Select(t => (ISyncModelBase)new SyncScheduleModel(t)).ToList());
-            if (remindChanged)
+            if (remindChanged.Count > 0)
             {
-                MessageEventBus.Instance.Publish(MessageTokens.RemindTimeChanged, this, new MessageEventArgs() { EventType = "schedule" });
+                MessageEventBus.Instance.Publish(MessageTokens.RemindTimeChanged, this, new MessageEventArgs() { Argument = remindChanged, EventType = "schedule" });
             }
             MessageEventBus.Instance.Publish(MessageTokens.LocalScheduleChanged, this, new MessageEventArgs()
             {

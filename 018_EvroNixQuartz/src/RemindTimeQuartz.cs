@@ -276,8 +276,22 @@ namespace EvroNix.Quartz
             SystemContext.AppDataChangedEvent += SystemContext_AppDataChangedEvent;
         }
 
+        /// <summary>
+        /// Called before the auto sign-in: the reminders stored for the user are scheduled once the
+        /// user is signed in (each sign-in reloads them).
+        /// </summary>
         public async void PreLoad()
         {
+            SystemContext.AppDataChangedEvent -= PreLoadSignedIn;
+            SystemContext.AppDataChangedEvent += PreLoadSignedIn;
+        }
+
+        private void PreLoadSignedIn(UserStatueExecuteEnum obj)
+        {
+            if (obj == UserStatueExecuteEnum.Login)
+            {
+                Start();
+            }
         }
 
         private void SystemContext_AppDataChangedEvent(UserStatueExecuteEnum obj)
