@@ -7,9 +7,7 @@ namespace Miverio.IA.Client.Common
     {
         Start,
         Login,
-        LoginIn,
         LoginOut,
-        LogOut,
         ReLogin,
         UnLogin,
         Expired,
@@ -18,7 +16,6 @@ namespace Miverio.IA.Client.Common
         RefreshUserStatue,
         UserStatusChanged,
         UserLoginView,
-        UserLoginViewOk,
         UserLoginViewFail,
         PortableDiskVertify2Fail,
         NumberChanged,
@@ -30,6 +27,8 @@ namespace Miverio.IA.Client.Common
         SyncTargetAlignData,
         ClearLocalData,
         LoginOutData,
-        ChartsOperateState
+        ChartsOperateState,
+        // One sign-in and one sign-out under the names their senders and receivers use.
+        LoginIn = Login, UserLoginViewOk = Login, LogOut = LoginOut
     }
 }

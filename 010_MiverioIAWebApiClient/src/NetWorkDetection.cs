@@ -38,7 +38,8 @@ namespace Miverio.IA.WebApiClient
             int timeout = 12;
             try
             {
-                reply = pingSender.Send("www.baidu.com", timeout);
+                // The host is the AppContext setting "networkdetectionhost" when the program sets it.
+                reply = pingSender.Send(AppContext.GetData("networkdetectionhost") as string ?? "www.baidu.com", timeout);
                 if (reply.Status == IPStatus.Success)
                 {
                     if (IsNetDisconnected)

@@ -58,7 +58,7 @@ namespace EvroNix.DataSynchronization
         private readonly AutoResetEvent scheduleConsumeEvent = new AutoResetEvent(false);
 
         /// <summary>
-        /// 新版本提示的处理方等待它，直到主窗体关闭
+        /// 新版本提示的处理方等待它，直到下一次版本检查结束（没有新的要提示）
         /// </summary>
         public AutoResetEvent VersionUpdateEvent { get; } = new AutoResetEvent(false);
 
@@ -415,6 +415,7 @@ namespace EvroNix.DataSynchronization
             if (info == null || installed == null || info.NewestVersion == notifiedVersion
                 || !Version.TryParse(info.NewestVersion, out Version newest) || newest <= installed)
             {
+                VersionUpdateEvent.Set();
                 return;
             }
             notifiedVersion = info.NewestVersion;

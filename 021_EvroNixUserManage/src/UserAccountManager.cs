@@ -441,6 +441,7 @@ namespace EvroNix.UserManage
                 {
                     User.Login.PhotoTag = use.picETag;
                 }
+                SystemContext.AppDataChanged(UserStatueExecuteEnum.RefreshUserStatue);
             }
             catch (Exception ex)
             {

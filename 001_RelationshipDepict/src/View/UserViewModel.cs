@@ -602,10 +602,9 @@ namespace RelationshipDepict.View
         void UnLoginCommandExecute(object obj)
         {
             // Sign-out order matters. LogOut reads the token from the current SystemContext.User,
-            // so it has to run before that user is replaced below. The indexer is used rather than
-            // TryGetValue, so a user without a "LoginToken" entry throws here.
+            // so it has to run before that user is replaced below.
             SystemContext.IsLogined = false;
-            WebApiClient.LogOut(SystemContext.User?.Data["LoginToken"] as UserToken);
+            WebApiClient.LogOut(SystemContext.User?.Data.GetValueOrDefault("LoginToken") as UserToken);
             SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
 
             //登录信息清空
@@ -700,10 +699,6 @@ namespace RelationshipDepict.View
                     var syncUser = SynchManage.Instance.FindBySyncId(SystemContext.User?.UserID) as SyncUserModel;
                     if (syncUser != null)
                         User.IsLogin = syncUser.IsOnline;
-                    // UserLogin and User.Login refer to this same AppUserInfo, so clearing its
-                    // AccessToken makes RefreshStatue skip its sync block and GetNewUserStatu
-                    // return at once until a token is set again.
-                    SystemContext.User.AccessToken = string.Empty;
                     OnPropertyChanged("VersionList");
                     OnPropertyChanged("IsValidity");
                     OnPropertyChanged("CanRenewal");

@@ -43,12 +43,12 @@ namespace EvroNix.UserManage.View
                     }
                 }
 
-                // Falls back to the lowest edition, shown without a date; FirstOrDefault must find
-                // it or the next line throws.
+                // Falls back to the lowest edition, shown without a date; with no grant of it, the
+                // installed version alone.
                 if (lst.Count == 0)
                 {
                     var lowGrant = SystemContext.Product.GetAllGrants().FirstOrDefault(t => t.GrantVerson == SystemContext.Product.LowestGrantVersionEnum);
-                    lst.Add(string.Format("{0}/{1}", SystemContext.Product.InstalledVersion, lowGrant.GrantName));
+                    lst.Add(string.Format("{0}/{1}", SystemContext.Product.InstalledVersion, lowGrant?.GrantName).TrimEnd('/'));
                 }
 
                 return lst;
