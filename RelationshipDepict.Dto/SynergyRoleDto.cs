@@ -3,14 +3,15 @@ using System;
 namespace RelationshipDepict.Dto
 {
     /// <summary>
-    /// 目标参与人角色，数值同 TargetAuthorityEnum（10 创建者 ... 40 围观者）
+    /// 目标参与人角色，数值同 TargetAuthorityEnum（10 创建者 ... 40 围观者）；围观者（GeneralUser）打开只读
     /// </summary>
     public enum SynergyRoleType
     {
         Owner = 10,
         ACLMemberUser = 20,
-        GeneralUser = 30,
-        Observer = 40
+        Editer = 30,
+        GeneralUser = 40,
+        Observer = GeneralUser
     }
 
     public class SynergyRoleDto
