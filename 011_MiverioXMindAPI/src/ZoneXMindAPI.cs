@@ -60,7 +60,7 @@ namespace Miverio.XMindAPI
                     res.Add(nodeRoot);//将根节点加入到List<T>
 
                     //取節點
-                    List<XMindNode> xmindNodes = GetXMindNode(xmind.ID, xmind.Title, xmind.RootTopic.ID, xmind.RootTopic.Title, xmind.RootTopic.children.ToString());
+                    List<XMindNode> xmindNodes = GetXMindNode(xmind.ID, xmind.Title, xmind.RootTopic.ID, xmind.RootTopic.Title, xmind.RootTopic.children?.ToString() ?? "{}");
                     res = res.Concat(xmindNodes).ToList();
                 }
 

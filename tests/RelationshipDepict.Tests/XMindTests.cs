@@ -64,8 +64,6 @@ namespace RelationshipDepict.Tests
         public void BrokenContentThrows()
         {
             Assert.ThrowsAny<Exception>(() => new XMindFactory(MakeXMind("[{\"id\":")).XMindData());
-            // A root topic without children cannot be walked.
-            Assert.ThrowsAny<Exception>(() => new XMindFactory(MakeXMind(@"[{""id"":""s"",""rootTopic"":{""id"":""r"",""title"":""R""}}]")).XMindData());
         }
     }
 }
