@@ -237,9 +237,9 @@ namespace EvroNix.DataSynchronization
                         i++;
 
                         //打开目标源所有版本
-                        if (JoinWaitDown.Contains(release.Target.TargetId))
+                        if (JoinWaitDown.Contains(release.Version.VersionId))
                         {
-                            JoinWaitDown.RemoveAll(t => t == release.Target.TargetId);
+                            JoinWaitDown.RemoveAll(t => t == release.Version.VersionId);
                             MessageEventBus.Instance.Publish(MessageTokens.OpenSurveryArchive, null, new MessageEventArgs { Argument = release.Target.TargetId });
                         }
 
