@@ -570,6 +570,10 @@ namespace RelationshipDepict
             };
             // The new diagram's id becomes the tab id.
             string id=liveViewModel.AddDiagram(tabItem.Header);
+            if (id == null)
+            {
+                return;
+            }
             tabItem.Id = id;
             tabItem.Content = diagramView;
             MessageEventBus.Instance.Publish(MessageTokens.NewTabItem, null, new MessageEventArgs { Argument = tabItem });
@@ -598,6 +602,19 @@ namespace RelationshipDepict
             MessageEventBus.Instance.Subscribe(MessageTokens.OpenChart, OpenChartHandler);
             MessageEventBus.Instance.Subscribe(MessageTokens.AddSurveyArchive, NewChartEventHandler);
             MessageEventBus.Instance.Subscribe(MessageTokens.RemoveTabItem, RemoveTabItemHandler);
+        }
+
+        /// <summary>
+        /// NavigateTo makes a new page model on each visit and disposes the one it replaces
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.RefreshSurveyArchiveListEvent, RefreshSurveyArchiveListEventHandler);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.OpenSurveryArchive, OpenSurveryArchiveHandler);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.OpenChart, OpenChartHandler);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.AddSurveyArchive, NewChartEventHandler);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.RemoveTabItem, RemoveTabItemHandler);
         }
 
         private void RemoveTabItemHandler(object sender, MessageEventArgs args)
@@ -1773,6 +1790,10 @@ namespace RelationshipDepict
                                 DataContext = liveViewModel,
                             };
                             string id = liveViewModel.AddDiagram(name, xmlDoc);
+                            if (id == null)
+                            {
+                                break;
+                            }
                             tabItem.Id = id;
                             tabItem.Content = diagramView;
                             MessageEventBus.Instance.Publish(MessageTokens.NewTabItem, null, new MessageEventArgs { Argument = tabItem });
@@ -1964,6 +1985,10 @@ namespace RelationshipDepict
                         DataContext = liveViewModel,
                     };
                     string id = liveViewModel.AddDiagram(taskName, xmlDoc);
+                    if (id == null)
+                    {
+                        return;
+                    }
                     tabItem.Id = id;
                     tabItem.Content = diagramView;
                     MessageEventBus.Instance.Publish(MessageTokens.NewTabItem, null, new MessageEventArgs { Argument = tabItem });
