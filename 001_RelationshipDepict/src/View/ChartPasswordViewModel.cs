@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using EvroNix.Windows;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using RelationshipDepict.Interface;
@@ -22,6 +24,7 @@ namespace RelationshipDepict.View
             Height = 300;
             ConfirmCommand = new HCommand(o => Confirm());
             CancelCommand = new HCommand(o => Windowbase.Close());
+            ForgetPasswordCommand = new HCommand(ForgetPasswordCommandExecute);
         }
 
         public string MasterChartId { get; set; }
@@ -52,6 +55,9 @@ namespace RelationshipDepict.View
 
         public HCommand CancelCommand { get; set; }
 
+        /// <summary>忘记密码：用超级密码重设目标的密码（设置密码时不显示）</summary>
+        public HCommand ForgetPasswordCommand { get; set; }
+
         protected IThinkingMap ChartService => (IThinkingMap)RelationshipDepictProxy.Instance;
 
         public override void InitParm(Dictionary<string, object> param = null)
@@ -60,6 +66,12 @@ namespace RelationshipDepict.View
             {
                 MasterChartId = id?.ToString();
             }
+        }
+
+        private void ForgetPasswordCommandExecute(object obj)
+        {
+            NavigationService.OpenWindow<DialogWindow>(new Uri("vta://ResetPasswordViewModel?type=0"), null, new TaskInfoModel { Id = MasterChartId });
+            Windowbase.Close();
         }
 
         /// <summary>

@@ -210,8 +210,9 @@ namespace RelationshipDepict.View
             {
                 return validateStr;
             }
-            // String.Equals compares ordinally and case-sensitively.
-            if (!SystemContext.SuperPassword.Equals(this.SuperPassword))
+            // String.Equals compares ordinally and case-sensitively; with no super password (the
+            // licence service makes none) every entry is refused here.
+            if (!string.Equals(SystemContext.SuperPassword, this.SuperPassword))
             {
                 validateStr = "超级密码不正确!";
                 return validateStr;
