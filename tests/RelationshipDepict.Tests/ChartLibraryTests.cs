@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+using System.Xml;
+using EvroNix.Web.Contract;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Navigation;
+using Miverio.XMindAPI;
+using RelationshipDepict.Dto;
+using RelationshipDepict.ServiceProxy;
+using RelationshipDepict.View.HomePage;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// The chart library (BrainMapPage.2) on paths that touch no WPF type: the views a chart opens
+    /// in, the chart tab the "+" builds and NavigationService.Navigate (which names Window) are WPF,
+    /// so the steps around them are taken as the program takes them, with the page's own methods.
+    /// </summary>
+    [Collection("SystemContext.User")]
+    public class ChartLibraryTests
+    {
+        private static T Call<T>(object target, string method, params object[] args)
+        {
+            try
+            {
+                return (T)target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        private static BrainMapPageViewModel NewPage() => (BrainMapPageViewModel)RuntimeHelpers.GetUninitializedObject(typeof(BrainMapPageViewModel));
+
+        /// <summary>
+        /// Roles as 012 gives partners (TargetAuthorityEnum) and sync stores them; the chart opened as
+        /// OpenArchiveCommand opens it (GetLatelyOpenChartDto, IsAuthority); OpenChart puts
+        /// SynergyRoleType.GeneralUser on the read-only board and every other role on the editable one.
+        /// </summary>
+        [Fact]
+        public void CollaboratorOpensTheChartEditableAndOnlookerReadOnly()
+        {
+            string user = LocalData.NewId(), owner = LocalData.NewId();
+            SynergyRoleType Opened(TargetAuthorityEnum role)
+            {
+                var chart = LocalData.Chart(owner);
+                LocalData.Service.SynchSynergyRole(new List<SynergyRoleDto>
+                {
+                    new SynergyRoleDto { MasterDiagramId = chart.DiagramId, SynergyUserId = owner, Role = (int)TargetAuthorityEnum.Owner },
+                    new SynergyRoleDto { MasterDiagramId = chart.DiagramId, SynergyUserId = user, Role = (int)role },
+                });
+                var open = RelationshipDepictProxy.Instance.GetLatelyOpenChartDto(RelationshipDepictProxy.Instance.GetMasterChartId(chart.Id));
+                var args = new object[] { open, null };
+                Assert.True(Call<bool>(NewPage(), "IsAuthority", args));
+                return (SynergyRoleType)args[1];
+            }
+            SystemContext.User = new AppUserInfo { UserID = user };
+            try
+            {
+                Assert.NotEqual(SynergyRoleType.GeneralUser, Opened(TargetAuthorityEnum.协作者));
+                Assert.Equal(SynergyRoleType.GeneralUser, Opened(TargetAuthorityEnum.围观者));
+            }
+            finally
+            {
+                SystemContext.User = null;
+            }
+        }
+
+        private class CountingCommand : ICommand
+        {
+            public int Count;
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+            public bool CanExecute(object parameter) => true;
+            public void Execute(object parameter) => Count++;
+        }
+
+        /// <summary>
+        /// Each visit of the home page makes a new page model (ModelManager.RealUri, as Navigate does)
+        /// and disposes the one it replaces (NavigationService.AddPageNode). One click on the tab
+        /// bar's "+" (MainViewModel) then reaches the shown page alone. The page's own
+        /// AddSurveyArchiveCommand builds a WPF chart tab, so each page's command is counted instead.
+        /// </summary>
+        [Fact]
+        public void OnePlusMakesOneChartAfterTheHomePageWasVisitedTwice()
+        {
+            var types = new Dictionary<string, Type> { { nameof(BrainMapPageViewModel).ToLower(), typeof(BrainMapPageViewModel) } };
+            var uri = new Uri("vta://" + nameof(BrainMapPageViewModel));
+            BrainMapPageViewModel Visit() => (BrainMapPageViewModel)ModelManager.CreateModelManager(types, uri).RealUri(uri, null, out _, out _);
+            var first = Visit();
+            var second = Visit();
+            first.Dispose();
+            CountingCommand firstAdds = new CountingCommand(), secondAdds = new CountingCommand();
+            (first.AddSurveyArchiveCommand, second.AddSurveyArchiveCommand) = (firstAdds, secondAdds);
+            try
+            {
+                Call<object>(RuntimeHelpers.GetUninitializedObject(typeof(MainViewModel)), "AddSurveyArchiveCommandExecute", new object[] { null });
+
+                Assert.Equal((0, 1), (firstAdds.Count, secondAdds.Count));
+            }
+            finally
+            {
+                second.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// ImportXMindFile: a map holding only its central topic becomes a chart of that topic alone.
+        /// </summary>
+        [Fact]
+        public void BlankXMindMapImportsAsItsCentralTopic()
+        {
+            var rows = new XMindFactory(XMindTests.MakeXMind(@"[{""id"":""s"",""title"":""Sheet"",""rootTopic"":{""id"":""r"",""title"":""Central""}}]")).XMindData();
+
+            var xml = Call<XmlDocument>(NewPage(), "GetXMindXml", rows);
+
+            Assert.Equal("Central", xml.DocumentElement.GetAttribute("Name"));
+            Assert.Equal(new[] { "Central" }, xml.SelectNodes("//Node").Cast<XmlElement>().Select(n => n.GetAttribute("Text")));
+        }
+    }
+}
