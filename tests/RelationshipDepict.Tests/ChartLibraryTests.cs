@@ -61,15 +61,9 @@ namespace RelationshipDepict.Tests
                 return (SynergyRoleType)args[1];
             }
             SystemContext.User = new AppUserInfo { UserID = user };
-            try
-            {
-                Assert.NotEqual(SynergyRoleType.GeneralUser, Opened(TargetAuthorityEnum.协作者));
-                Assert.Equal(SynergyRoleType.GeneralUser, Opened(TargetAuthorityEnum.围观者));
-            }
-            finally
-            {
-                SystemContext.User = null;
-            }
+
+            Assert.NotEqual(SynergyRoleType.GeneralUser, Opened(TargetAuthorityEnum.协作者));
+            Assert.Equal(SynergyRoleType.GeneralUser, Opened(TargetAuthorityEnum.围观者));
         }
 
         private class CountingCommand : ICommand
