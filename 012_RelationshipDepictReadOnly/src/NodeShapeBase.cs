@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 
@@ -34,6 +37,81 @@ namespace RelationshipDepict.ReadOnly
                 node.IsSelected = true;
             }
             IsSelected = true;
+        }
+
+        /// <summary>
+        /// 按下左键的位置：移动超过拖动距离时开始拖动
+        /// </summary>
+        private Point? dragStart;
+
+        /// <summary>
+        /// 模板里就地编辑主题文字的文本框
+        /// </summary>
+        private TextBox editor;
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            editor = GetTemplateChild("PART_Editor") as TextBox;
+            if (editor != null)
+            {
+                // 进入编辑（IsInEditMode）时文本框显示出来，键盘输入转到它
+                editor.IsVisibleChanged += (s, e) =>
+                {
+                    if (editor.IsVisible)
+                    {
+                        editor.Focus();
+                        editor.CaretIndex = editor.Text.Length;
+                    }
+                };
+            }
+        }
+
+        /// <summary>
+        /// 焦点离开节点时结束就地编辑
+        /// </summary>
+        protected override void OnIsKeyboardFocusWithinChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnIsKeyboardFocusWithinChanged(e);
+            if (!(bool)e.NewValue && Content is OrgTeamViewModel node && node.IsInEditMode)
+            {
+                node.IsInEditMode = false;
+            }
+        }
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            dragStart = e.GetPosition(this);
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            dragStart = null;
+        }
+
+        /// <summary>
+        /// 拖动节点：选中的节点作为节点格式的拖放数据，放下时由画布的 DropCommand 移动
+        /// </summary>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (dragStart == null || e.LeftButton != MouseButtonState.Pressed || !(Content is OrgTeamViewModel node) || node.IsInEditMode)
+            {
+                return;
+            }
+            Vector moved = e.GetPosition(this) - dragStart.Value;
+            if (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
+            {
+                return;
+            }
+            dragStart = null;
+            List<OrgTeamViewModel> nodes = (FindDiagram() as OrgChartDiagram)?.Source?.SelectedItems.ToList();
+            if (nodes != null && nodes.Contains(node))
+            {
+                DragDrop.DoDragDrop(this, DropData.Create(nodes, DragFormat.节点), DragDropEffects.Move);
+            }
         }
 
         private RadDiagram FindDiagram()

@@ -612,6 +612,22 @@ namespace RelationshipDepict.ReadOnly
 
             DiagramSource.CommandBindingModels = InitEditorCommands();
             DiagramSource.ContextMenu = new ObservableCollection<ContextMenuItem>();
+
+            // 节点右键菜单（参数为右击的节点，右击时它已是唯一选中项）
+            AddContextMenuItem("添加子主题", null, OnDiagram(AddChildSubjectCommand));
+            AddContextMenuItem("添加同级主题", null, OnDiagram(AddMainSubjectCommand));
+            AddContextMenuItem("添加概要", null, OnDiagram(AddOutlineCommand));
+            AddContextMenuItem("重命名", null, RenameNodeExecute);
+            AddContextMenuItem("展开/折叠", null, o => { if ((o as OrgTeamViewModel)?.ToggleVisibilityCommand?.CanExecute(o) == true) (o as OrgTeamViewModel).ToggleVisibilityCommand.Execute(o); });
+            AddContextMenuItem("剪切", null, OnDiagram(ApplicationCommands.Cut));
+            AddContextMenuItem("复制", null, OnDiagram(ApplicationCommands.Copy));
+            AddContextMenuItem("粘贴", null, OnDiagram(ApplicationCommands.Paste));
+            AddContextMenuItem("删除", null, OnDiagram(ApplicationCommands.Delete));
+            AddContextMenuItem("添加附件", null, OnDiagram(AddAttachFileCommand));
+            AddContextMenuItem("添加引用", null, OnDiagram(AddQuoteCommand));
+            AddContextMenuItem("打开引用", null, o => { if (((o as OrgTeamViewModel)?.Content as TextInfoModel)?.HasDiagaramReference == true) OpenQuoteCommand.Execute((o as OrgTeamViewModel).Content); });
+            AddContextMenuItem("解除引用", null, OnDiagram(RemoveQuoteCommand));
+            AddContextMenuItem("删除图标", null, DeleteNodeIconsExecute);
         }
 
         private void CanCutCommandExecute(object sender, CanExecuteRoutedEventArgs e)

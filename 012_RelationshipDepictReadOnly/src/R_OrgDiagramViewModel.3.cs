@@ -514,6 +514,8 @@ namespace RelationshipDepict.ReadOnly
                     {
                         return orgTeamViewModel.Children.Count > 0;
                     });
+                    orgTeamViewModel.ContextMenu = ContextMenuList;
+                    orgTeamViewModel.IsContextMenuEnabled = true;
                     return orgTeamViewModel;
                 },
             };

@@ -151,6 +151,62 @@ namespace RelationshipDepict.ReadOnly
             DuplicateCommand = new RoutedCommand("Duplicate", typeof(R_OrgDiagramViewModel));
             HighlightCommand = new RoutedCommand("Highlight", typeof(R_OrgDiagramViewModel));
             SaveDiagramStyleCommand = new RoutedCommand("SaveDiagramStyle", typeof(R_OrgDiagramViewModel));
+            AddAttachFileCommand = new RoutedCommand("AddAttachFile", typeof(R_OrgDiagramViewModel));
+            RemoveQuoteCommand = new RoutedCommand("RemoveQuote", typeof(R_OrgDiagramViewModel));
+        }
+
+        /// <summary>
+        /// 添加附件（选中的一个节点）
+        /// </summary>
+        public static RoutedCommand AddAttachFileCommand { get; set; }
+
+        /// <summary>
+        /// 解除引用（选中的一个节点）
+        /// </summary>
+        public static RoutedCommand RemoveQuoteCommand { get; set; }
+
+        /// <summary>
+        /// 右键菜单项的动作：在画布上执行路由命令（参数为本视图模型），由画布的命令绑定判断能否执行
+        /// </summary>
+        private Action<object> OnDiagram(RoutedCommand command)
+        {
+            return _ => command.Execute(this, DiagramSource?.Diagram);
+        }
+
+        /// <summary>
+        /// 重命名节点：在重命名面板里改主题文字，确定后作为一步撤销写回
+        /// </summary>
+        private void RenameNodeExecute(object obj)
+        {
+            TextInfoModel txt = (obj as OrgTeamViewModel)?.Content as TextInfoModel;
+            if (txt == null)
+            {
+                return;
+            }
+            NavigationService.OpenWindow<EvroNix.Windows.DialogWindow>(new Uri("vta://R_UpdateSnergyNameViewModel"), para =>
+            {
+                if (para is R_UpdateSnergyNameViewModel vm)
+                {
+                    vm.ConfirmComplated = name =>
+                    {
+                        string old = txt.SubjectText;
+                        GetUndoRedoService.ExecuteCommand(new UndoableDelegateCommand(UpdateItem, r => txt.SubjectText = name, u => txt.SubjectText = old));
+                    };
+                }
+            }, txt.SubjectText);
+        }
+
+        /// <summary>
+        /// 删除选中节点上的全部图标（各类各一次，合为一步撤销）
+        /// </summary>
+        private void DeleteNodeIconsExecute(object obj)
+        {
+            List<string> types = DiagramSource.SelectedItems.Select(t => t.Content as TextInfoModel).Where(t => t?.Icons != null)
+                .SelectMany(t => t.Icons.Select(i => i.Type)).Where(t => !string.IsNullOrWhiteSpace(t)).Distinct().ToList();
+            using (GetUndoRedoService.BeginTransaction(""))
+            {
+                types.ForEach(DeleteIconCommand.Execute);
+            }
         }
 
         /// <summary>
@@ -207,6 +263,8 @@ namespace RelationshipDepict.ReadOnly
                 new CommandBinding(ApplicationCommands.Cut, CutCommandExecute, CanCutCommandExecute),
                 new CommandBinding(ApplicationCommands.Paste, PasteCommandExecute, (s, e) => e.CanExecute = DiagramSource?.SelectedItems.Any() == true),
                 new CommandBinding(ApplicationCommands.Delete, DeleteCommandExecute, (s, e) => e.CanExecute = CanDelete()),
+                new CommandBinding(AddAttachFileCommand, AddAttachFileCommandExecute, CanAddAttachFileCommandExecute),
+                new CommandBinding(RemoveQuoteCommand, RemoveQuoteCommandExecute, CanRemoveQuoteCommandExecute),
             };
         }
 
@@ -232,7 +290,7 @@ namespace RelationshipDepict.ReadOnly
         }
 
         /// <summary>
-        /// 数据源挂到画布上时：接上画布的选择、拖放与加载事件
+        /// 数据源挂到画布上时：接上画布的选择、拖放与加载事件（画布的选择改变执行数据源的 SelectionChangedCommand）
         /// </summary>
         private void HookDiagram(OrgChartDiagram diagram)
         {
@@ -240,6 +298,7 @@ namespace RelationshipDepict.ReadOnly
             diagram.Drop += (s, e) => DiagramSource?.DropCommand?.Execute(e);
             diagram.DragOver += (s, e) => DiagramSource?.DragOverCommand?.Execute(e);
             diagram.DragEnter += (s, e) => DiagramSource?.DragEnterCommand?.Execute(e);
+            diagram.SelectionChanged += (s, e) => DiagramSource?.SelectionChangedCommand?.Execute(e);
             if (diagram.IsLoaded)
             {
                 DiagramSource.LoadedCommand.Execute(diagram);

@@ -1,10 +1,11 @@
-// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept and positioned, nothing is laid out or routed.
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept, bound to their graph source items (selection, visibility, position) and selected by click; nothing is laid out or routed.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
@@ -22,7 +23,8 @@ namespace Telerik.Windows.Controls
     public class RadDiagramItem : ContentControl, IDiagramItem
     {
         public static readonly DependencyProperty IsSelectedProperty =
-            DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(RadDiagramItem), new PropertyMetadata(false));
+            DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(RadDiagramItem), new PropertyMetadata(false, (d, e) =>
+                (ItemsControl.ItemsControlFromItemContainer(d) as RadDiagram)?.OnItemSelectionChanged((RadDiagramItem)d, (bool)e.NewValue)));
         public bool IsSelected
         {
             get { return (bool)GetValue(IsSelectedProperty); }
@@ -49,6 +51,36 @@ namespace Telerik.Windows.Controls
         }
 
         public virtual Rect Bounds => new Rect(Position, new Size(ActualWidth, ActualHeight));
+
+        /// <summary>A click selects the item alone; with Ctrl it adds or removes it.</summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            var diagram = ItemsControl.ItemsControlFromItemContainer(this) as RadDiagram;
+            if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
+            {
+                IsSelected = !IsSelected;
+            }
+            else if (!IsSelected)
+            {
+                diagram?.DeselectAll();
+                IsSelected = true;
+            }
+            Focus();
+            e.Handled = true;
+        }
+
+        /// <summary>The item shows its graph source item: bound to its selection, visibility and position.</summary>
+        internal void BindTo(object item)
+        {
+            DataContext = item;
+            SetBinding(IsSelectedProperty, new System.Windows.Data.Binding(nameof(IsSelected)) { Source = item, Mode = System.Windows.Data.BindingMode.TwoWay });
+            SetBinding(VisibilityProperty, new System.Windows.Data.Binding(nameof(Visibility)) { Source = item });
+            if (item is NodeViewModelBase)
+            {
+                SetBinding(PositionProperty, new System.Windows.Data.Binding(nameof(Position)) { Source = item, Mode = System.Windows.Data.BindingMode.TwoWay });
+            }
+        }
     }
 
     public class RadDiagramShapeBase : RadDiagramItem, IShape
@@ -126,6 +158,7 @@ namespace Telerik.Windows.Controls
             shapes.Concat<IDiagramItem>(connections).Where(i => i.IsSelected).Select(i => i.Content ?? i);
 
         public event EventHandler GraphSourceChanged;
+        public event SelectionChangedEventHandler SelectionChanged;
         public event RoutedEventHandler DiagramLayoutComplete;
 
         /// <summary>The graph source: each node gets a shape container, each link a connection; kept in step with its collections.</summary>
@@ -183,6 +216,7 @@ namespace Telerik.Windows.Controls
                 shape.Content = node;
                 var item = shape as RadDiagramShapeBase;
                 if (item != null) item.Graph = this;
+                item?.BindTo(node);
                 shapes.Add(shape);
                 Items.Add(shape);
             }
@@ -196,15 +230,46 @@ namespace Telerik.Windows.Controls
                 };
                 connections.Add(connection);
                 Items.Add(connection);
+                connection.BindTo(link);
             }
         }
 
         public bool PublishDiagramEvent(DiagramEvent diagramEvent, EventArgs args) => false;
 
+        private bool deselecting;
+
+        /// <summary>Clears every item's selection (and so its graph source item's), then raises SelectionChanged once.</summary>
         public void DeselectAll()
         {
-            foreach (var item in shapes.Concat<IDiagramItem>(connections))
-                item.IsSelected = false;
+            var removed = SelectedItems.ToList();
+            deselecting = true;
+            try
+            {
+                foreach (var item in shapes.Concat<IDiagramItem>(connections))
+                    item.IsSelected = false;
+            }
+            finally
+            {
+                deselecting = false;
+            }
+            if (removed.Count > 0)
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, removed, new List<object>()));
+        }
+
+        internal void OnItemSelectionChanged(RadDiagramItem item, bool isSelected)
+        {
+            if (deselecting) return;
+            var changed = new List<object> { item.Content ?? item };
+            var none = new List<object>();
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, isSelected ? none : changed, isSelected ? changed : none));
+        }
+
+        /// <summary>A click on the empty surface clears the selection.</summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            DeselectAll();
+            Focus();
         }
 
         public Point GetTransformedPoint(Point point) => new Point(point.X / Zoom + Position.X, point.Y / Zoom + Position.Y);

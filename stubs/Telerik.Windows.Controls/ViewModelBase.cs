@@ -52,7 +52,12 @@ namespace Telerik.Windows.Controls
             this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>Raised as WPF's command manager asks again (focus, input), like routed commands.</summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(object parameter) => canExecute == null || canExecute(parameter);
 

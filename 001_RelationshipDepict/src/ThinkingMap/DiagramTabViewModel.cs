@@ -133,7 +133,7 @@ namespace RelationshipDepict.ThinkingMap
 
         /// <summary>
         /// 由导入得到的 Xml（root 的 Name、LayoutType，其下嵌套的 Node 的 Text）建图：
-        /// 第一个顶层节点即中心主题，其余顶层节点为自由主题。
+        /// 第一个顶层节点即中心主题，其余顶层节点为自由主题；每个下级节点与其上级连线。
         /// </summary>
         protected void BuildFromXml(XmlDocument xml)
         {
@@ -161,7 +161,9 @@ namespace RelationshipDepict.ThinkingMap
         {
             foreach (XmlElement child in node.ChildNodes.OfType<XmlElement>())
             {
-                AddChildren(Diagram.DiagramSource.AddNodeItem(parent, new TextInfoModel { SubjectText = child.GetAttribute("Text") }), child);
+                OrgTeamViewModel item = Diagram.DiagramSource.AddNodeItem(parent, new TextInfoModel { SubjectText = child.GetAttribute("Text") });
+                Diagram.DiagramSource.AddLinkItem(new ManualRelationLink(), parent, item);
+                AddChildren(item, child);
             }
         }
 
