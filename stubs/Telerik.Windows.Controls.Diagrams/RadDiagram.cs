@@ -1,4 +1,4 @@
-// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept, bound to their graph source items (selection, visibility, position) and selected by click; nothing is laid out or routed.
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept, bound to their graph source items (selection, visibility, position) and selected by click; a plain tree layout places them and a connection is a straight line; nothing is routed.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -37,6 +37,9 @@ namespace Telerik.Windows.Controls
                 var position = (Point)e.NewValue;
                 Canvas.SetLeft((UIElement)d, position.X);
                 Canvas.SetTop((UIElement)d, position.Y);
+                // Lines follow their shapes.
+                foreach (var connection in (ItemsControl.ItemsControlFromItemContainer(d) as RadDiagram)?.Connections.OfType<UIElement>() ?? Enumerable.Empty<UIElement>())
+                    connection.InvalidateVisual();
             }));
         public Point Position
         {
@@ -110,6 +113,36 @@ namespace Telerik.Windows.Controls
         public Geometry Geometry { get; set; }
 
         public override Rect Bounds => new Rect(StartPoint, EndPoint);
+
+        public RadDiagramConnection()
+        {
+            // No template: the connection draws itself as a straight line between its shapes.
+            Template = null;
+        }
+
+        /// <summary>A line from the edge of the source shape to the edge of the target shape (both visible).</summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            var source = Source as RadDiagramItem;
+            var target = Target as RadDiagramItem;
+            if (source == null || target == null || source.Visibility != Visibility.Visible || target.Visibility != Visibility.Visible)
+                return;
+            Rect from = source.Bounds, to = target.Bounds;
+            StartPoint = Edge(from, Center(to));
+            EndPoint = Edge(to, Center(from));
+            drawingContext.DrawLine(new Pen(IsSelected ? Brushes.DodgerBlue : Brushes.Gray, 1.5), StartPoint, EndPoint);
+        }
+
+        private static Point Center(Rect rect) => new Point(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+
+        /// <summary>Where the line from the rectangle's centre towards a point leaves the rectangle.</summary>
+        private static Point Edge(Rect rect, Point toward)
+        {
+            Point center = Center(rect);
+            double dx = toward.X - center.X, dy = toward.Y - center.Y;
+            double t = Math.Min(dx == 0 ? double.MaxValue : rect.Width / 2 / Math.Abs(dx), dy == 0 ? double.MaxValue : rect.Height / 2 / Math.Abs(dy));
+            return t >= 1 ? center : new Point(center.X + dx * t, center.Y + dy * t);
+        }
     }
 
     public class RadDiagramConnector : Control, IConnector
@@ -122,6 +155,8 @@ namespace Telerik.Windows.Controls
     {
         private readonly List<IShape> shapes = new List<IShape>();
         private readonly List<IConnection> connections = new List<IConnection>();
+        // One container per item: an item that leaves the source and comes back (undo, redo) gets its container again.
+        private readonly Dictionary<object, IShape> containers = new Dictionary<object, IShape>();
         private object graphSource;
 
         public RadDiagram()
@@ -176,6 +211,7 @@ namespace Telerik.Windows.Controls
                 graphSource = value;
                 shapes.Clear();
                 connections.Clear();
+                containers.Clear();
                 Items.Clear();
                 var source = value as IGraphSource;
                 if (source != null)
@@ -193,7 +229,7 @@ namespace Telerik.Windows.Controls
             SyncWithGraphSource();
         }
 
-        /// <summary>Drops containers whose item left the source and makes containers for new items (one per item).</summary>
+        /// <summary>Drops containers whose item left the source and makes containers for new items (one per item, kept for its return).</summary>
         private void SyncWithGraphSource()
         {
             var source = (IGraphSource)graphSource;
@@ -211,8 +247,13 @@ namespace Telerik.Windows.Controls
             }
             foreach (var node in nodes.Where(n => !shapes.Any(s => s.Content == n)).ToList())
             {
-                var shape = GetShapeContainerForItemOverride(node);
-                if (shape == null) continue;
+                IShape shape;
+                if (!containers.TryGetValue(node, out shape))
+                {
+                    shape = GetShapeContainerForItemOverride(node);
+                    if (shape == null) continue;
+                    containers[node] = shape;
+                }
                 shape.Content = node;
                 var item = shape as RadDiagramShapeBase;
                 if (item != null) item.Graph = this;
@@ -294,10 +335,63 @@ namespace Telerik.Windows.Controls
                 BringIntoView(bounds, false);
         }
 
-        /// <summary>No layout engine: raises DiagramLayoutComplete with the positions left as they are.</summary>
+        /// <summary>
+        /// A plain tree layout from the settings' roots (kept where they are): each visible child one level further
+        /// along the tree's direction, siblings side by side, a parent centred on its children. Then DiagramLayoutComplete.
+        /// </summary>
         public void Layout(LayoutType type, object settings)
         {
+            var tree = settings as TreeLayoutSettings;
+            if (tree != null)
+            {
+                var visited = new List<RadDiagramItem>();
+                foreach (var root in tree.Roots.OfType<RadDiagramItem>())
+                {
+                    Point start = root.Position;
+                    int first = visited.Count;
+                    PlaceTree(root, 0, 0, tree, visited);
+                    // The root stays where it was; its subtree moves with it.
+                    Vector offset = start - root.Position;
+                    foreach (var shape in visited.Skip(first))
+                        shape.Position += offset;
+                }
+            }
             DiagramLayoutComplete?.Invoke(this, new RoutedEventArgs());
+        }
+
+        private static bool IsVertical(TreeLayoutSettings tree) => tree.TreeLayoutType == TreeLayoutType.TreeDown || tree.TreeLayoutType == TreeLayoutType.TreeUp || tree.TreeLayoutType == TreeLayoutType.TipOverTree;
+
+        private static Size Measured(UIElement item)
+        {
+            item.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            return item.DesiredSize;
+        }
+
+        /// <summary>Places a shape with its near edge (facing its parent) at edge and its subtree from crossStart on; returns where the subtree ends across.</summary>
+        private double PlaceTree(RadDiagramItem shape, double edge, double crossStart, TreeLayoutSettings tree, List<RadDiagramItem> visited)
+        {
+            visited.Add(shape);
+            bool vertical = IsVertical(tree);
+            bool reverse = tree.TreeLayoutType == TreeLayoutType.TreeLeft || tree.TreeLayoutType == TreeLayoutType.TreeUp;
+            double mainSeparation = vertical ? tree.VerticalSeparation : tree.HorizontalSeparation;
+            double crossSeparation = vertical ? tree.HorizontalSeparation : tree.VerticalSeparation;
+            Size size = Measured(shape);
+            double mainLength = vertical ? size.Height : size.Width, crossLength = vertical ? size.Width : size.Height;
+            double main = reverse ? edge - mainLength : edge;
+            double childEdge = reverse ? main - mainSeparation : main + mainLength + mainSeparation;
+            var children = connections.Where(c => c.Source == shape).Select(c => c.Target).OfType<RadDiagramItem>()
+                .Where(t => t.Visibility == Visibility.Visible && !visited.Contains(t)).Distinct().ToList();
+            double cross = crossStart, end = crossStart + crossLength;
+            if (children.Count > 0)
+            {
+                foreach (var child in children)
+                    cross = PlaceTree(child, childEdge, cross, tree, visited) + crossSeparation;
+                double childrenEnd = cross - crossSeparation;
+                cross = Math.Max(crossStart, (crossStart + childrenEnd - crossLength) / 2);
+                end = Math.Max(childrenEnd, cross + crossLength);
+            }
+            shape.Position = vertical ? new Point(cross, main) : new Point(main, cross);
+            return end;
         }
 
         protected virtual void OnKeyDownHandled(object sender, KeyEventArgs e)
