@@ -161,7 +161,10 @@ namespace Telerik.Windows.Controls
 
         public RadDiagram()
         {
-            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Canvas)));
+            var canvas = new FrameworkElementFactory(typeof(Canvas));
+            canvas.AddHandler(LoadedEvent, new RoutedEventHandler((s, e) => { itemsHost = (Panel)s; UpdateView(); }));
+            ItemsPanel = new ItemsPanelTemplate(canvas);
+            ClipToBounds = true;
             ServiceLocator = new ServiceLocator();
             ServiceLocator.Register<IToolService>(new ToolService(this, ServiceLocator));
             RoutingService = new RoutingService();
@@ -172,12 +175,27 @@ namespace Telerik.Windows.Controls
         public RoutingService RoutingService { get; private set; }
         public IEnumerable<IShape> Shapes => shapes;
         public IEnumerable<IConnection> Connections => connections;
-        public Point Position { get; set; }
+        private Panel itemsHost;
+        private Point position;
+
+        /// <summary>The diagram point shown at the top left corner; the items are moved to match.</summary>
+        public Point Position
+        {
+            get { return position; }
+            set { position = value; UpdateView(); }
+        }
         public new bool IsMouseCaptured { get; set; }
         public RectSelectionMode RectSelectionMode { get; set; }
         public MouseTool ActiveTool { get; set; }
-        public Rect Viewport { get; private set; }
+        /// <summary>The part of the diagram that is shown.</summary>
+        public Rect Viewport => new Rect(Position, new Size(ActualWidth / Zoom, ActualHeight / Zoom));
         public double Zoom { get; set; } = 1;
+
+        private void UpdateView()
+        {
+            if (itemsHost != null)
+                itemsHost.RenderTransform = new MatrixTransform(Zoom, 0, 0, Zoom, -Position.X * Zoom, -Position.Y * Zoom);
+        }
 
         /// <summary>The first selected item's content; setting it selects only the item holding that content.</summary>
         public object SelectedItem
@@ -321,7 +339,6 @@ namespace Telerik.Windows.Controls
 
         public void BringIntoView(Rect rect, bool animate)
         {
-            Viewport = rect;
             Position = rect.Location;
         }
 
