@@ -9,6 +9,19 @@ namespace RelationshipDepict.ReadOnly
     /// </summary>
     public class DiagramThumbnail : Border
     {
+        public DiagramThumbnail()
+        {
+            // A small picture in the canvas's lower right corner that lets clicks through to the canvas.
+            Width = 200;
+            Height = 120;
+            Margin = new Thickness(8);
+            HorizontalAlignment = HorizontalAlignment.Right;
+            VerticalAlignment = VerticalAlignment.Bottom;
+            BorderBrush = Brushes.LightGray;
+            BorderThickness = new Thickness(1);
+            IsHitTestVisible = false;
+        }
+
         public static readonly DependencyProperty DiagramProperty =
             DependencyProperty.Register("Diagram", typeof(Visual), typeof(DiagramThumbnail), new PropertyMetadata(null, OnDiagramChanged));
 
