@@ -17,7 +17,7 @@ namespace RelationshipDepict.ReadOnly
         public DiagramStyle()
         {
             LayoutTransforms = TreeLayoutSettingsModel.CreateLayoutSetting();
-            _LayoutTransformSelected = LayoutTransforms.First();
+            LayoutTransformSelected = LayoutTransforms.First();
         }
 
         /// <summary>
@@ -26,12 +26,12 @@ namespace RelationshipDepict.ReadOnly
         public List<TreeLayoutSettingsModel> LayoutTransforms { get; private set; }
 
         /// <summary>
-        /// 选中的布局结构
+        /// 选中的布局结构：存一份副本，风格面板改它的 type 时可选的布局结构不变（撤销还能找到原布局）
         /// </summary>
         public TreeLayoutSettingsModel LayoutTransformSelected
         {
             get { return _LayoutTransformSelected; }
-            set { _LayoutTransformSelected = value; OnPropertyChanged("LayoutTransformSelected"); }
+            set { _LayoutTransformSelected = value == null ? null : new TreeLayoutSettingsModel { LayoutName = value.LayoutName, type = value.type, SvgPath = value.SvgPath }; OnPropertyChanged("LayoutTransformSelected"); }
         }
 
         /// <summary>

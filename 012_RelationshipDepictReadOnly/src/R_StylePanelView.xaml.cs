@@ -11,5 +11,10 @@ namespace RelationshipDepict.ReadOnly
         {
             InitializeComponent();
         }
+
+        private void TextLoadMore_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            (DataContext as R_StylePanelViewModel)?.TextStyleListLoadMore();
+        }
     }
 }

@@ -35,6 +35,8 @@ namespace RelationshipDepict.ReadOnly
         /// </summary>
         private void WidgetsView_Loaded(object sender, RoutedEventArgs e)
         {
+            // 图标取自启动时缓存的 FlagIcons（IconResourceController.FlagIconInit）
+            lboIcons.ItemsSource = JsonConvert.DeserializeObject<List<IconModel>>(Miverio.IA.Infrastructure.Core.Cache.DataCache.Get<string>("FlagIcons") ?? "[]");
             LoadTemplate();
             //自定义类别list在增删改后，刷新一下
             MessageEventBus.Instance.Subscribe(MessageTokens.RefreshTemplateListEvent, RefreshTemplateList);
