@@ -455,6 +455,15 @@ namespace RelationshipDepict.ReadOnly
         #endregion
 
         /// <summary>
+        /// 当前画布以 name 存为自定义模板（主题取图的默认主题）
+        /// </summary>
+        public void SaveToTemplate(string name)
+        {
+            var theme = ThinkingMapStyleCache.Instance.GetDiagramDefaultStyle(DiagramSource.DiagramId, DataEnum.主题);
+            SaveToTemplate(new TemplateModel { Name = name, DiagramData = Serialize(CreateDiagramInfo()), ThemeId = theme?.Id, Thumbnail = CreateThumbnail() }, FileAndFolderConstants.LocalApplicationCustomTemplatePath);
+        }
+
+        /// <summary>
         /// 保存为模板
         /// </summary>
         public void SaveToTemplate(TemplateModel template, string Dir)

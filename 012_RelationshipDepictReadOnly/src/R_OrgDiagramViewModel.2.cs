@@ -643,8 +643,18 @@ namespace RelationshipDepict.ReadOnly
             AddQuote();
         }
 
+        /// <summary>
+        /// 选一张图引用：选好后发布 AddQuoteComplete（参数为其目标 Id），由本编辑器给选中的节点加引用
+        /// </summary>
         private void AddQuote()
         {
+            NavigationService.OpenWindow<DialogWindow>(new Uri("vta://R_SelectQuoteViewModel"), vm =>
+            {
+                if (vm is R_SelectQuoteViewModel select)
+                {
+                    select.ConfirmComplated = id => MessageEventBus.Instance.Publish(MessageTokens.AddQuoteComplete, this, new MessageEventArgs { Argument = id });
+                }
+            }, MasterId);
         }
 
         private void CanAddQuote(object sender, CanExecuteRoutedEventArgs e)
