@@ -17,6 +17,16 @@ namespace RelationshipDepict.ThinkingMap
         /// </summary>
         public static bool IsDisposing { get; set; }
 
+        public DiagramMainViewModel()
+        {
+            SaveToTemplateCommand = new HCommand(() => Diagram.SaveToTemplate(Name));
+        }
+
+        /// <summary>
+        /// 组件面板的“保存为模板”：当前图以图名存为自定义模板
+        /// </summary>
+        public HCommand SaveToTemplateCommand { get; }
+
         public override bool IsEditable => true;
 
         /// <summary>
@@ -65,6 +75,7 @@ namespace RelationshipDepict.ThinkingMap
             RelationshipDepictProxy.Instance.AddChart(chart);
             Name = name;
             Diagram.LoadChart(chart, chart.DiagramId);
+            LoadStylePanel();
             InitRoleData(chart.DiagramId);
             MessageEventBus.Instance.Publish(MessageTokens.RefreshSurveyArchiveListEvent);
             return chart.DiagramId;

@@ -25,11 +25,18 @@ namespace RelationshipDepict.ThinkingMap
         protected DiagramTabViewModel()
         {
             Diagram = new R_OrgDiagramViewModel();
+            StylePanel = new R_StylePanelViewModel { StyleApplyCommand = Diagram.StyleApplyCommand };
             Diagram.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == nameof(R_OrgDiagramViewModel.IsChanged))
                 {
                     OnPropertyChanged(nameof(HasChanged));
+                }
+                else if (e.PropertyName == nameof(R_OrgDiagramViewModel.HasSelect))
+                {
+                    // 编辑器每次选择改变都重设 HasSelect
+                    SelectedNode = Diagram.DiagramSource?.SelectedItems.FirstOrDefault();
+                    OnPropertyChanged(nameof(SelectedNode));
                 }
             };
         }
@@ -37,8 +44,17 @@ namespace RelationshipDepict.ThinkingMap
         /// <summary>图编辑器</summary>
         public R_OrgDiagramViewModel Diagram { get; }
 
+        /// <summary>样式栏：点选风格应用到选中的节点（没有选中时整张图）</summary>
+        public R_StylePanelViewModel StylePanel { get; }
+
+        /// <summary>选中的第一个节点（事项、时间面板的数据上下文）</summary>
+        public OrgTeamViewModel SelectedNode { get; private set; }
+
         /// <summary>修改是否保存（只读时不保存）</summary>
         public abstract bool IsEditable { get; }
+
+        /// <summary>目标 Id（附件列表按它列出目标的附件）</summary>
+        public string MasterId { get; private set; }
 
         /// <summary>当前用户在该目标中的角色</summary>
         public CurrentRole Role { get; private set; }
@@ -64,6 +80,8 @@ namespace RelationshipDepict.ThinkingMap
         /// </summary>
         public void InitRoleData(string masterId)
         {
+            MasterId = masterId;
+            OnPropertyChanged(nameof(MasterId));
             ClientFuncAuth.Instance.SetCurrentMasterId(masterId);
             ClientFuncAuth.Instance.UpdateCurrentRole(masterId);
             Role = ClientFuncAuth.Instance.GetRole(masterId);
@@ -79,8 +97,18 @@ namespace RelationshipDepict.ThinkingMap
             if (Diagram.Id != chart.DiagramId || Diagram.chartDto == null)
             {
                 Diagram.LoadChart(chart);
+                LoadStylePanel();
             }
             return chart.DiagramId;
+        }
+
+        /// <summary>
+        /// 样式栏读出当前图的风格列表
+        /// </summary>
+        protected void LoadStylePanel()
+        {
+            StylePanel.DiagramId = Diagram.Id;
+            StylePanel.StyleListFresh(null, null);
         }
 
         public bool Save()
@@ -167,6 +195,7 @@ namespace RelationshipDepict.ThinkingMap
 
         protected override void Dispose(bool disposing)
         {
+            StylePanel.Dispose();
             Diagram.Dispose();
             base.Dispose(disposing);
         }
