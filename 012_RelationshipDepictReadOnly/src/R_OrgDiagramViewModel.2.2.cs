@@ -743,6 +743,21 @@ namespace RelationshipDepict.ReadOnly
         /// <param name="obj"></param>
         private void TemplateRenameCommandExecute(object obj)
         {
+            // 重命名面板以模板名打开，确定后模板以新名写回自定义模板目录（与删除同一目录）
+            if (obj is TemplateModel template)
+            {
+                NavigationService.OpenWindow<DialogWindow>(new Uri("vta://R_UpdateSnergyNameViewModel"), vm =>
+                {
+                    if (vm is R_UpdateSnergyNameViewModel rename)
+                    {
+                        rename.ConfirmComplated = name =>
+                        {
+                            template.Name = name;
+                            SaveToTemplate(template, FileAndFolderConstants.LocalApplicationCustomTemplatePath);
+                        };
+                    }
+                }, template.Name);
+            }
         }
         #endregion
     }
