@@ -961,45 +961,6 @@ namespace RelationshipDepict.ReadOnly
                 }
             }));
         }
-
-        /// <summary>
-        /// 重命名选中的节点：重命名面板以节点文字打开，确定后改名（可撤销，有事项时推送事项名）
-        /// </summary>
-        public void RenameSelectedNode()
-        {
-            TextInfoModel node = DiagramSource?.SelectedItems.FirstOrDefault()?.Content as TextInfoModel;
-            if (node == null)
-            {
-                return;
-            }
-            NavigationService.OpenWindow<EvroNix.Windows.DialogWindow>(new Uri("vta://R_UpdateSnergyNameViewModel"), vm =>
-            {
-                if (vm is R_UpdateSnergyNameViewModel rename)
-                {
-                    rename.ConfirmComplated = name => RenameNode(node, name);
-                }
-            }, node.SubjectText);
-        }
-
-        private void RenameNode(TextInfoModel node, string name)
-        {
-            string oldName = node.SubjectText;
-            GetUndoRedoService.ExecuteCommand(new UndoableDelegateCommand(UpdateItem, redo =>
-            {
-                node.SubjectText = name;
-                if (node.HasSchedule)
-                {
-                    PushScheduleChanged(node, ScheduleOperateEnum.UpdateScheduleName);
-                }
-            }, undo =>
-            {
-                node.SubjectText = oldName;
-                if (node.HasSchedule)
-                {
-                    PushScheduleChanged(node, ScheduleOperateEnum.UpdateScheduleName);
-                }
-            }));
-        }
         #endregion
     }
 }
