@@ -47,7 +47,7 @@ namespace RelationshipDepict.ReadOnly
         {
             if (SelectedChart != null)
             {
-                ConfirmComplated?.Invoke(SelectedChart.DiagramId);
+                ConfirmComplated?.Invoke(ThinkingMapServiceProxy.Instance.GetMasterChartId(SelectedChart.Id) ?? SelectedChart.DiagramId);
                 this.Windowbase.Close();
             }
         }
@@ -57,7 +57,8 @@ namespace RelationshipDepict.ReadOnly
             base.InitParm(param);
             string masterId = param?["data"] as string;
             string userId = string.IsNullOrEmpty(SystemContext.User?.UserID) ? SystemContext.MachineCode : SystemContext.User.UserID;
-            Charts = ThinkingMapServiceProxy.Instance.GetAllChartByUserId(userId).Where(t => t.DiagramId != masterId).ToList();
+            var service = ThinkingMapServiceProxy.Instance;
+            Charts = service.GetAllChartByUserId(userId).Where(t => (service.GetMasterChartId(t.Id) ?? t.DiagramId) != masterId).ToList();
         }
     }
 }

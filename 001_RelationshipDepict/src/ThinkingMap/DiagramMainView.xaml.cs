@@ -15,6 +15,14 @@ namespace RelationshipDepict.ThinkingMap
 
         public ITabControlVM DataContextVm => DataContext as ITabControlVM;
 
+        /// <summary>
+        /// 高亮面板的“更多”：显示下方的全部风格
+        /// </summary>
+        private void Highlight_MoreClick()
+        {
+            stylePanel.BringIntoView();
+        }
+
         public void Dispose()
         {
             DiagramMainViewModel.IsDisposing = true;
