@@ -455,6 +455,15 @@ namespace RelationshipDepict.ReadOnly
         #endregion
 
         /// <summary>
+        /// 当前画布以 name 存为自定义模板（主题取图的默认主题）
+        /// </summary>
+        public void SaveToTemplate(string name)
+        {
+            var theme = ThinkingMapStyleCache.Instance.GetDiagramDefaultStyle(DiagramSource.DiagramId, DataEnum.主题);
+            SaveToTemplate(new TemplateModel { Name = name, DiagramData = Serialize(CreateDiagramInfo()), ThemeId = theme?.Id, Thumbnail = CreateThumbnail() }, FileAndFolderConstants.LocalApplicationCustomTemplatePath);
+        }
+
+        /// <summary>
         /// 保存为模板
         /// </summary>
         public void SaveToTemplate(TemplateModel template, string Dir)
@@ -734,6 +743,21 @@ namespace RelationshipDepict.ReadOnly
         /// <param name="obj"></param>
         private void TemplateRenameCommandExecute(object obj)
         {
+            // 重命名面板以模板名打开，确定后模板以新名写回自定义模板目录（与删除同一目录）
+            if (obj is TemplateModel template)
+            {
+                NavigationService.OpenWindow<DialogWindow>(new Uri("vta://R_UpdateSnergyNameViewModel"), vm =>
+                {
+                    if (vm is R_UpdateSnergyNameViewModel rename)
+                    {
+                        rename.ConfirmComplated = name =>
+                        {
+                            template.Name = name;
+                            SaveToTemplate(template, FileAndFolderConstants.LocalApplicationCustomTemplatePath);
+                        };
+                    }
+                }, template.Name);
+            }
         }
         #endregion
     }
