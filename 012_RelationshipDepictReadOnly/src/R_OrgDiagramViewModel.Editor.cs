@@ -191,6 +191,10 @@ namespace RelationshipDepict.ReadOnly
                     {
                         string old = txt.SubjectText;
                         GetUndoRedoService.ExecuteCommand(new UndoableDelegateCommand(UpdateItem, r => txt.SubjectText = name, u => txt.SubjectText = old));
+                        if (txt.HasSchedule)
+                        {
+                            PushScheduleChanged(txt, ScheduleOperateEnum.UpdateScheduleName);
+                        }
                     };
                 }
             }, txt.SubjectText);
