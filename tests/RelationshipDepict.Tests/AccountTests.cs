@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EvroNix.UserManage;
-using EvroNix.UserManage.Model;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 using Miverio.IA.WebApiClient;
@@ -11,7 +9,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// Sign-in, token refresh, logout and the stored session against the cloud stand-in.
+    /// Sign-in, token refresh and logout against the cloud stand-in (the stored session: SignInTests).
     /// </summary>
     [Collection("SystemContext.User")]
     public class AccountTests : IClassFixture<Cloud>
@@ -62,23 +60,6 @@ namespace RelationshipDepict.Tests
             SystemContext.User.AccessToken = refreshed.AccessToken;
             WebApiClient.LogOut(refreshed);
             Assert.Throws<Exception>(() => Profile(refreshed.AccessToken));
-        }
-
-        [Fact]
-        public void SessionWrittenOnLoginIsRestoredAtTheNextStart()
-        {
-            string mobile = Cloud.NewMobile();
-            string id = cloud.Server.AddAccount(mobile, "pw-3", "Cai");
-            Cloud.SignIn(mobile, "pw-3");
-            UserAccountManager.Instance.WriteData(new UserInfo { Login = SystemContext.User });
-
-            SystemContext.User = new AppUserInfo();
-            UserAccountManager.Instance.Init();
-
-            Assert.True(Cloud.Eventually(() => SystemContext.User.UserID == id && SystemContext.IsLogined));
-            Assert.Equal("Cai", SystemContext.User.UserName);
-            Assert.Equal(mobile, SystemContext.User.Phone);
-            Assert.Equal("Cai", (string)Profile(SystemContext.User.AccessToken).nickName);
         }
     }
 }

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using EvroNix.DataSynchronization;
 using EvroNix.Schedules.ReadOnly;
+using EvroNix.UserManage;
+using EvroNix.UserManage.View;
+using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
 using Miverio.IA.WebApiClient;
 using Newtonsoft.Json.Linq;
@@ -18,7 +21,7 @@ namespace RelationshipDepict.Tests
     /// version, SyncRelease, builds a desktop alert whose avatar is a WPF ImageSource: not run here.)
     /// </summary>
     [Collection("SystemContext.User")]
-    public class SyncTests : IClassFixture<Cloud>
+    public class SyncTests : IClassFixture<Cloud>, IDisposable
     {
         private readonly Cloud cloud;
         private readonly IRelationshipDepict local = LocalData.Service;
@@ -29,9 +32,15 @@ namespace RelationshipDepict.Tests
         {
             this.cloud = cloud;
             me = cloud.Server.AddAccount(mobile, "pw", "Ann");
-            Cloud.SignIn(mobile, "pw");
+            // Signed out with sync started, as at the program's start, then signed in in the login dialog:
+            // the heartbeat, every second here, starts when SignalR is online.
+            SynchManage.HeartBeatInterval = TimeSpan.FromSeconds(1);
+            UserAccountManager.Instance.UserLogout();
             SynchManage.Instance.Init();
+            new UserLoginViewModel().LoginExecute(new UserLoginDto { Mobile = mobile, Password = "pw" });
         }
+
+        public void Dispose() => SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
 
         private ScheduleDto NewSchedule(string name)
         {
@@ -41,11 +50,6 @@ namespace RelationshipDepict.Tests
                 Participants = new List<ScheduleParticipantDto> { new ScheduleParticipantDto { Id = LocalData.NewId(), UserId = me, UserRoleType = 10 } }
             };
         }
-
-        /// <summary>
-        /// Heartbeats until done() holds (a beat already running on the timer makes one of these a no-op).
-        /// </summary>
-        private static bool SyncUntil(Func<bool> done) => Cloud.Eventually(() => { SynchManage.Instance.HeartBeat(); return done(); });
 
         [Fact]
         public void PushedScheduleIsUploadedAndTakesTheCloudTime()
@@ -71,7 +75,7 @@ namespace RelationshipDepict.Tests
             }));
             string cloudId = (string)cloud.Server.FindSchedule(localId)["Id"];
 
-            Assert.True(SyncUntil(() => local.GetScheduleDtoByScheduleId(localId) != null));
+            Assert.True(Cloud.Eventually(() => local.GetScheduleDtoByScheduleId(localId) != null));
             ScheduleDto down = local.GetScheduleDtoByScheduleId(localId);
             Assert.Equal((cloudId, "评审方案", bob, new TimeSpan(9, 30, 0)), (down.CloudScheduleId, down.Name, down.Creator, down.StartTime.Value));
             Assert.True(down.IsChangedByOther);
@@ -86,7 +90,7 @@ namespace RelationshipDepict.Tests
             cloud.Server.PublishVersion(bob, target, "团队目标", version, "v1", System.Text.Encoding.UTF8.GetBytes("{}"), me);
 
             // The heartbeat finds the version and records its download before fetching it (applying it is WPF-bound).
-            Assert.True(SyncUntil(() => local.GetDeadLineDownloadData(0, DateTime.Now).Any(d => d.ObjectKey == version + "_" + target && d.UserId == me)));
+            Assert.True(Cloud.Eventually(() => local.GetDeadLineDownloadData(0, DateTime.Now).Any(d => d.ObjectKey == version + "_" + target && d.UserId == me)));
         }
 
         [Fact]
@@ -95,7 +99,7 @@ namespace RelationshipDepict.Tests
             string carol = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Carol");
             cloud.Server.AddFriend(me, carol);
 
-            Assert.True(SyncUntil(() => ((IFriend)local).GetFriends(me).Any(f => f.UserId == carol)));
+            Assert.True(Cloud.Eventually(() => ((IFriend)local).GetFriends(me).Any(f => f.UserId == carol)));
             Assert.Equal("Carol", (SynchManage.Instance.FindBySyncId(carol) as SyncUserModel)?.DisplayName);
         }
 

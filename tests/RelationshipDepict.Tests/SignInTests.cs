@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using EvroNix.DataSynchronization;
+using EvroNix.Partner;
+using EvroNix.UserManage;
+using EvroNix.UserManage.View;
+using EvroNix.Web.Contract;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Infrastructure.Core;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// Sign-in through the login dialog's view model (what UserClientLoginView's button hands it), from
+    /// a first start with no stored session, and sign-out as the tool bar raises it (UserViewModel, whose
+    /// command is WPF-bound, raises LoginOut).
+    /// </summary>
+    [Collection("SystemContext.User")]
+    public class SignInTests : IClassFixture<Cloud>, IDisposable
+    {
+        private readonly Cloud cloud;
+        private readonly string mobile = Cloud.NewMobile();
+        private readonly string me;
+        private readonly string ann;
+        private readonly DateTime befriended = DateTime.Now.AddMilliseconds(-1);
+
+        public SignInTests(Cloud cloud)
+        {
+            this.cloud = cloud;
+            me = cloud.Server.AddAccount(mobile, "pw", "Dai");
+            ann = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Ann");
+            cloud.Server.AddFriend(me, ann);
+            // The first start: no stored session, then the user signs in in the login dialog.
+            if (File.Exists(FileAndFolderConstants.UserDataPath))
+            {
+                File.Delete(FileAndFolderConstants.UserDataPath);
+            }
+            SynchManage.HeartBeatInterval = TimeSpan.FromSeconds(1);
+            UserAccountManager.Instance.Init();
+            new UserLoginViewModel().LoginExecute(new UserLoginDto { Mobile = mobile, Password = "pw" });
+        }
+
+        /// <summary>
+        /// Signed out at the end, as the tool bar signs out, so that no heartbeat goes on.
+        /// </summary>
+        public void Dispose() => SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
+
+        private static bool IsPartner(string id) => PartnerDataManage.Instance.Partners.Any(p => p.UserId == id);
+
+        /// <summary>
+        /// The heartbeat (and only it) records the cloud's friend time, here the one of Ann.
+        /// </summary>
+        private bool HeartbeatRan() => SynchManage.Instance.UserSnycDateTime >= befriended;
+
+        [Fact]
+        public void SignInWritesTheSessionFillsThePartnersAndTheHeartbeatBringsANewOne()
+        {
+            Assert.True(SystemContext.IsLogined);
+            Assert.True(Cloud.Eventually(() => IsPartner(ann)));
+            Assert.True(Cloud.Eventually(HeartbeatRan));
+
+            // A partner added on the cloud arrives with the heartbeat that SignalR's Online started.
+            string bob = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Bob");
+            cloud.Server.AddFriend(me, bob);
+            Assert.True(Cloud.Eventually(() => IsPartner(bob)));
+            Assert.Equal("Bob", PartnerDataManage.Instance.Partners.Single(p => p.UserId == bob).NickName);
+
+            // The next start signs in again from the stored session.
+            SystemContext.User = new AppUserInfo();
+            SystemContext.IsLogined = false;
+            UserAccountManager.Instance.Init();
+            Assert.True(Cloud.Eventually(() => SystemContext.User.UserID == me && SystemContext.IsLogined));
+            Assert.Equal(("Dai", mobile), (SystemContext.User.UserName, SystemContext.User.Phone));
+        }
+
+        [Fact]
+        public void SignOutStopsTheHeartbeatAndEmptiesTheSyncCache()
+        {
+            Assert.True(Cloud.Eventually(HeartbeatRan));
+
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
+
+            Assert.Null(SynchManage.Instance.FindBySyncId(me));
+            // A beat already under way ends; none follows, so the friend time of a partner added now is never taken.
+            Thread.Sleep(2 * SynchManage.HeartBeatInterval);
+            DateTime? synced = SynchManage.Instance.UserSnycDateTime;
+            cloud.Server.AddFriend(me, cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Eve"));
+            Thread.Sleep(3 * SynchManage.HeartBeatInterval);
+            Assert.Equal(synced, SynchManage.Instance.UserSnycDateTime);
+        }
+    }
+}
