@@ -92,4 +92,18 @@ namespace RelationshipDepict.Tests
             Assert.Equal(synced, SynchManage.Instance.UserSnycDateTime);
         }
     }
+
+    /// <summary>
+    /// The product info dialog's edition list, for a product that holds no grant (no licence here).
+    /// </summary>
+    public class ProductInfoTests
+    {
+        [Fact]
+        public void WithNoGrantTheInstalledVersionIsListedAlone()
+        {
+            Assert.Empty(SystemContext.Product.GetAllGrants());
+
+            Assert.Equal(SystemContext.Product.InstalledVersion?.ToString() ?? "", Assert.Single(new ProductInfoViewModel().VersionList));
+        }
+    }
 }
