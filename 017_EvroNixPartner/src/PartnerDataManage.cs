@@ -205,6 +205,19 @@ namespace EvroNix.Partner
             }
             return renamed;
         }
+
+        /// <summary>
+        /// 新建分组（名为“新建分组”），返回其 Id
+        /// </summary>
+        public string AddGroup()
+        {
+            FriendGroupDto group = SynchManage.Instance.AddGroupName();
+            if (group != null)
+            {
+                Refresh();
+            }
+            return group?.Id;
+        }
         #endregion
 
         #region 验证消息

@@ -26,6 +26,23 @@ namespace EvroNix.Partner.View
         }
 
         /// <summary>
+        /// 分组改名：显示编辑框，失去焦点时经 EditGroupNameCommand 保存
+        /// </summary>
+        private void MenuReName_Click(object sender, RoutedEventArgs e)
+        {
+            var groupitem = (sender as MenuItem)?.DataContext as PartnerGroupModel;
+            if (groupitem != null)
+            {
+                groupitem.IsEdit = true;
+            }
+        }
+
+        private void MenuAddGroup_Click(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as PartnerViewModel)?.AddGroupCommand.Execute(null);
+        }
+
+        /// <summary>
         /// Covers boxes created while their group is already in edit mode.
         /// </summary>
         private void Edit_Loaded(object sender, RoutedEventArgs e)

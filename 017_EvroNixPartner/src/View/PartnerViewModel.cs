@@ -26,6 +26,7 @@ namespace EvroNix.Partner.View
         public PartnerViewModel()
         {
             EditGroupNameCommand = new HCommand(EditGroupNameCommandExecute);
+            AddGroupCommand = new HCommand(AddGroupCommandExecute);
             RemarkCommand = new HCommand(RemarkCommandExecute);
             MoveCommand = new HCommand(MoveCommandExecute);
             DeleteCommand = new HCommand(DeleteCommandExecute);
@@ -80,6 +81,7 @@ namespace EvroNix.Partner.View
         }
 
         public ICommand EditGroupNameCommand { get; }
+        public ICommand AddGroupCommand { get; }
         public ICommand RemarkCommand { get; }
         public ICommand MoveCommand { get; }
         public ICommand DeleteCommand { get; }
@@ -183,6 +185,23 @@ namespace EvroNix.Partner.View
             else
             {
                 group.GroupName = group.SavedName;
+            }
+        }
+
+        /// <summary>
+        /// 新建分组，建好后进入改名
+        /// </summary>
+        private async void AddGroupCommandExecute(object obj)
+        {
+            string groupId = null;
+            if (await RunAsync(() => (groupId = PartnerDataManage.Instance.AddGroup()) != null, "新建分组失败"))
+            {
+                LoadFriends();
+                var group = GroupList.FirstOrDefault(g => g.ID == groupId);
+                if (group != null)
+                {
+                    group.IsEdit = true;
+                }
             }
         }
 
