@@ -1,5 +1,9 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows.Input;
+using EvroNix.Windows;
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 
 namespace EvroNix.AttachFileManage
@@ -13,6 +17,16 @@ namespace EvroNix.AttachFileManage
         private ObservableCollection<AttachFileInfoModel> _UploadingAttachFiles = new ObservableCollection<AttachFileInfoModel>();
         private ObservableCollection<AttachFileInfoModel> _FailAttachFiles = new ObservableCollection<AttachFileInfoModel>();
 
+        public UploadFileListViewModel()
+        {
+            ShowFailFilesCommand = new HCommand(ShowFailFilesCommandExecute);
+        }
+
+        /// <summary>
+        /// 打开上传失败列表（FailFileListViewModel，删除的行也从这里的列表去掉）
+        /// </summary>
+        public ICommand ShowFailFilesCommand { get; }
+
         public ObservableCollection<AttachFileInfoModel> UploadingAttachFiles
         {
             get { return _UploadingAttachFiles; }
@@ -23,6 +37,14 @@ namespace EvroNix.AttachFileManage
         {
             get { return _FailAttachFiles; }
             set { _FailAttachFiles = value; RaisePropertyChanged(); }
+        }
+
+        private void ShowFailFilesCommandExecute(object obj)
+        {
+            if (FailAttachFiles?.Count > 0)
+            {
+                NavigationService.OpenWindow<DialogWindow>(new Uri("vta://FailFileListViewModel"), null, FailAttachFiles);
+            }
         }
 
         /// <summary>
