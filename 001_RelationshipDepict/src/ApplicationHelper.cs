@@ -332,7 +332,7 @@ namespace RelationshipDepict
                 {
                     // With an empty title, the exception's own message is shown.
                     var errorTitle = string.IsNullOrEmpty(title) ? error.Message : title;
-                    ExceptionLogMessageBoxView.Alert(() => { RealationLog.SendInfoLog(errorTitle); }, errorTitle);
+                    ExceptionLogMessageBoxView.Alert(() => RealationLog.SendInfoLog(errorTitle), errorTitle);
                 });
             }
         }

@@ -6,11 +6,12 @@ namespace EvroNix.Messages
     public partial class ExceptionLogMessageBoxView
     {
         private static ExceptionLogMessageBoxView current;
+        private bool upLoaded;
 
         /// <summary>
-        /// 提示出错；点“上传”时执行 upLoad（上传日志）。已有一个在显示时只换提示文字。
+        /// 提示出错；点“上传”时执行 upLoad（上传日志，false 为服务器未收下）。已有一个在显示时只换提示文字。
         /// </summary>
-        public static void Alert(Action upLoad, string tips)
+        public static void Alert(Func<bool> upLoad, string tips)
         {
             if (current == null)
             {
@@ -22,7 +23,8 @@ namespace EvroNix.Messages
                 current.Closed += (s, e) => current = null;
                 current.Show();
             }
-            current.ConfirmComplated = upLoad;
+            var view = current;
+            view.ConfirmComplated = () => view.upLoaded = upLoad();
             current.txtTips.Text = tips;
             current.btnOk.Content = "上传";
             current.Activate();
@@ -35,8 +37,9 @@ namespace EvroNix.Messages
         {
             try
             {
+                upLoaded = false;
                 ConfirmComplated?.Invoke();
-                txtTips.Text = "日志已上传，感谢您的反馈！";
+                txtTips.Text = upLoaded ? "日志已上传，感谢您的反馈！" : "日志上传失败，请稍后再试。";
             }
             catch (Exception ex)
             {

@@ -35,6 +35,8 @@ namespace EvroNix.Messages
             #endregion
             MessageConsumerInit();
             MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, ShowMessageAlterEventEventHandler);
+            // 伙伴的新版本下载完成（DesktopAlertArgs）
+            MessageEventBus.Instance.Subscribe(MessageTokens.VersionDownLoadedEvent, ShowMessageAlterEventEventHandler);
         }
 
         private static void AddMessage(List<object> datas)
