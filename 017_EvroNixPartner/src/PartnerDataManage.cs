@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvroNix.DataSynchronization;
+using EvroNix.Messages;
 using EvroNix.Partner.Model;
 using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
@@ -36,7 +37,11 @@ namespace EvroNix.Partner
 
         private PartnerDataManage()
         {
-            MessageEventBus.Instance.Subscribe(MessageTokens.RefreshParnerData, (s, e) => LoadLocal());
+            MessageEventBus.Instance.Subscribe(MessageTokens.RefreshParnerData, (s, e) =>
+            {
+                LoadLocal();
+                AlertNewVerifies();
+            });
         }
 
         private static string UserId => SystemContext.User?.UserID;
@@ -239,6 +244,31 @@ namespace EvroNix.Partner
                     MsgState = m.MsgState,
                     ActionState = m.messageDto.ActionState,
                 }).ToList();
+        }
+
+        /// <summary>
+        /// 好友同步后：未弹出过的加好友请求各弹一次桌面提醒（可同意），并告知有新的验证
+        /// </summary>
+        private void AlertNewVerifies()
+        {
+            var verifies = SynchManage.Instance.GetBrainMessageDtoByMsgState()
+                .Where(m => m.DataState == VerifyMessageData && m.messageDto?.ActionState == 0 && !m.IsPopuped).ToList();
+            foreach (var m in verifies)
+            {
+                MessageEventBus.Instance.Publish(MessageTokens.ShowMessageAlterEvent, this, new MessageEventArgs
+                {
+                    Argument = new MessageAlertShowDataModel
+                    {
+                        MessageId = m.Id, FromAccountID = m.FromAccountID, ToAccountID = m.ToAccountID, DataState = m.DataState, MsgState = m.MsgState,
+                        ActionType = m.messageDto.ActionType, ActionState = m.messageDto.ActionState, Msg = m.messageDto.Msg, CreateTime = m.CreateTime,
+                    }
+                });
+                SynchManage.Instance.SetMessagePopupState(m.Id, UserId, true);
+            }
+            if (verifies.Count > 0)
+            {
+                MessageEventBus.Instance.Publish(MessageTokens.UnreadMsg, this, new MessageEventArgs { EventType = "Verify", Argument = true });
+            }
         }
 
         public bool Agree(VerifyModel verify)

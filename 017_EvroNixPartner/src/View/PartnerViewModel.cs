@@ -72,12 +72,17 @@ namespace EvroNix.Partner.View
         public string SelectedGroupId { get; set; }
 
         /// <summary>
-        /// 有未读的验证消息
+        /// 有未读的验证消息（主界面的“新的验证”随之显示或隐藏）
         /// </summary>
         public bool HasUnread
         {
             get { return _HasUnread; }
-            set { _HasUnread = value; RaisePropertyChanged(); }
+            set
+            {
+                _HasUnread = value;
+                RaisePropertyChanged();
+                MessageEventBus.Instance.Publish(MessageTokens.UnreadMsg, this, new MessageEventArgs { EventType = "Verify", Argument = value });
+            }
         }
 
         public ICommand EditGroupNameCommand { get; }
