@@ -30,7 +30,7 @@ namespace RelationshipDepict.Tests
             var stale = Remind(DateTime.Now.AddDays(-5));
             service.SynchRemindTimes(user, SystemContext.MachineCode, new List<string> { schedule.Id }, new List<RemindTimeDto> { due, later, stale });
             var alerts = new List<MessageRemindTimeModel>();
-            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, (sender, args) => alerts.Add((MessageRemindTimeModel)args.Argument));
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, (sender, args) => { if (args.Argument is MessageRemindTimeModel m) alerts.Add(m); });
 
             var scheduler = new StdSchedulerFactory().GetScheduler().Result;
             IEnumerable<string> Pending() => scheduler.GetJobKeys(GroupMatcher<JobKey>.AnyGroup()).Result

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using EvroNix.AttachFileManage;
+using EvroNix.Messages;
+using EvroNix.Partner;
+using Miverio.IA.Client.Common;
+using Miverio.IA.WebApiClient;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// Failed uploads and the friend-request alert, against the cloud stand-in. (The error alert's log
+    /// upload, ExceptionLogMessageBoxView, is a window: not run here.)
+    /// </summary>
+    [Collection("SystemContext.User")]
+    public class FilesAndMessagesTests : IClassFixture<Cloud>
+    {
+        private readonly Cloud cloud;
+        private readonly string annMobile = Cloud.NewMobile(), bobMobile = Cloud.NewMobile();
+        private readonly string ann, bob;
+
+        public FilesAndMessagesTests(Cloud cloud)
+        {
+            this.cloud = cloud;
+            ann = cloud.Server.AddAccount(annMobile, "pw", "Ann");
+            bob = cloud.Server.AddAccount(bobMobile, "pw", "Bob");
+        }
+
+        [Fact]
+        public void AFriendRequestRaisesTheDesktopAlertOnceWhenTheRequestedClientSyncsItsFriends()
+        {
+            var manage = PartnerDataManage.Instance;
+            Cloud.SignIn(annMobile, "pw");
+            manage.InitData();
+            Assert.True(manage.AddFriend(bob));
+            var alerts = new List<MessageAlertShowDataModel>();
+            var unread = new List<object>();
+            MessageEventHandler onAlert = (s, e) => { if (e.Argument is MessageAlertShowDataModel m) alerts.Add(m); };
+            MessageEventHandler onUnread = (s, e) => unread.Add(e.Argument);
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
+            MessageEventBus.Instance.Subscribe(MessageTokens.UnreadMsg, onUnread);
+            try
+            {
+                // The requested client signs in: the sign-in reaction syncs its friends.
+                Cloud.SignIn(bobMobile, "pw");
+                manage.InitData();
+                var alert = Assert.Single(alerts);
+                Assert.Equal((ann, bob, 1, 0), (alert.FromAccountID, alert.ToAccountID, alert.DataState, alert.ActionState));
+                Assert.Contains("Ann", alert.Msg);
+                Assert.Equal(new object[] { true }, unread);
+
+                // A later sync does not show the same request again.
+                manage.InitData();
+                Assert.Single(alerts);
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.UnreadMsg, onUnread);
+            }
+        }
+
+        [Fact]
+        public void AnUploadTheCloudRefusesIsListedAsFailed()
+        {
+            var token = Cloud.SignIn(annMobile, "pw");
+            var local = Path.Combine(Cloud.OssFolder, "local", Guid.NewGuid() + ".docx");
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.WriteAllText(local, "plan");
+            var file = new AttachFileInfoModel { Name = "plan", Extension = ".docx", MD5 = Guid.NewGuid().ToString("N"), FileSize = 4, FilePath = local, MasterDiagramId = LocalData.NewId() };
+            AttachFileManage.Instance.AddAttachFile(file);
+            // The session ends on the cloud while the client still holds it.
+            WebApiClient.LogOut(token);
+
+            using (var uploads = new UploadFileListViewModel())
+            {
+                uploads.UploadingAttachFiles.Add(file);
+                uploads.UploadFiles();
+
+                Assert.True(Cloud.Eventually(() => uploads.FailAttachFiles.Contains(file)));
+                Assert.Empty(uploads.UploadingAttachFiles);
+            }
+            Assert.Equal(FileLoadStates.UploadFail, file.FileLoadState);
+            Assert.Null(file.CloudFileId);
+        }
+    }
+}
