@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using EvroNix.AttachFileManage;
 using EvroNix.Messages;
 using EvroNix.Partner;
@@ -60,6 +61,20 @@ namespace RelationshipDepict.Tests
                 MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
                 MessageEventBus.Instance.UnSubscribe(MessageTokens.UnreadMsg, onUnread);
             }
+        }
+
+        [Fact]
+        public void ANewGroupIsMadeAndRenamedFromThePartnerPagesGroupMenu()
+        {
+            var manage = PartnerDataManage.Instance;
+            Cloud.SignIn(annMobile, "pw");
+            manage.InitData();
+
+            string id = manage.AddGroup();
+            Assert.Equal("新建分组", manage.Groups.Single(g => g.ID == id).SavedName);
+            Assert.True(manage.RenameGroup(id, "同事"));
+
+            Assert.Equal("同事", manage.Groups.Single(g => g.ID == id).SavedName);
         }
 
         [Fact]
