@@ -29,7 +29,7 @@ namespace RelationshipDepict.Tests
             SystemContext.MachineCode = LocalData.NewId();
             MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, (sender, args) =>
             {
-                lock (alerts) alerts.Add((MessageRemindTimeModel)args.Argument);
+                if (args.Argument is MessageRemindTimeModel alert) lock (alerts) alerts.Add(alert);
             });
         }
 
