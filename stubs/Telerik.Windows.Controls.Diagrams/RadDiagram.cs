@@ -1,10 +1,11 @@
-// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept and positioned, nothing is laid out or routed.
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Diagrams): the diagram control and its shapes, connections and connectors. No rendering engine: items are kept, bound to their graph source items (selection, visibility, position) and selected by click; a plain tree layout places them and a connection is a straight line; nothing is routed.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
@@ -22,7 +23,8 @@ namespace Telerik.Windows.Controls
     public class RadDiagramItem : ContentControl, IDiagramItem
     {
         public static readonly DependencyProperty IsSelectedProperty =
-            DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(RadDiagramItem), new PropertyMetadata(false));
+            DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(RadDiagramItem), new PropertyMetadata(false, (d, e) =>
+                (ItemsControl.ItemsControlFromItemContainer(d) as RadDiagram)?.OnItemSelectionChanged((RadDiagramItem)d, (bool)e.NewValue)));
         public bool IsSelected
         {
             get { return (bool)GetValue(IsSelectedProperty); }
@@ -35,6 +37,9 @@ namespace Telerik.Windows.Controls
                 var position = (Point)e.NewValue;
                 Canvas.SetLeft((UIElement)d, position.X);
                 Canvas.SetTop((UIElement)d, position.Y);
+                // Lines follow their shapes.
+                foreach (var connection in (ItemsControl.ItemsControlFromItemContainer(d) as RadDiagram)?.Connections.OfType<UIElement>() ?? Enumerable.Empty<UIElement>())
+                    connection.InvalidateVisual();
             }));
         public Point Position
         {
@@ -49,6 +54,36 @@ namespace Telerik.Windows.Controls
         }
 
         public virtual Rect Bounds => new Rect(Position, new Size(ActualWidth, ActualHeight));
+
+        /// <summary>A click selects the item alone; with Ctrl it adds or removes it.</summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            var diagram = ItemsControl.ItemsControlFromItemContainer(this) as RadDiagram;
+            if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
+            {
+                IsSelected = !IsSelected;
+            }
+            else if (!IsSelected)
+            {
+                diagram?.DeselectAll();
+                IsSelected = true;
+            }
+            Focus();
+            e.Handled = true;
+        }
+
+        /// <summary>The item shows its graph source item: bound to its selection, visibility and position.</summary>
+        internal void BindTo(object item)
+        {
+            DataContext = item;
+            SetBinding(IsSelectedProperty, new System.Windows.Data.Binding(nameof(IsSelected)) { Source = item, Mode = System.Windows.Data.BindingMode.TwoWay });
+            SetBinding(VisibilityProperty, new System.Windows.Data.Binding(nameof(Visibility)) { Source = item });
+            if (item is NodeViewModelBase)
+            {
+                SetBinding(PositionProperty, new System.Windows.Data.Binding(nameof(Position)) { Source = item, Mode = System.Windows.Data.BindingMode.TwoWay });
+            }
+        }
     }
 
     public class RadDiagramShapeBase : RadDiagramItem, IShape
@@ -78,6 +113,36 @@ namespace Telerik.Windows.Controls
         public Geometry Geometry { get; set; }
 
         public override Rect Bounds => new Rect(StartPoint, EndPoint);
+
+        public RadDiagramConnection()
+        {
+            // No template: the connection draws itself as a straight line between its shapes.
+            Template = null;
+        }
+
+        /// <summary>A line from the edge of the source shape to the edge of the target shape (both visible).</summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            var source = Source as RadDiagramItem;
+            var target = Target as RadDiagramItem;
+            if (source == null || target == null || source.Visibility != Visibility.Visible || target.Visibility != Visibility.Visible)
+                return;
+            Rect from = source.Bounds, to = target.Bounds;
+            StartPoint = Edge(from, Center(to));
+            EndPoint = Edge(to, Center(from));
+            drawingContext.DrawLine(new Pen(IsSelected ? Brushes.DodgerBlue : Brushes.Gray, 1.5), StartPoint, EndPoint);
+        }
+
+        private static Point Center(Rect rect) => new Point(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+
+        /// <summary>Where the line from the rectangle's centre towards a point leaves the rectangle.</summary>
+        private static Point Edge(Rect rect, Point toward)
+        {
+            Point center = Center(rect);
+            double dx = toward.X - center.X, dy = toward.Y - center.Y;
+            double t = Math.Min(dx == 0 ? double.MaxValue : rect.Width / 2 / Math.Abs(dx), dy == 0 ? double.MaxValue : rect.Height / 2 / Math.Abs(dy));
+            return t >= 1 ? center : new Point(center.X + dx * t, center.Y + dy * t);
+        }
     }
 
     public class RadDiagramConnector : Control, IConnector
@@ -90,11 +155,16 @@ namespace Telerik.Windows.Controls
     {
         private readonly List<IShape> shapes = new List<IShape>();
         private readonly List<IConnection> connections = new List<IConnection>();
+        // One container per item: an item that leaves the source and comes back (undo, redo) gets its container again.
+        private readonly Dictionary<object, IShape> containers = new Dictionary<object, IShape>();
         private object graphSource;
 
         public RadDiagram()
         {
-            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Canvas)));
+            var canvas = new FrameworkElementFactory(typeof(Canvas));
+            canvas.AddHandler(LoadedEvent, new RoutedEventHandler((s, e) => { itemsHost = (Panel)s; UpdateView(); }));
+            ItemsPanel = new ItemsPanelTemplate(canvas);
+            ClipToBounds = true;
             ServiceLocator = new ServiceLocator();
             ServiceLocator.Register<IToolService>(new ToolService(this, ServiceLocator));
             RoutingService = new RoutingService();
@@ -105,12 +175,27 @@ namespace Telerik.Windows.Controls
         public RoutingService RoutingService { get; private set; }
         public IEnumerable<IShape> Shapes => shapes;
         public IEnumerable<IConnection> Connections => connections;
-        public Point Position { get; set; }
+        private Panel itemsHost;
+        private Point position;
+
+        /// <summary>The diagram point shown at the top left corner; the items are moved to match.</summary>
+        public Point Position
+        {
+            get { return position; }
+            set { position = value; UpdateView(); }
+        }
         public new bool IsMouseCaptured { get; set; }
         public RectSelectionMode RectSelectionMode { get; set; }
         public MouseTool ActiveTool { get; set; }
-        public Rect Viewport { get; private set; }
+        /// <summary>The part of the diagram that is shown.</summary>
+        public Rect Viewport => new Rect(Position, new Size(ActualWidth / Zoom, ActualHeight / Zoom));
         public double Zoom { get; set; } = 1;
+
+        private void UpdateView()
+        {
+            if (itemsHost != null)
+                itemsHost.RenderTransform = new MatrixTransform(Zoom, 0, 0, Zoom, -Position.X * Zoom, -Position.Y * Zoom);
+        }
 
         /// <summary>The first selected item's content; setting it selects only the item holding that content.</summary>
         public object SelectedItem
@@ -126,6 +211,7 @@ namespace Telerik.Windows.Controls
             shapes.Concat<IDiagramItem>(connections).Where(i => i.IsSelected).Select(i => i.Content ?? i);
 
         public event EventHandler GraphSourceChanged;
+        public event SelectionChangedEventHandler SelectionChanged;
         public event RoutedEventHandler DiagramLayoutComplete;
 
         /// <summary>The graph source: each node gets a shape container, each link a connection; kept in step with its collections.</summary>
@@ -143,6 +229,7 @@ namespace Telerik.Windows.Controls
                 graphSource = value;
                 shapes.Clear();
                 connections.Clear();
+                containers.Clear();
                 Items.Clear();
                 var source = value as IGraphSource;
                 if (source != null)
@@ -160,7 +247,7 @@ namespace Telerik.Windows.Controls
             SyncWithGraphSource();
         }
 
-        /// <summary>Drops containers whose item left the source and makes containers for new items (one per item).</summary>
+        /// <summary>Drops containers whose item left the source and makes containers for new items (one per item, kept for its return).</summary>
         private void SyncWithGraphSource()
         {
             var source = (IGraphSource)graphSource;
@@ -178,11 +265,17 @@ namespace Telerik.Windows.Controls
             }
             foreach (var node in nodes.Where(n => !shapes.Any(s => s.Content == n)).ToList())
             {
-                var shape = GetShapeContainerForItemOverride(node);
-                if (shape == null) continue;
+                IShape shape;
+                if (!containers.TryGetValue(node, out shape))
+                {
+                    shape = GetShapeContainerForItemOverride(node);
+                    if (shape == null) continue;
+                    containers[node] = shape;
+                }
                 shape.Content = node;
                 var item = shape as RadDiagramShapeBase;
                 if (item != null) item.Graph = this;
+                item?.BindTo(node);
                 shapes.Add(shape);
                 Items.Add(shape);
             }
@@ -196,15 +289,46 @@ namespace Telerik.Windows.Controls
                 };
                 connections.Add(connection);
                 Items.Add(connection);
+                connection.BindTo(link);
             }
         }
 
         public bool PublishDiagramEvent(DiagramEvent diagramEvent, EventArgs args) => false;
 
+        private bool deselecting;
+
+        /// <summary>Clears every item's selection (and so its graph source item's), then raises SelectionChanged once.</summary>
         public void DeselectAll()
         {
-            foreach (var item in shapes.Concat<IDiagramItem>(connections))
-                item.IsSelected = false;
+            var removed = SelectedItems.ToList();
+            deselecting = true;
+            try
+            {
+                foreach (var item in shapes.Concat<IDiagramItem>(connections))
+                    item.IsSelected = false;
+            }
+            finally
+            {
+                deselecting = false;
+            }
+            if (removed.Count > 0)
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, removed, new List<object>()));
+        }
+
+        internal void OnItemSelectionChanged(RadDiagramItem item, bool isSelected)
+        {
+            if (deselecting) return;
+            var changed = new List<object> { item.Content ?? item };
+            var none = new List<object>();
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, isSelected ? none : changed, isSelected ? changed : none));
+        }
+
+        /// <summary>A click on the empty surface clears the selection.</summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            DeselectAll();
+            Focus();
         }
 
         public Point GetTransformedPoint(Point point) => new Point(point.X / Zoom + Position.X, point.Y / Zoom + Position.Y);
@@ -215,7 +339,6 @@ namespace Telerik.Windows.Controls
 
         public void BringIntoView(Rect rect, bool animate)
         {
-            Viewport = rect;
             Position = rect.Location;
         }
 
@@ -229,10 +352,63 @@ namespace Telerik.Windows.Controls
                 BringIntoView(bounds, false);
         }
 
-        /// <summary>No layout engine: raises DiagramLayoutComplete with the positions left as they are.</summary>
+        /// <summary>
+        /// A plain tree layout from the settings' roots (kept where they are): each visible child one level further
+        /// along the tree's direction, siblings side by side, a parent centred on its children. Then DiagramLayoutComplete.
+        /// </summary>
         public void Layout(LayoutType type, object settings)
         {
+            var tree = settings as TreeLayoutSettings;
+            if (tree != null)
+            {
+                var visited = new List<RadDiagramItem>();
+                foreach (var root in tree.Roots.OfType<RadDiagramItem>())
+                {
+                    Point start = root.Position;
+                    int first = visited.Count;
+                    PlaceTree(root, 0, 0, tree, visited);
+                    // The root stays where it was; its subtree moves with it.
+                    Vector offset = start - root.Position;
+                    foreach (var shape in visited.Skip(first))
+                        shape.Position += offset;
+                }
+            }
             DiagramLayoutComplete?.Invoke(this, new RoutedEventArgs());
+        }
+
+        private static bool IsVertical(TreeLayoutSettings tree) => tree.TreeLayoutType == TreeLayoutType.TreeDown || tree.TreeLayoutType == TreeLayoutType.TreeUp || tree.TreeLayoutType == TreeLayoutType.TipOverTree;
+
+        private static Size Measured(UIElement item)
+        {
+            item.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            return item.DesiredSize;
+        }
+
+        /// <summary>Places a shape with its near edge (facing its parent) at edge and its subtree from crossStart on; returns where the subtree ends across.</summary>
+        private double PlaceTree(RadDiagramItem shape, double edge, double crossStart, TreeLayoutSettings tree, List<RadDiagramItem> visited)
+        {
+            visited.Add(shape);
+            bool vertical = IsVertical(tree);
+            bool reverse = tree.TreeLayoutType == TreeLayoutType.TreeLeft || tree.TreeLayoutType == TreeLayoutType.TreeUp;
+            double mainSeparation = vertical ? tree.VerticalSeparation : tree.HorizontalSeparation;
+            double crossSeparation = vertical ? tree.HorizontalSeparation : tree.VerticalSeparation;
+            Size size = Measured(shape);
+            double mainLength = vertical ? size.Height : size.Width, crossLength = vertical ? size.Width : size.Height;
+            double main = reverse ? edge - mainLength : edge;
+            double childEdge = reverse ? main - mainSeparation : main + mainLength + mainSeparation;
+            var children = connections.Where(c => c.Source == shape).Select(c => c.Target).OfType<RadDiagramItem>()
+                .Where(t => t.Visibility == Visibility.Visible && !visited.Contains(t)).Distinct().ToList();
+            double cross = crossStart, end = crossStart + crossLength;
+            if (children.Count > 0)
+            {
+                foreach (var child in children)
+                    cross = PlaceTree(child, childEdge, cross, tree, visited) + crossSeparation;
+                double childrenEnd = cross - crossSeparation;
+                cross = Math.Max(crossStart, (crossStart + childrenEnd - crossLength) / 2);
+                end = Math.Max(childrenEnd, cross + crossLength);
+            }
+            shape.Position = vertical ? new Point(cross, main) : new Point(main, cross);
+            return end;
         }
 
         protected virtual void OnKeyDownHandled(object sender, KeyEventArgs e)
