@@ -12,19 +12,17 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// Failed uploads and the friend-request alert, against the cloud stand-in. (The error alert's log
-    /// upload, ExceptionLogMessageBoxView, is a window: not run here.)
+    /// The friend-request alert, partner groups and failed uploads, against the cloud stand-in. (The
+    /// error alert's log upload, ExceptionLogMessageBoxView, is a window: not run here.)
     /// </summary>
     [Collection("SystemContext.User")]
     public class FilesAndMessagesTests : IClassFixture<Cloud>
     {
-        private readonly Cloud cloud;
         private readonly string annMobile = Cloud.NewMobile(), bobMobile = Cloud.NewMobile();
         private readonly string ann, bob;
 
         public FilesAndMessagesTests(Cloud cloud)
         {
-            this.cloud = cloud;
             ann = cloud.Server.AddAccount(annMobile, "pw", "Ann");
             bob = cloud.Server.AddAccount(bobMobile, "pw", "Bob");
         }
