@@ -26,6 +26,7 @@ namespace EvroNix.Partner.View
         public PartnerViewModel()
         {
             EditGroupNameCommand = new HCommand(EditGroupNameCommandExecute);
+            AddGroupCommand = new HCommand(AddGroupCommandExecute);
             RemarkCommand = new HCommand(RemarkCommandExecute);
             MoveCommand = new HCommand(MoveCommandExecute);
             DeleteCommand = new HCommand(DeleteCommandExecute);
@@ -71,15 +72,21 @@ namespace EvroNix.Partner.View
         public string SelectedGroupId { get; set; }
 
         /// <summary>
-        /// 有未读的验证消息
+        /// 有未读的验证消息（主界面的“新的验证”随之显示或隐藏）
         /// </summary>
         public bool HasUnread
         {
             get { return _HasUnread; }
-            set { _HasUnread = value; RaisePropertyChanged(); }
+            set
+            {
+                _HasUnread = value;
+                RaisePropertyChanged();
+                MessageEventBus.Instance.Publish(MessageTokens.UnreadMsg, this, new MessageEventArgs { EventType = "Verify", Argument = value });
+            }
         }
 
         public ICommand EditGroupNameCommand { get; }
+        public ICommand AddGroupCommand { get; }
         public ICommand RemarkCommand { get; }
         public ICommand MoveCommand { get; }
         public ICommand DeleteCommand { get; }
@@ -183,6 +190,23 @@ namespace EvroNix.Partner.View
             else
             {
                 group.GroupName = group.SavedName;
+            }
+        }
+
+        /// <summary>
+        /// 新建分组，建好后进入改名
+        /// </summary>
+        private async void AddGroupCommandExecute(object obj)
+        {
+            string groupId = null;
+            if (await RunAsync(() => (groupId = PartnerDataManage.Instance.AddGroup()) != null, "新建分组失败"))
+            {
+                LoadFriends();
+                var group = GroupList.FirstOrDefault(g => g.ID == groupId);
+                if (group != null)
+                {
+                    group.IsEdit = true;
+                }
             }
         }
 
