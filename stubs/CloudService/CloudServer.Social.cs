@@ -133,6 +133,8 @@ namespace CloudService
                         CreateTime = Now(), IsPopuped = false,
                         messageDto = new { Msg = account.NickName + " 请求添加你为伙伴", FromAccountId = account.Id, ToAccountId = friendId, GroupId = groupId, ActionType = 1, ActionState = 0 }
                     }));
+                    // The requested account's heartbeat sees its friends changed and syncs them, which shows the request.
+                    other.FriendTime = Now();
                     return Ok(true);
                 case "friend/agreefriend":
                 case "friend/refusefriend":

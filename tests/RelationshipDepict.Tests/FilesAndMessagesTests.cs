@@ -3,10 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EvroNix.AttachFileManage;
+using EvroNix.DataSynchronization;
 using EvroNix.Messages;
 using EvroNix.Partner;
+using EvroNix.UserManage;
+using EvroNix.UserManage.View;
+using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.WebApiClient;
+using Miverio.IA.WebApiClient.Model;
 using Xunit;
 
 namespace RelationshipDepict.Tests
@@ -28,12 +34,8 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
-        public void AFriendRequestRaisesTheDesktopAlertOnceWhenTheRequestedClientSyncsItsFriends()
+        public void AFriendRequestRaisesTheDesktopAlertOnceWithTheRequestedClientsHeartbeat()
         {
-            var manage = PartnerDataManage.Instance;
-            Cloud.SignIn(annMobile, "pw");
-            manage.InitData();
-            Assert.True(manage.AddFriend(bob));
             var alerts = new List<MessageAlertShowDataModel>();
             var unread = new List<object>();
             MessageEventHandler onAlert = (s, e) => { if (e.Argument is MessageAlertShowDataModel m) alerts.Add(m); };
@@ -42,20 +44,35 @@ namespace RelationshipDepict.Tests
             MessageEventBus.Instance.Subscribe(MessageTokens.UnreadMsg, onUnread);
             try
             {
-                // The requested client signs in: the sign-in reaction syncs its friends.
-                Cloud.SignIn(bobMobile, "pw");
-                manage.InitData();
+                // Bob signs in in the login dialog; his heartbeat runs.
+                if (File.Exists(FileAndFolderConstants.UserDataPath))
+                {
+                    File.Delete(FileAndFolderConstants.UserDataPath);
+                }
+                SynchManage.HeartBeatInterval = TimeSpan.FromSeconds(1);
+                UserAccountManager.Instance.Init();
+                new UserLoginViewModel().LoginExecute(new UserLoginDto { Mobile = bobMobile, Password = "pw" });
+                Assert.True(SystemContext.IsLogined);
+
+                // Ann's client asks Bob to be her partner.
+                UserToken annToken = null;
+                WebApiClient.PasswordLogin(annMobile, "pw", (t, e) => annToken = t);
+                var headers = new Dictionary<string, string> { { "Authorization", AuthenticationHeader.CreateAuthenticationHeader(annToken.AccessToken) } };
+                Assert.True(WebApiClient.Post<bool>(WebApiUrl.AddFriend, null, new AddFriendDto { FriendId = bob }, headers));
+
+                Assert.True(Cloud.Eventually(() => unread.Count > 0));
                 var alert = Assert.Single(alerts);
                 Assert.Equal((ann, bob, 1, 0), (alert.FromAccountID, alert.ToAccountID, alert.DataState, alert.ActionState));
                 Assert.Contains("Ann", alert.Msg);
                 Assert.Equal(new object[] { true }, unread);
 
-                // A later sync does not show the same request again.
-                manage.InitData();
+                // Later beats do not show the same request again.
+                System.Threading.Thread.Sleep(3 * SynchManage.HeartBeatInterval);
                 Assert.Single(alerts);
             }
             finally
             {
+                SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
                 MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
                 MessageEventBus.Instance.UnSubscribe(MessageTokens.UnreadMsg, onUnread);
             }
