@@ -75,11 +75,15 @@ namespace EvroNix.UserManage.View
             wechatClient?.Dispose();
             string mainWebSite = ApplicationSettingsFactory.GetApplicationSettings().MainWebSite;
             wechatClient = new WechatLoinSignalRClient(mainWebSite + WebApiUrl.privilegeSingalRAddress, wechatSign, "WechatLogin");
-            wechatClient.PostServiceAddAccount(wechatSign);
         }
 
         private void WechatStateChanged(WechatLoinSignalRStatue state, object arg, Exception error)
         {
+            // The key is handed over once the connection stands (it is started, and after each reconnect).
+            if (state == WechatLoinSignalRStatue.ConnectSuccess)
+            {
+                wechatClient?.PostServiceAddAccount(wechatSign);
+            }
             if (state == WechatLoinSignalRStatue.WechatLogin && arg is string key && !string.IsNullOrEmpty(key))
             {
                 ViewModelBase.InvokeOnUIThread(() => LoginActForWeChat?.Invoke(key));
