@@ -1,5 +1,10 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using BrainMap.DependencyViewModel;
+using EvroNix.DataSynchronization;
+using EvroNix.Web.Contract;
+using RelationshipDepict.ReadOnly;
 
 namespace RelationshipDepict.ThinkingMap
 {
@@ -21,6 +26,17 @@ namespace RelationshipDepict.ThinkingMap
         private void Highlight_MoreClick()
         {
             stylePanel.BringIntoView();
+        }
+
+        /// <summary>
+        /// 按住拖动伙伴：以“人员”格式拖到图上，落在节点上时加为协作者
+        /// </summary>
+        private void Partners_PreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed && (e.OriginalSource as FrameworkElement)?.DataContext is SyncUserModel user)
+            {
+                DragDrop.DoDragDrop((DependencyObject)sender, DropData.Create(new ParnerModel { SyncUser = user, Role = (int)TargetAuthorityEnum.Editer }, DragFormat.人员), DragDropEffects.Copy);
+            }
         }
 
         public void Dispose()

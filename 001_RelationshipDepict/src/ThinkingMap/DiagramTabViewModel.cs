@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using BrainMap.DependencyViewModel;
+using EvroNix.DataSynchronization;
 using EvroNix.Windows;
 using Miverio.IA.Client.Auth;
 using Miverio.IA.Client.Common;
@@ -46,6 +48,9 @@ namespace RelationshipDepict.ThinkingMap
 
         /// <summary>样式栏：点选风格应用到选中的节点（没有选中时整张图）</summary>
         public R_StylePanelViewModel StylePanel { get; }
+
+        /// <summary>伙伴：拖到节点上即加为该目标的协作者</summary>
+        public List<SyncUserModel> Partners => SynchManage.Instance.GetSyncDatas<SyncUserModel>(null).Where(t => t.SyncId != SystemContext.User?.UserID).ToList();
 
         /// <summary>选中的第一个节点（事项、时间面板的数据上下文）</summary>
         public OrgTeamViewModel SelectedNode { get; private set; }
