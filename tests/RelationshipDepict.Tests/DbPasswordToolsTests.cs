@@ -11,8 +11,14 @@ namespace RelationshipDepict.Tests
     /// 003 sets BrainMap.db's password in the current folder, 002 removes it: each run as the built program.
     /// The files are read back through SQLite3 Multiple Ciphers, the library both programs load.
     /// </summary>
-    public class DbPasswordToolsTests
+    public class DbPasswordToolsTests : IDisposable
     {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "dbtool-" + Guid.NewGuid().ToString("N"));
+
+        public DbPasswordToolsTests() => Directory.CreateDirectory(folder);
+
+        public void Dispose() => Directory.Delete(folder, true);
+
         [DllImport("sqlite3mc")] private static extern int sqlite3_open(byte[] file, out IntPtr db);
         [DllImport("sqlite3mc")] private static extern int sqlite3_key(IntPtr db, byte[] key, int length);
         [DllImport("sqlite3mc")] private static extern int sqlite3_exec(IntPtr db, byte[] sql, IntPtr callback, IntPtr arg, IntPtr error);
@@ -57,17 +63,9 @@ namespace RelationshipDepict.Tests
             }
         }
 
-        private static string NewFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "dbtool-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
         [Fact]
         public void EncryptingToolLeavesAFileThatOpensOnlyWithItsPassword()
         {
-            string folder = NewFolder();
             string file = Path.Combine(folder, "BrainMap.db");
             Assert.Equal(0, Exec(file, null, "create table t(a); insert into t values(1);"));
 
@@ -81,7 +79,6 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void DecryptingToolLeavesAPlainFile()
         {
-            string folder = NewFolder();
             string file = Path.Combine(folder, "BrainMap.db");
             Assert.Equal(0, Exec(file, "YOUR_PASSWORD", "create table t(a); insert into t values(1);"));
             Assert.False(IsPlain(file));
