@@ -516,18 +516,18 @@ namespace RelationshipDepict.View
         /// <param name="obj"></param>
         private void SendLogInfoCommandExecute(object obj)
         {
-            // Sending runs on a background task, so the command returns at once. The success
-            // message is published only if SendInfoLog returns without throwing.
+            // Sending runs on a background task, so the command returns at once. The message tells
+            // whether the cloud took the log.
             Task.Factory.StartNew(() =>
             {
                 try
                 {
 
-                    RealationLog.SendInfoLog("发送日志");
+                    bool sent = RealationLog.SendInfoLog("发送日志");
                     MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent, new LightMessageArgs
                     {
-                        Message = "发送成功",
-                        MessageImage = MessageImages.Success
+                        Message = sent ? "发送成功" : "发送失败",
+                        MessageImage = sent ? MessageImages.Success : MessageImages.Error
                     }, new MessageEventArgs());
                 }
                 catch (Exception ex)
