@@ -141,9 +141,16 @@ namespace EvroNix.Partner.View
             HasUnread = unread;
         }
 
+        /// <summary>
+        /// 好友同步后：伙伴与验证消息（新的伙伴请求）都重新显示
+        /// </summary>
         private void DataChanged()
         {
-            InvokeOnUIThread(LoadFriends);
+            InvokeOnUIThread(() =>
+            {
+                LoadFriends();
+                LoadVerifyMessages();
+            });
         }
 
         /// <summary>
