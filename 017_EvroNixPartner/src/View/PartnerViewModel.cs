@@ -100,9 +100,8 @@ namespace EvroNix.Partner.View
         public override void Initialized()
         {
             base.Initialized();
-            // 读本地库；读完经 DataChanged 显示
+            // 读本地库；读完经 DataChanged 显示伙伴与验证消息
             PartnerDataManage.Instance.LoadLocal();
-            LoadVerifyMessages();
         }
 
         /// <summary>
