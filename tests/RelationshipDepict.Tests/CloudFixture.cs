@@ -2,7 +2,12 @@ using System;
 using System.IO;
 using System.Threading;
 using CloudService;
+using EvroNix.DataSynchronization;
+using EvroNix.UserManage;
+using EvroNix.UserManage.View;
+using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.WebApiClient.Model;
 using RelationshipDepict.Interface;
@@ -45,6 +50,21 @@ namespace RelationshipDepict.Tests
             SystemContext.User.Data["LoginToken"] = token;
             ((IUser)LocalData.Service).SetLoginUserInfo(token.UserId);
             return token;
+        }
+
+        /// <summary>
+        /// A first start with no stored session (the heartbeat every second here), then a sign-in in
+        /// the login dialog, which hands LoginExecute what the user typed.
+        /// </summary>
+        public static void FirstStartAndSignIn(string mobile, string password)
+        {
+            if (File.Exists(FileAndFolderConstants.UserDataPath))
+            {
+                File.Delete(FileAndFolderConstants.UserDataPath);
+            }
+            SynchManage.HeartBeatInterval = TimeSpan.FromSeconds(1);
+            UserAccountManager.Instance.Init();
+            new UserLoginViewModel().LoginExecute(new UserLoginDto { Mobile = mobile, Password = password });
         }
 
         public static string NewMobile() => "139" + Random.Shared.Next(10000000, 99999999);

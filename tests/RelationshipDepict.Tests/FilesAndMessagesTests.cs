@@ -6,11 +6,8 @@ using EvroNix.AttachFileManage;
 using EvroNix.DataSynchronization;
 using EvroNix.Messages;
 using EvroNix.Partner;
-using EvroNix.UserManage;
-using EvroNix.UserManage.View;
 using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
-using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.WebApiClient.Model;
 using Xunit;
@@ -45,13 +42,7 @@ namespace RelationshipDepict.Tests
             try
             {
                 // Bob signs in in the login dialog; his heartbeat runs.
-                if (File.Exists(FileAndFolderConstants.UserDataPath))
-                {
-                    File.Delete(FileAndFolderConstants.UserDataPath);
-                }
-                SynchManage.HeartBeatInterval = TimeSpan.FromSeconds(1);
-                UserAccountManager.Instance.Init();
-                new UserLoginViewModel().LoginExecute(new UserLoginDto { Mobile = bobMobile, Password = "pw" });
+                Cloud.FirstStartAndSignIn(bobMobile, "pw");
                 Assert.True(SystemContext.IsLogined);
 
                 // Ann's client asks Bob to be her partner.

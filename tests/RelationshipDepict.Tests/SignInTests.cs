@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using EvroNix.DataSynchronization;
@@ -8,7 +7,6 @@ using EvroNix.UserManage;
 using EvroNix.UserManage.View;
 using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
-using Miverio.IA.Infrastructure.Core;
 using Xunit;
 
 namespace RelationshipDepict.Tests
@@ -33,14 +31,7 @@ namespace RelationshipDepict.Tests
             me = cloud.Server.AddAccount(mobile, "pw", "Dai");
             ann = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Ann");
             cloud.Server.AddFriend(me, ann);
-            // The first start: no stored session, then the user signs in in the login dialog.
-            if (File.Exists(FileAndFolderConstants.UserDataPath))
-            {
-                File.Delete(FileAndFolderConstants.UserDataPath);
-            }
-            SynchManage.HeartBeatInterval = TimeSpan.FromSeconds(1);
-            UserAccountManager.Instance.Init();
-            new UserLoginViewModel().LoginExecute(new UserLoginDto { Mobile = mobile, Password = "pw" });
+            Cloud.FirstStartAndSignIn(mobile, "pw");
         }
 
         /// <summary>
