@@ -91,6 +91,11 @@ namespace RelationshipDepict.ReadOnly
         /// </summary>
         public DelegateCommand DragEnterCommand { get; set; }
 
+        /// <summary>
+        /// 就地编辑结束、主题文字有改动时：参数为节点内容与新文字
+        /// </summary>
+        public Action<TextInfoModel, string> RenameItem { get; set; }
+
         #endregion
 
         #region 平台属性相关

@@ -68,13 +68,17 @@ namespace RelationshipDepict.ReadOnly
         }
 
         /// <summary>
-        /// 焦点离开节点时结束就地编辑
+        /// 焦点离开节点时结束就地编辑；文字有改动时交给编辑器改名（一步撤销）
         /// </summary>
         protected override void OnIsKeyboardFocusWithinChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnIsKeyboardFocusWithinChanged(e);
             if (!(bool)e.NewValue && Content is OrgTeamViewModel node && node.IsInEditMode)
             {
+                if (editor != null && node.Content is TextInfoModel txt && editor.Text != txt.SubjectText)
+                {
+                    (FindDiagram() as OrgChartDiagram)?.Source?.RenameItem?.Invoke(txt, editor.Text);
+                }
                 node.IsInEditMode = false;
             }
         }

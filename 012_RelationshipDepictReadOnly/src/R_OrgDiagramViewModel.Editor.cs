@@ -187,17 +187,22 @@ namespace RelationshipDepict.ReadOnly
             {
                 if (para is R_UpdateSnergyNameViewModel vm)
                 {
-                    vm.ConfirmComplated = name =>
-                    {
-                        string old = txt.SubjectText;
-                        GetUndoRedoService.ExecuteCommand(new UndoableDelegateCommand(UpdateItem, r => txt.SubjectText = name, u => txt.SubjectText = old));
-                        if (txt.HasSchedule)
-                        {
-                            PushScheduleChanged(txt, ScheduleOperateEnum.UpdateScheduleName);
-                        }
-                    };
+                    vm.ConfirmComplated = name => RenameNode(txt, name);
                 }
             }, txt.SubjectText);
+        }
+
+        /// <summary>
+        /// 改主题文字（重命名面板确定、就地编辑结束时）：作为一步撤销写回，有日程时推送日程的新名称
+        /// </summary>
+        private void RenameNode(TextInfoModel txt, string name)
+        {
+            string old = txt.SubjectText;
+            GetUndoRedoService.ExecuteCommand(new UndoableDelegateCommand(UpdateItem, r => txt.SubjectText = name, u => txt.SubjectText = old));
+            if (txt.HasSchedule)
+            {
+                PushScheduleChanged(txt, ScheduleOperateEnum.UpdateScheduleName);
+            }
         }
 
         /// <summary>
@@ -227,6 +232,7 @@ namespace RelationshipDepict.ReadOnly
             DiagramSource.DropCommand = new DelegateCommand(DropCommandExecute);
             DiagramSource.DragOverCommand = new DelegateCommand(DragOverCommandExecute);
             DiagramSource.DragEnterCommand = new DelegateCommand(DragEnterCommandExecute);
+            DiagramSource.RenameItem = RenameNode;
             DiagramSource.LoadedCompleted += OnDiagramAttached;
             DiagramSource.PropertyChanged += (s, e) =>
             {
