@@ -164,6 +164,8 @@ namespace Telerik.Windows.Controls
             var canvas = new FrameworkElementFactory(typeof(Canvas));
             canvas.AddHandler(LoadedEvent, new RoutedEventHandler((s, e) => { itemsHost = (Panel)s; UpdateView(); }));
             ItemsPanel = new ItemsPanelTemplate(canvas);
+            // A background makes the empty surface hit-testable, so clicks, DragOver and Drop beside the shapes reach the diagram.
+            Background = Brushes.Transparent;
             ClipToBounds = true;
             ServiceLocator = new ServiceLocator();
             ServiceLocator.Register<IToolService>(new ToolService(this, ServiceLocator));
