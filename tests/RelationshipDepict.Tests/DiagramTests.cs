@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Miverio.IA.Infrastructure.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using RelationshipDepict.ReadOnly;
+using RelationshipDepict.View;
 using Telerik.Windows.Diagrams.Core;
 using Xunit;
 
@@ -130,6 +133,25 @@ namespace RelationshipDepict.Tests
             Assert.Equal((newParent, newChild), ((string)pastedLink["Content"]["dto"]["SourceId"], (string)pastedLink["Content"]["dto"]["TargetId"]));
             // A second paste of the same copy gets yet other ids.
             Assert.NotEqual(newParent, (string)JArray.Parse(JsonConvert.DeserializeObject<CopyData>(copied.GetPasteCopyDateStr()).NodeData)[0]["Id"]);
+        }
+
+        /// <summary>
+        /// The system template that ships in the program's Template folder, listed as the template
+        /// center lists it and read as TemplateApplyCommandexecute reads it (GetTemplateDateStr, then
+        /// DiagramInfo, whose WPF types are read here as JSON): one central topic whose appearance
+        /// and font carry the colours the apply moves into their H* copies.
+        /// </summary>
+        [Fact]
+        public void TheShippedTemplateGivesACentralTopicWithItsStyles()
+        {
+            var load = typeof(TemplateCenterViewModel).GetMethod("LoadTemplates", BindingFlags.NonPublic | BindingFlags.Static);
+            var template = Assert.Single((List<TemplateModel>)load.Invoke(null, new object[] { FileAndFolderConstants.LocalApplicationSystemTemplatePath, true }));
+            var node = Assert.Single(JObject.Parse(template.DiagramData.GetTemplateDateStr())["Nodes"]);
+            Assert.Equal("中心主题", (string)node["Content"]["dto"]["SubjectText"]);
+            foreach (string color in new[] { "AppearanceStyle.IconBackground", "AppearanceStyle.IconStroke", "FontStyle.Background", "FontStyle.Foreground" })
+            {
+                Assert.NotNull((string)node.SelectToken(color));
+            }
         }
 
         /// <summary>
