@@ -11,5 +11,13 @@ namespace EvroNix.Schedules
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// 选定优先级即收起优先级弹框
+        /// </summary>
+        private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            popupPriority.IsOpen = false;
+        }
     }
 }

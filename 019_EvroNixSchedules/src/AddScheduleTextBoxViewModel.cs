@@ -59,6 +59,11 @@ namespace EvroNix.Schedules
         /// </summary>
         private static Dictionary<string, IconModel> PriorityIconDic = new Dictionary<string, IconModel>();
 
+        /// <summary>
+        /// 优先级弹框列出的优先级
+        /// </summary>
+        public List<IconModel> PriorityIcons => PriorityIconDic.Values.ToList();
+
         private string schedulePriorityKey;
         /// <summary>
         /// Setting a key that is not in PriorityIconDic leaves the previous icon on the schedule

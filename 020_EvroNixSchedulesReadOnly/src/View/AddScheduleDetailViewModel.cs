@@ -517,9 +517,10 @@ namespace EvroNix.Schedules.ReadOnly.View
 
 
         /// <summary>
-        /// The priority icons the priority combo offers (group "优先级" of the cached flag icons).
+        /// The priority icons the priority combo offers (group "优先级" of the cached flag icons); the
+        /// priority chosen in the quick-add box stands in for the icon with its key, so the combo shows it.
         /// </summary>
-        public List<IconModel> PriorityIcons => this.IconAllList.Where(x => x.Group == "优先级").ToList();
+        public List<IconModel> PriorityIcons => this.IconAllList.Where(x => x.Group == "优先级").Select(x => x.Key == this.IconPriority?.Key ? this.IconPriority : x).ToList();
 
         public IconModel IconPriority
         {
