@@ -75,5 +75,16 @@ namespace EvroNix.Schedules.ReadOnly.View
 				});
 			}
 		}
+
+		/// <summary>
+		/// 用户在下拉里选了进度（随状态切换带过来的不算）：交给 SchedulePercentageChangedCommand
+		/// </summary>
+		private void Percentage_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (((Control)sender).IsKeyboardFocusWithin)
+			{
+				(DataContext as ScheduleDetailViewModel)?.SchedulePercentageChangedCommand?.Execute(sender);
+			}
+		}
 	}
 }
