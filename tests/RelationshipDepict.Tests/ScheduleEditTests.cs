@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using EvroNix.DataSynchronization;
+using EvroNix.Partner;
 using EvroNix.Quartz;
+using EvroNix.Schedules.ReadOnly.Model;
 using EvroNix.UserManage;
 using EvroNix.UserManage.Model;
 using Miverio.IA.Client.Common;
@@ -70,6 +73,38 @@ namespace RelationshipDepict.Tests
             JObject cloudCopy = cloud.Server.FindSchedule(created.Id);
             Assert.Equal(("周报（改）", "周五前"), ((string)cloudCopy["Name"], (string)cloudCopy["Describe"]));
             Assert.True(LocalData.Service.GetScheduleDtoByScheduleId(created.Id).IsDeleted);
+        }
+
+        /// <summary>
+        /// The quick-add box's participant picker (its view models hold WPF types, so their calls are
+        /// made as they make them): the picker's ScheduleAppoint lists the partners, Bob checked beside
+        /// Ann; SelectPersonCommand takes its NewParticipants, CreateScheduleCommand pushes the schedule.
+        /// </summary>
+        [Fact]
+        public void ParticipantsChosenInThePickerReachTheCloudWithTheSchedule()
+        {
+            string mobile = Cloud.NewMobile();
+            string me = cloud.Server.AddAccount(mobile, "pw", "Ann");
+            string bob = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Bob");
+            cloud.Server.AddFriend(me, bob);
+            Cloud.SignIn(mobile, "pw");
+            PartnerDataManage.Instance.InitData();
+            SynchManage.Instance.Init();
+            var schedule = new ScheduleModel { Name = "评审" };
+            schedule.Participants.Add(new SyncScheduleParticipant { UserId = me, UserRoleType = 20, Creator = me, CreateTime = DateTime.Now });
+
+            var appoint = new ScheduleAppoint(schedule.Participants);
+            appoint.Users.Single(u => u.User.SyncId == bob).IsChecked = true;
+            schedule.Participants = new ObservableCollection<SyncScheduleParticipant>(appoint.Ok().NewParticipants.Where(a => a.SyncId != "-999"));
+            ScheduleDto dto = schedule.GetScheduleDto();
+            dto.Participants = new List<ScheduleParticipantDto>(schedule.Participants.Select(a => a.GetDto()));
+            dto.State = 1;
+            dto.Creator = me;
+            dto.CreateTime = DateTime.Now;
+            ScheduleManage.PushScheduleChanged(dto, ScheduleOperateEnum.创建事项);
+
+            Assert.True(Cloud.Eventually(() => cloud.Server.FindSchedule(dto.Id) != null));
+            Assert.Equal(new[] { me, bob }, cloud.Server.FindSchedule(dto.Id)["ScheduleParticipants"].Select(p => (string)p["AccountId"]));
         }
 
         [Fact]
