@@ -14,7 +14,7 @@ namespace RelationshipDepict.Tests
     /// <summary>
     /// Sign-in through the login dialog's view model (what UserClientLoginView's button hands it), from
     /// a first start with no stored session, and sign-out as the tool bar raises it (UserViewModel, whose
-    /// command is WPF-bound, raises LoginOut).
+    /// command is WPF-bound, raises LoginOut); a refused password is told on the login form.
     /// </summary>
     [Collection("SystemContext.User")]
     public class SignInTests : IClassFixture<Cloud>, IDisposable
@@ -81,6 +81,22 @@ namespace RelationshipDepict.Tests
             cloud.Server.AddFriend(me, cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Eve"));
             Thread.Sleep(3 * SynchManage.HeartBeatInterval);
             Assert.Equal(synced, SynchManage.Instance.UserSnycDateTime);
+        }
+
+        [Fact]
+        public void AWrongPasswordIsToldOnTheLoginFormAndLeavesTheUserSignedOut()
+        {
+            // Signed out as the tool bar signs out.
+            SystemContext.IsLogined = false;
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
+            SystemContext.User = new AppUserInfo();
+
+            var login = new UserLoginViewModel();
+            login.LoginExecute(new UserLoginDto { Mobile = mobile, Password = "wrong" });
+
+            Assert.False(SystemContext.IsLogined);
+            Assert.Null(SystemContext.User.UserID);
+            Assert.Equal("账号或密码错误", login.Message);
         }
     }
 

@@ -55,6 +55,8 @@ namespace EvroNix.UserManage.View
             string mobile = txtMobile.Text.Trim();
             if (string.IsNullOrEmpty(mobile) || string.IsNullOrEmpty(txtPassword.Password))
             {
+                // SetCurrentValue keeps txtMessage bound to the view model's Message.
+                txtMessage.SetCurrentValue(TextBlock.TextProperty, "请填写手机号和密码");
                 return;
             }
             LoginAct?.Invoke(new UserLoginDto() { Mobile = mobile, Password = txtPassword.Password });

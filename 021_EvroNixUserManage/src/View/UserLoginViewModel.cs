@@ -1,5 +1,6 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
+using Miverio.IA.Infrastructure.Core.Exceptions;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.WebApiClient.Model;
 using Newtonsoft.Json;
@@ -33,6 +34,16 @@ namespace EvroNix.UserManage.View
         }
 
         public UserRegisterView RegisterView;
+
+        private string _Message;
+        /// <summary>
+        /// 登录页上给用户看的提示（如账号或密码错误）
+        /// </summary>
+        public string Message
+        {
+            get { return _Message; }
+            set { _Message = value; OnPropertyChanged(nameof(Message)); }
+        }
 
         public UserLoginViewModel()
         {
@@ -131,11 +142,20 @@ namespace EvroNix.UserManage.View
             {
                 return;
             }
-            Login(obj);
+            this.Message = null;
+            try
+            {
+                Login(obj);
+            }
+            catch (MiverioException ex)
+            {
+                // A refused sign-in (账号或密码错误) comes as a message for the user, shown on the
+                // login form, which stays open for another try.
+                this.Message = ex.Message;
+            }
 
-            // The tracking event is published as soon as Login returns. Login handles its own
-            // errors inside the callback, so the event is recorded whether or not the sign-in
-            // succeeds.
+            // The tracking event is published as soon as Login returns, so the event is recorded
+            // whether or not the sign-in succeeds.
             MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs()
             {
                 Argument = new HCommandTracking() { ModuleType = "系统登录", EventOpera = "登录", OperaType = "用户登录" }
