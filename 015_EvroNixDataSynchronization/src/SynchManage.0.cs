@@ -316,7 +316,7 @@ namespace EvroNix.DataSynchronization
         #region 心跳
         /// <summary>
         /// 一次心跳：取云端各类数据的变更时间，比已拉取到的新的就拉取（好友、人员在线与资料、版本、授权、事项），
-        /// 并提示新版本。上一次心跳未完时跳过。
+        /// 并提示须强制升级的新版本（可选的新版本由工具栏的版本提示给出）。上一次心跳未完时跳过。
         /// </summary>
         public void HeartBeat()
         {
@@ -413,7 +413,8 @@ namespace EvroNix.DataSynchronization
         {
             Version installed = SystemContext.Product?.InstalledVersion;
             if (info == null || installed == null || info.NewestVersion == notifiedVersion
-                || !Version.TryParse(info.NewestVersion, out Version newest) || newest <= installed)
+                || !Version.TryParse(info.NewestVersion, out Version newest) || newest <= installed
+                || !Version.TryParse(info.ForceVersion, out Version force) || installed > force)
             {
                 VersionUpdateEvent.Set();
                 return;

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
 using EvroNix.DataSynchronization;
+using EvroNix.DataSynchronization.Model;
 using EvroNix.Partner;
 using EvroNix.UserManage;
 using EvroNix.UserManage.View;
@@ -14,7 +16,8 @@ namespace RelationshipDepict.Tests
     /// <summary>
     /// Sign-in through the login dialog's view model (what UserClientLoginView's button hands it), from
     /// a first start with no stored session, and sign-out as the tool bar raises it (UserViewModel, whose
-    /// command is WPF-bound, raises LoginOut); a refused password is told on the login form.
+    /// command is WPF-bound, raises LoginOut); a refused password is told on the login form;
+    /// the heartbeat's upgrade prompt comes only for a forced release.
     /// </summary>
     [Collection("SystemContext.User")]
     public class SignInTests : IClassFixture<Cloud>, IDisposable
@@ -97,6 +100,34 @@ namespace RelationshipDepict.Tests
             Assert.False(SystemContext.IsLogined);
             Assert.Null(SystemContext.User.UserID);
             Assert.Equal("账号或密码错误", login.Message);
+        }
+
+        /// <summary>
+        /// The cloud's release as the stand-in publishes it when started with --release (and --force).
+        /// </summary>
+        [Fact]
+        public void TheHeartbeatAsksForAnUpgradeOnlyForAForcedRelease()
+        {
+            Assert.True(Cloud.Eventually(HeartbeatRan));
+            SystemContext.Product.InstalledVersion = new Version(1, 0, 0, 0);
+            object Release(string version, bool force) => new { version, updateTime = "2026-12-01", url = cloud.Server.BrainWebSite + "/files/setup", fileName = "setup.exe", updateContent = "新增模板中心", isforceUpdate = force };
+            var upgrades = new ConcurrentQueue<string>();
+            MessageEventHandler handler = (s, e) => upgrades.Enqueue(((UpgradeInfoModel)e.Argument).VerUpgrade);
+            MessageEventBus.Instance.Subscribe(MessageTokens.AppUpgrade, handler);
+            try
+            {
+                cloud.Server.NewestClientVersion = Release("9.1.0.0", false);
+                Thread.Sleep(3 * SynchManage.HeartBeatInterval);
+                Assert.Empty(upgrades);
+
+                cloud.Server.NewestClientVersion = Release("9.2.0.0", true);
+                Assert.True(Cloud.Eventually(() => upgrades.Contains("9.2.0.0")));
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.AppUpgrade, handler);
+                cloud.Server.NewestClientVersion = null;
+            }
         }
     }
 
