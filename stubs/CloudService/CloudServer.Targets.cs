@@ -77,13 +77,21 @@ namespace CloudService
                     return Ok(new { IsSuccess = true, ModifyTime = added, Participant = new { personId = accountId, authority = target.Participants[accountId], IsSendTo = false } });
                 case "brainauthority/authortitydelete":
                     accountId = (string)json["AccountId"];
-                    if (role == 0 || !(manages || accountId == account.Id) || accountId == target.Creator || !target.Participants.ContainsKey(accountId ?? string.Empty))
+                    if (role == 0 || !(manages || accountId == account.Id) || accountId == target.Creator && accountId != account.Id || !target.Participants.ContainsKey(accountId ?? string.Empty))
                     {
                         return Ok(new { IsSuccess = false, Msg = "没有移除该参与人的权限" });
                     }
                     int removedRole = target.Participants[accountId];
-                    target.Participants.Remove(accountId);
-                    target.Former.Add(accountId);
+                    if (accountId == target.Creator)
+                    {
+                        // The creator removing themselves deletes the target, and with it everyone's part in it.
+                        target.Deleted = true;
+                    }
+                    else
+                    {
+                        target.Participants.Remove(accountId);
+                        target.Former.Add(accountId);
+                    }
                     return Ok(new
                     {
                         IsSuccess = true, IsSelfAuthorityDelete = accountId == account.Id, ModifyTime = Touch(target, true),

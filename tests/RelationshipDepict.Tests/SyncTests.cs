@@ -17,7 +17,8 @@ namespace RelationshipDepict.Tests
 {
     /// <summary>
     /// SynchManage between the cloud stand-in and the temporary BrainMap.db: the schedule upload
-    /// queue, the heartbeat's schedule, friend and version downloads, and a lost network. (Applying a downloaded
+    /// queue, the heartbeat's schedule, friend and version downloads,
+    /// the creator's delete of a shared chart, and a lost network. (Applying a downloaded
     /// version, SyncRelease, builds a desktop alert whose avatar is a WPF ImageSource: not run here.)
     /// </summary>
     [Collection("SystemContext.User")]
@@ -91,6 +92,23 @@ namespace RelationshipDepict.Tests
 
             // The heartbeat finds the version and records its download before fetching it (applying it is WPF-bound).
             Assert.True(Cloud.Eventually(() => local.GetDeadLineDownloadData(0, DateTime.Now).Any(d => d.ObjectKey == version + "_" + target && d.UserId == me)));
+        }
+
+        /// <summary>
+        /// The chart library's 删除 of a shared chart that the user created: its first step, removing the user on the cloud, deletes the chart there.
+        /// </summary>
+        [Fact]
+        public void CreatorsDeleteOfASharedChartDeletesItForTheOthers()
+        {
+            string bobMobile = Cloud.NewMobile(), bob = cloud.Server.AddAccount(bobMobile, "pw", "Bob"), target = LocalData.NewId();
+            cloud.Server.PublishVersion(me, target, "团队目标", LocalData.NewId(), "v1", System.Text.Encoding.UTF8.GetBytes("{}"), bob);
+
+            Assert.True(SynchManage.Instance.AuthortityDelete(target, me).IsSuccess);
+
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
+            Cloud.SignIn(bobMobile, "pw");
+            JudgeResultDto deleted = SynchManage.Instance.IsTargetDelete(target);
+            Assert.Equal((true, "该目标已被创建者删除"), (deleted.IsSuccess, deleted.Msg));
         }
 
         [Fact]
