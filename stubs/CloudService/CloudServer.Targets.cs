@@ -73,7 +73,7 @@ namespace CloudService
                     target.Participants[accountId] = (int)json["AuthorityType"];
                     target.Former.Remove(accountId);
                     DateTime added = Touch(target, true);
-                    accounts[accountId].VersionTime = added;
+                    accounts[accountId].VersionTime = target.Joined[accountId] = added;
                     return Ok(new { IsSuccess = true, ModifyTime = added, Participant = new { personId = accountId, authority = target.Participants[accountId], IsSendTo = false } });
                 case "brainauthority/authortitydelete":
                     accountId = (string)json["AccountId"];
@@ -157,7 +157,7 @@ namespace CloudService
                     {
                         target.Participants[account.Id] = (int)invite["Role"];
                         target.Former.Remove(account.Id);
-                        account.VersionTime = Touch(target, true);
+                        account.VersionTime = target.Joined[account.Id] = Touch(target, true);
                     }
                     return Ok(new { IsSuccess = true, Msg = string.Empty, InviteInfoData = invite });
 

@@ -17,7 +17,7 @@ namespace RelationshipDepict.Tests
 {
     /// <summary>
     /// SynchManage between the cloud stand-in and the temporary BrainMap.db: the schedule upload
-    /// queue, the heartbeat's schedule, friend and version downloads,
+    /// queue, the heartbeat's schedule, friend and version downloads (a chart joined by invite code included),
     /// the creator's delete of a shared chart, and a lost network. (Applying a downloaded
     /// version, SyncRelease, builds a desktop alert whose avatar is a WPF ImageSource: not run here.)
     /// </summary>
@@ -109,6 +109,32 @@ namespace RelationshipDepict.Tests
             Cloud.SignIn(bobMobile, "pw");
             JudgeResultDto deleted = SynchManage.Instance.IsTargetDelete(target);
             Assert.Equal((true, "该目标已被创建者删除"), (deleted.IsSuccess, deleted.Msg));
+        }
+
+        /// <summary>
+        /// Ann makes an invite code for a chart she published before the chart she shares with me; the join
+        /// dialog hands me the code once my heartbeat took that later chart.
+        /// </summary>
+        [Fact]
+        public void ChartJoinedByInviteCodeIsTakenForDownloadWithTheNextHeartbeat()
+        {
+            string annMobile = Cloud.NewMobile(), ann = cloud.Server.AddAccount(annMobile, "pw", "Ann");
+            string joined = LocalData.NewId(), joinedVersion = LocalData.NewId();
+            byte[] content = System.Text.Encoding.UTF8.GetBytes("{}");
+            cloud.Server.PublishVersion(ann, joined, "新目标", joinedVersion, "v1", content);
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
+            Cloud.SignIn(annMobile, "pw");
+            string code = SynchManage.Instance.GetNewInviteCode(joinedVersion, 30).InviteCode;
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
+            // The client sends its sync window to the second: the shared chart changes in a later second.
+            System.Threading.Thread.Sleep(1000);
+            cloud.Server.PublishVersion(ann, LocalData.NewId(), "团队目标", LocalData.NewId(), "v1", content, me);
+            new UserLoginViewModel().LoginExecute(new UserLoginDto { Mobile = mobile, Password = "pw" });
+            Assert.True(Cloud.Eventually(() => SynchManage.Instance.ReleaseSnycDateTime != null));
+
+            Assert.True(SynchManage.Instance.JoinBrainByInviteCode(code, me).IsSuccess);
+
+            Assert.True(Cloud.Eventually(() => local.GetDeadLineDownloadData(0, DateTime.Now).Any(d => d.ObjectKey == joinedVersion + "_" + joined && d.UserId == me)));
         }
 
         [Fact]
