@@ -595,8 +595,26 @@ namespace RelationshipDepict
 
         #region 获取档案列表方法
 
+        /// <summary>
+        /// The page model that holds the subscriptions below. Choosing 日程 or 伙伴 disposes the page
+        /// model, which keeps them, so the tab strip's "+" and opening a chart still work; the next
+        /// page model takes them over, with the view models of the charts already open. It stands
+        /// apart from this class's static fields, whose initialisers load WPF's image types.
+        /// </summary>
+        private static class Subscriber
+        {
+            public static BrainMapPageViewModel Page;
+        }
+
         private void Subscribe()
         {
+            if (Subscriber.Page != null)
+            {
+                Subscriber.Page.UnSubscribe();
+                ReadOnlyDiagramMainDic = Subscriber.Page.ReadOnlyDiagramMainDic;
+                DiagramMainDic = Subscriber.Page.DiagramMainDic;
+            }
+            Subscriber.Page = this;
             MessageEventBus.Instance.Subscribe(MessageTokens.RefreshSurveyArchiveListEvent, RefreshSurveyArchiveListEventHandler);
             MessageEventBus.Instance.Subscribe(MessageTokens.OpenSurveryArchive, OpenSurveryArchiveHandler);
             MessageEventBus.Instance.Subscribe(MessageTokens.OpenChart, OpenChartHandler);
@@ -604,12 +622,8 @@ namespace RelationshipDepict
             MessageEventBus.Instance.Subscribe(MessageTokens.RemoveTabItem, RemoveTabItemHandler);
         }
 
-        /// <summary>
-        /// NavigateTo makes a new page model on each visit and disposes the one it replaces
-        /// </summary>
-        protected override void Dispose(bool disposing)
+        private void UnSubscribe()
         {
-            base.Dispose(disposing);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.RefreshSurveyArchiveListEvent, RefreshSurveyArchiveListEventHandler);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.OpenSurveryArchive, OpenSurveryArchiveHandler);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.OpenChart, OpenChartHandler);
