@@ -75,31 +75,46 @@ namespace RelationshipDepict.Tests
         }
 
         /// <summary>
-        /// Each visit of the home page makes a new page model (ModelManager.RealUri, as Navigate does)
-        /// and disposes the one it replaces (NavigationService.AddPageNode). One click on the tab
-        /// bar's "+" (MainViewModel) then reaches the shown page alone. The page's own
-        /// AddSurveyArchiveCommand builds a WPF chart tab, so each page's command is counted instead.
+        /// Each visit of 脑力图 makes a new page model (ModelManager.RealUri, as Navigate does), and
+        /// choosing 日程 disposes it (NavigationService.AddPageNode). With 日程 showing after two such
+        /// visits, one click on the tab bar's "+" (MainViewModel) reaches the newest page model alone
+        /// (its AddSurveyArchiveCommand builds a WPF chart tab, so each page's command is counted),
+        /// and a version alert's 查看 (OpenChart, as MessageHelper publishes it) reaches OpenChart once:
+        /// the WPF tab it builds cannot load here, so the one error it shows names PresentationFramework.
         /// </summary>
         [Fact]
-        public void OnePlusMakesOneChartAfterTheHomePageWasVisitedTwice()
+        public void WithSchedulesShowingPlusMakesOneChartAndOpenChartOpensIt()
         {
             var types = new Dictionary<string, Type> { { nameof(BrainMapPageViewModel).ToLower(), typeof(BrainMapPageViewModel) } };
             var uri = new Uri("vta://" + nameof(BrainMapPageViewModel));
-            BrainMapPageViewModel Visit() => (BrainMapPageViewModel)ModelManager.CreateModelManager(types, uri).RealUri(uri, null, out _, out _);
-            var first = Visit();
-            var second = Visit();
-            first.Dispose();
+            BrainMapPageViewModel VisitAndChooseSchedules()
+            {
+                var page = (BrainMapPageViewModel)ModelManager.CreateModelManager(types, uri).RealUri(uri, null, out _, out _);
+                page.Dispose();
+                return page;
+            }
+            var first = VisitAndChooseSchedules();
+            var second = VisitAndChooseSchedules();
             CountingCommand firstAdds = new CountingCommand(), secondAdds = new CountingCommand();
             (first.AddSurveyArchiveCommand, second.AddSurveyArchiveCommand) = (firstAdds, secondAdds);
+            SystemContext.User = new AppUserInfo { UserID = LocalData.NewId() };
+            var chart = LocalData.Chart(SystemContext.User.UserID);
+            int thread = Environment.CurrentManagedThreadId;
+            var errors = new List<string>();
+            MessageEventHandler onError = (sender, args) => { if (Environment.CurrentManagedThreadId == thread) errors.Add(((Exception)args.Source).Message); };
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowError, onError);
             try
             {
                 Call<object>(RuntimeHelpers.GetUninitializedObject(typeof(MainViewModel)), "AddSurveyArchiveCommandExecute", new object[] { null });
+                MessageEventBus.Instance.Publish(MessageTokens.OpenChart, null, new MessageEventArgs { Argument = chart.DiagramId });
 
                 Assert.Equal((0, 1), (firstAdds.Count, secondAdds.Count));
+                Assert.Contains("PresentationFramework", Assert.Single(errors));
             }
             finally
             {
-                second.Dispose();
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowError, onError);
+                Call<object>(second, "UnSubscribe");
             }
         }
 
