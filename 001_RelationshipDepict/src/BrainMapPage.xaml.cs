@@ -20,10 +20,12 @@ namespace RelationshipDepict
 
         private void BrainMapPage_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Unhooked on the first change, so only the first DataContext is wired to
-            // DataSourceChanged. A later view model never gets the scroll reset or the panel
-            // opening.
-            this.DataContextChanged -= BrainMapPage_DataContextChanged;
+            // The view is kept while each visit of the home page brings a new view model: the
+            // one it replaces is unhooked, and the new one gets the scroll reset and the panel opening.
+            if (e.OldValue is BrainMapPageViewModel old)
+            {
+                old.DataSourceChanged -= Vm_DataSourceChanged;
+            }
 
             var vm = this.DataContext as BrainMapPageViewModel;
             if (vm != null)
