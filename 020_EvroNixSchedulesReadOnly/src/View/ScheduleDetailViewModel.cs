@@ -239,7 +239,7 @@ namespace EvroNix.Schedules.ReadOnly.View
         }
         private void ScheduleQuitCommandExecute(object obj)
         {
-            if (Participants.Count == 1)
+            if (IsOnlyOneUser)
             {
                 //当前事项只剩一人！
                 VTAMessageBox.ShowInfo("当前事项只剩一人，不能退出！", DialogInfoTypes.Hit);
