@@ -25,7 +25,7 @@ namespace EvroNix.Schedules.ReadOnly
         /// <summary>
         /// 优先级图标
         /// </summary>
-        static Dictionary<string, IconModel> PriorityIconDic;
+        internal static Dictionary<string, IconModel> PriorityIconDic;
         private string schedulePriorityKey;
         /// <summary>
         /// 计划中的优先级key

@@ -21,8 +21,6 @@ using RelationshipDepict.Interface;
 using EvroNix.Schedules.ReadOnly.Interface;
 using EvroNix.Web.Contract.Dto;
 using System.IO;
-using Miverio.IA.Infrastructure.Core.Cache;
-using Newtonsoft.Json;
 
 namespace EvroNix.Schedules.ReadOnly.View
 {
@@ -973,9 +971,9 @@ namespace EvroNix.Schedules.ReadOnly.View
         }
 
         /// <summary>
-        /// 优先级下拉的选项，与新建页相同（缓存的 FlagIcons 里 "优先级" 组）；当前优先级顶替同 Key 的那一项，下拉便选中它
+        /// 优先级下拉的选项，与新建时相同（快速新建读入的 "优先级" 图标）；当前优先级顶替同 Key 的那一项，下拉便选中它
         /// </summary>
-        public List<IconModel> PriorityIcons => JsonConvert.DeserializeObject<List<IconModel>>(DataCache.Get<string>("FlagIcons") ?? "[]").Where(x => x.Group == "优先级").Select(x => x.Key == IconPriority?.Key ? IconPriority : x).ToList();
+        public List<IconModel> PriorityIcons => AddScheduleTextBoxViewModel.PriorityIconDic.Values.Select(x => x.Key == IconPriority?.Key ? IconPriority : x).ToList();
 
         /// <summary>
         /// 优先级
