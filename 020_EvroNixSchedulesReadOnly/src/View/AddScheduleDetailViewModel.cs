@@ -53,6 +53,7 @@ namespace EvroNix.Schedules.ReadOnly.View
             SyncScheduleParticipant participant = new SyncScheduleParticipant
             {
                 UserId = SystemContext.User?.UserID,
+                DisplayName = this.Creator?.DisplayName,
                 ScheduleId = this.Id,
                 UserRoleType = 20,
                 Creator = SystemContext.User?.UserID,
@@ -72,6 +73,7 @@ namespace EvroNix.Schedules.ReadOnly.View
                 SyncScheduleParticipant participant = new SyncScheduleParticipant
                 {
                     UserId = item.UserId,
+                    DisplayName = (SynchManage.Instance.FindBySyncId(item.UserId) as SyncUserModel)?.DisplayName,
                     ScheduleId = this.Id,
                     UserRoleType = 20,
                     Creator = SystemContext.User?.UserID,
