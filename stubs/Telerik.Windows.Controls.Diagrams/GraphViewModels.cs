@@ -6,19 +6,12 @@ using Telerik.Windows.Controls;
 
 namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
 {
-    /// <summary>A diagram node: position, size, selection, visibility, content.</summary>
-    public class NodeViewModelBase : ViewModelBase
+    /// <summary>What nodes and links share: selection, visibility, content.</summary>
+    public class ItemViewModelBase : ViewModelBase
     {
-        private Point position;
         private bool isSelected;
         private Visibility visibility = Visibility.Visible;
         private object content;
-
-        public Point Position
-        {
-            get { return position; }
-            set { position = value; OnPropertyChanged(nameof(Position)); }
-        }
 
         public bool IsSelected
         {
@@ -39,6 +32,18 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
         }
     }
 
+    /// <summary>A diagram node: position, selection, visibility, content.</summary>
+    public class NodeViewModelBase : ItemViewModelBase
+    {
+        private Point position;
+
+        public Point Position
+        {
+            get { return position; }
+            set { position = value; OnPropertyChanged(nameof(Position)); }
+        }
+    }
+
     /// <summary>A node with child nodes.</summary>
     public class HierarchicalNodeViewModel : NodeViewModelBase
     {
@@ -53,13 +58,10 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
     }
 
     /// <summary>A link between two nodes.</summary>
-    public class LinkViewModelBase<T> : ViewModelBase, ILinkViewModel where T : NodeViewModelBase
+    public class LinkViewModelBase<T> : ItemViewModelBase, ILinkViewModel where T : NodeViewModelBase
     {
         private T source;
         private T target;
-        private bool isSelected;
-        private Visibility visibility = Visibility.Visible;
-        private object content;
 
         public LinkViewModelBase()
         {
@@ -81,24 +83,6 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
         {
             get { return target; }
             set { target = value; OnPropertyChanged(nameof(Target)); }
-        }
-
-        public bool IsSelected
-        {
-            get { return isSelected; }
-            set { isSelected = value; OnPropertyChanged(nameof(IsSelected)); }
-        }
-
-        public Visibility Visibility
-        {
-            get { return visibility; }
-            set { visibility = value; OnPropertyChanged(nameof(Visibility)); }
-        }
-
-        public object Content
-        {
-            get { return content; }
-            set { content = value; OnPropertyChanged(nameof(Content)); }
         }
 
         object ILinkViewModel.Source => Source;

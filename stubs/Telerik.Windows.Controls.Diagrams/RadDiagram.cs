@@ -37,8 +37,8 @@ namespace Telerik.Windows.Controls
                 var position = (Point)e.NewValue;
                 Canvas.SetLeft((UIElement)d, position.X);
                 Canvas.SetTop((UIElement)d, position.Y);
-                // Lines follow their shapes.
-                foreach (var connection in (ItemsControl.ItemsControlFromItemContainer(d) as RadDiagram)?.Connections.OfType<UIElement>() ?? Enumerable.Empty<UIElement>())
+                // The shape's lines follow it.
+                foreach (var connection in (ItemsControl.ItemsControlFromItemContainer(d) as RadDiagram)?.Connections.Where(c => c.Source == d || c.Target == d).OfType<UIElement>() ?? Enumerable.Empty<UIElement>())
                     connection.InvalidateVisual();
             }));
         public Point Position
@@ -133,7 +133,7 @@ namespace Telerik.Windows.Controls
             drawingContext.DrawLine(new Pen(IsSelected ? Brushes.DodgerBlue : Brushes.Gray, 1.5), StartPoint, EndPoint);
         }
 
-        private static Point Center(Rect rect) => new Point(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+        private static Point Center(Rect rect) => new Point(rect.CenterX(), rect.CenterY());
 
         /// <summary>Where the line from the rectangle's centre towards a point leaves the rectangle.</summary>
         private static Point Edge(Rect rect, Point toward)
@@ -205,12 +205,12 @@ namespace Telerik.Windows.Controls
             get { return SelectedItems.FirstOrDefault(); }
             set
             {
-                foreach (var item in shapes.Concat<IDiagramItem>(connections))
+                foreach (var item in this.DiagramItems())
                     item.IsSelected = value != null && (item.Content == value || item == value);
             }
         }
         public IEnumerable<object> SelectedItems =>
-            shapes.Concat<IDiagramItem>(connections).Where(i => i.IsSelected).Select(i => i.Content ?? i);
+            this.DiagramItems().Where(i => i.IsSelected).Select(i => i.Content ?? i);
 
         public event EventHandler GraphSourceChanged;
         public event SelectionChangedEventHandler SelectionChanged;
@@ -255,17 +255,21 @@ namespace Telerik.Windows.Controls
             var source = (IGraphSource)graphSource;
             var nodes = source.Items.Cast<object>().ToList();
             var links = source.Links.Cast<ILinkViewModel>().ToList();
-            foreach (var connection in connections.Where(c => !links.Contains(c.Content)).ToList())
+            // Sets, so that one change to a large graph is not a list search per item.
+            var nodeSet = new HashSet<object>(nodes);
+            var linkSet = new HashSet<object>(links);
+            foreach (var connection in connections.Where(c => !linkSet.Contains(c.Content)).ToList())
             {
                 connections.Remove(connection);
                 Items.Remove(connection);
             }
-            foreach (var shape in shapes.Where(s => !nodes.Contains(s.Content)).ToList())
+            foreach (var shape in shapes.Where(s => !nodeSet.Contains(s.Content)).ToList())
             {
                 shapes.Remove(shape);
                 Items.Remove(shape);
             }
-            foreach (var node in nodes.Where(n => !shapes.Any(s => s.Content == n)).ToList())
+            var shown = new HashSet<object>(shapes.Select(s => s.Content), ReferenceEqualityComparer.Instance);
+            foreach (var node in nodes.Where(n => !shown.Contains(n)).ToList())
             {
                 IShape shape;
                 if (!containers.TryGetValue(node, out shape))
@@ -281,13 +285,18 @@ namespace Telerik.Windows.Controls
                 shapes.Add(shape);
                 Items.Add(shape);
             }
-            foreach (var link in links.Where(l => !connections.Any(c => c.Content == l)))
+            var byContent = new Dictionary<object, IShape>(ReferenceEqualityComparer.Instance);
+            foreach (var shape in shapes)
+                byContent.TryAdd(shape.Content, shape);
+            var drawn = new HashSet<object>(connections.Select(c => c.Content), ReferenceEqualityComparer.Instance);
+            foreach (var link in links)
             {
+                if (!drawn.Add(link)) continue;
                 var connection = new RadDiagramConnection
                 {
                     Content = link,
-                    Source = shapes.FirstOrDefault(s => s.Content == link.Source),
-                    Target = shapes.FirstOrDefault(s => s.Content == link.Target)
+                    Source = link.Source == null ? null : byContent.GetValueOrDefault(link.Source),
+                    Target = link.Target == null ? null : byContent.GetValueOrDefault(link.Target)
                 };
                 connections.Add(connection);
                 Items.Add(connection);
@@ -306,7 +315,7 @@ namespace Telerik.Windows.Controls
             deselecting = true;
             try
             {
-                foreach (var item in shapes.Concat<IDiagramItem>(connections))
+                foreach (var item in this.DiagramItems())
                     item.IsSelected = false;
             }
             finally
@@ -441,7 +450,7 @@ namespace Telerik.Windows.Controls
 
         public object ContainerFromItem(object item)
         {
-            return diagram.Shapes.Cast<IDiagramItem>().Concat(diagram.Connections).FirstOrDefault(c => c == item || c.Content == item);
+            return diagram.DiagramItems().FirstOrDefault(c => c == item || c.Content == item);
         }
     }
 }
