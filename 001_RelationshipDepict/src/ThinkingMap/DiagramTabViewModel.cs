@@ -61,9 +61,6 @@ namespace RelationshipDepict.ThinkingMap
         /// <summary>目标 Id（附件列表按它列出目标的附件）</summary>
         public string MasterId { get; private set; }
 
-        /// <summary>当前用户在该目标中的角色</summary>
-        public CurrentRole Role { get; private set; }
-
         /// <summary>目标已绑定用户（协同）</summary>
         public bool HasBindUser
         {
@@ -89,8 +86,6 @@ namespace RelationshipDepict.ThinkingMap
             OnPropertyChanged(nameof(MasterId));
             ClientFuncAuth.Instance.SetCurrentMasterId(masterId);
             ClientFuncAuth.Instance.UpdateCurrentRole(masterId);
-            Role = ClientFuncAuth.Instance.GetRole(masterId);
-            OnPropertyChanged(nameof(Role));
         }
 
         /// <summary>
