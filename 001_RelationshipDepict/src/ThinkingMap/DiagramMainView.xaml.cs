@@ -39,14 +39,6 @@ namespace RelationshipDepict.ThinkingMap
             }
         }
 
-        /// <summary>
-        /// 时间选择在 Loaded 时读节点的时间；事项页开着时换选节点，按新节点重新读
-        /// </summary>
-        private void TimePicker_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
-        {
-            ((FrameworkElement)sender).RaiseEvent(new RoutedEventArgs(LoadedEvent));
-        }
-
         public void Dispose()
         {
             DiagramMainViewModel.IsDisposing = true;

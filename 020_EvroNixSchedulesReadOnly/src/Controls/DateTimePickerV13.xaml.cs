@@ -26,6 +26,8 @@ namespace EvroNix.Schedules.ReadOnly.Controls
         {
             InitializeComponent();
             Loaded += HDateTimePicker_Loaded;
+            // A picker that stays shown while its item changes (the chart's 事项 tab) reads the new item.
+            DataContextChanged += (s, e) => { if (IsLoaded) HDateTimePicker_Loaded(s, null); };
         }
 
 
