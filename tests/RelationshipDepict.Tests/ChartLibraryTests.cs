@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Xml;
@@ -24,20 +23,6 @@ namespace RelationshipDepict.Tests
     [Collection("SystemContext.User")]
     public class ChartLibraryTests
     {
-        private static T Call<T>(object target, string method, params object[] args)
-        {
-            try
-            {
-                return (T)target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
-            }
-            catch (TargetInvocationException ex)
-            {
-                throw ex.InnerException;
-            }
-        }
-
-        private static BrainMapPageViewModel NewPage() => (BrainMapPageViewModel)RuntimeHelpers.GetUninitializedObject(typeof(BrainMapPageViewModel));
-
         /// <summary>
         /// Roles as 012 gives partners (TargetAuthorityEnum) and sync stores them; the chart opened as
         /// OpenArchiveCommand opens it (GetLatelyOpenChartDto, IsAuthority); OpenChart puts
@@ -57,7 +42,7 @@ namespace RelationshipDepict.Tests
                 });
                 var open = RelationshipDepictProxy.Instance.GetLatelyOpenChartDto(RelationshipDepictProxy.Instance.GetMasterChartId(chart.Id));
                 var args = new object[] { open, null };
-                Assert.True(Call<bool>(NewPage(), "IsAuthority", args));
+                Assert.True(ClientTests.Call<bool>(ClientTests.NewPage(), "IsAuthority", args));
                 return (SynergyRoleType)args[1];
             }
             SystemContext.User = new AppUserInfo { UserID = user };
@@ -105,7 +90,7 @@ namespace RelationshipDepict.Tests
             MessageEventBus.Instance.Subscribe(MessageTokens.ShowError, onError);
             try
             {
-                Call<object>(RuntimeHelpers.GetUninitializedObject(typeof(MainViewModel)), "AddSurveyArchiveCommandExecute", new object[] { null });
+                ClientTests.Call<object>(RuntimeHelpers.GetUninitializedObject(typeof(MainViewModel)), "AddSurveyArchiveCommandExecute", new object[] { null });
                 MessageEventBus.Instance.Publish(MessageTokens.OpenChart, null, new MessageEventArgs { Argument = chart.DiagramId });
 
                 Assert.Equal((0, 1), (firstAdds.Count, secondAdds.Count));
@@ -114,7 +99,7 @@ namespace RelationshipDepict.Tests
             finally
             {
                 MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowError, onError);
-                Call<object>(second, "UnSubscribe");
+                ClientTests.Call<object>(second, "UnSubscribe");
             }
         }
 
@@ -126,7 +111,7 @@ namespace RelationshipDepict.Tests
         {
             var rows = new XMindFactory(XMindTests.MakeXMind(@"[{""id"":""s"",""title"":""Sheet"",""rootTopic"":{""id"":""r"",""title"":""Central""}}]")).XMindData();
 
-            var xml = Call<XmlDocument>(NewPage(), "GetXMindXml", rows);
+            var xml = ClientTests.Call<XmlDocument>(ClientTests.NewPage(), "GetXMindXml", rows);
 
             Assert.Equal("Central", xml.DocumentElement.GetAttribute("Name"));
             Assert.Equal(new[] { "Central" }, xml.SelectNodes("//Node").Cast<XmlElement>().Select(n => n.GetAttribute("Text")));

@@ -39,7 +39,10 @@ namespace RelationshipDepict.Tests
 
         private static string PageConstant(string name) => (string)Page.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
 
-        private static T Call<T>(object target, string method, params object[] args)
+        /// <summary>
+        /// Calls a non-public instance method, rethrowing what it throws.
+        /// </summary>
+        internal static T Call<T>(object target, string method, params object[] args)
         {
             try
             {
@@ -51,20 +54,12 @@ namespace RelationshipDepict.Tests
             }
         }
 
-        private static BrainMapPageViewModel NewPage() => (BrainMapPageViewModel)RuntimeHelpers.GetUninitializedObject(Page);
+        /// <summary>
+        /// The chart library's view model made without its constructor (which needs WPF).
+        /// </summary>
+        internal static BrainMapPageViewModel NewPage() => (BrainMapPageViewModel)RuntimeHelpers.GetUninitializedObject(Page);
 
         private static string TempFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rd-client-" + Guid.NewGuid().ToString("N"))).FullName;
-
-        private ThinkingChartDto Chart(string userId, string name = "chart", int state = 0, string bindUser = null, bool hasSynergy = false)
-        {
-            var chart = new ThinkingChartDto
-            {
-                Id = LocalData.NewId(), DiagramId = LocalData.NewId(), Name = name, UserId = userId, State = state, BindUser = bindUser,
-                HasSynergy = hasSynergy, Createtime = DateTime.Now, Modifytime = DateTime.Now
-            };
-            service.AddChart(chart);
-            return chart;
-        }
 
         /// <summary>
         /// Export as ExportTask writes a .brain file (ExportInfo.json and the chart zipped with the
@@ -74,7 +69,7 @@ namespace RelationshipDepict.Tests
         public void ChartExportedToABrainFileAndImportedBackIsTheSameChart()
         {
             string key = PageConstant("FileCryptKey"), zipPassword = PageConstant("ZipPassword"), user = LocalData.NewId();
-            var chart = Chart(user, "旅行计划");
+            var chart = LocalData.Chart(user, name: "旅行计划");
             service.SaveChartData(new ThinkingChartDto { Id = chart.Id, DiagramData = "{\"Nodes\":[{\"Id\":\"n1\"}]}", Subject = "旅行计划", Modifytime = DateTime.Now, Thumbnail = new byte[] { 1, 2, 3 } });
             string work = TempFolder(), exportDir = Path.Combine(work, "ExportTempFiles"), brain = Path.Combine(work, "chart.brain");
             Directory.CreateDirectory(exportDir);
@@ -133,12 +128,12 @@ namespace RelationshipDepict.Tests
         public void ChartLibraryListsInProgressAndArchivedChartsForTheUserAndSearchesByName()
         {
             string user = LocalData.NewId(), other = LocalData.NewId();
-            var own = Chart(user, "Own plan", bindUser: user);
-            var unbound = Chart(user, "Loose 旅行");
-            var archived = Chart(user, "Done", state: 1, bindUser: user);
-            var shared = Chart(user, "Shared 旅行", bindUser: other, hasSynergy: true);
-            var notShared = Chart(user, "Foreign", bindUser: other, hasSynergy: true);
-            var archivedUnbound = Chart(user, "Old", state: 1);
+            var own = LocalData.Chart(user, name: "Own plan", bindUser: user);
+            var unbound = LocalData.Chart(user, name: "Loose 旅行");
+            var archived = LocalData.Chart(user, name: "Done", state: 1, bindUser: user);
+            var shared = LocalData.Chart(user, name: "Shared 旅行", bindUser: other, hasSynergy: true);
+            var notShared = LocalData.Chart(user, name: "Foreign", bindUser: other, hasSynergy: true);
+            var archivedUnbound = LocalData.Chart(user, name: "Old", state: 1);
             service.AddSynergyRole(new SynergyRoleDto { Id = LocalData.NewId(), MasterDiagramId = shared.DiagramId, SynergyUserId = user, Role = (int)SynergyRoleType.GeneralUser });
             var all = service.GetAllChartByUserId(user);
             var roles = service.GetSynergyRoleByUserId(user).Select(r => r.MasterDiagramId).Distinct().ToDictionary(t => t, t => t);
@@ -162,7 +157,7 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void EncryptedChartOpensOnlyWithItsPassword()
         {
-            var chart = Chart(LocalData.NewId());
+            var chart = LocalData.Chart(LocalData.NewId());
             Assert.True(((IThinkingMap)service).UpdatePassword(chart.Id, "abc123"));
             var check = new CheckPasswordViewModel();
             check.InitParm(new Dictionary<string, object> { { "type", "0" }, { "data", new TaskInfoModel { Id = chart.Id, Password = "abc123" } } });
@@ -193,7 +188,7 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void ChartPasswordIsSetWithSixToTwentyMatchingCharactersAndRemovedWithTheCurrentOne()
         {
-            var chart = Chart(LocalData.NewId());
+            var chart = LocalData.Chart(LocalData.NewId());
             string master = service.GetMasterChartId(chart.Id);
             var args = new Dictionary<string, object> { { "masterchartid", master } };
             var set = new EncryptionPasswordViewModel();
@@ -229,7 +224,7 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void PasswordResetNeedsTheSuperPasswordThenANewPasswordTypedTwice()
         {
-            var chart = Chart(LocalData.NewId());
+            var chart = LocalData.Chart(LocalData.NewId());
             ((IThinkingMap)service).UpdatePassword(chart.Id, "old-pass");
             ResetPasswordViewModel Reset(string super, string password, string password2)
             {
@@ -269,15 +264,14 @@ namespace RelationshipDepict.Tests
         {
             SystemContext.Product.InstalledVersion = new Version(1, 0, 0, 0);
             VersionInfoViewModel Check() => (VersionInfoViewModel)RuntimeHelpers.GetUninitializedObject(typeof(VersionInfoViewModel));
-            object Release(string version, bool force) => new { version, updateTime = "2026-12-01", url = cloud.Server.BrainWebSite + "/files/setup", fileName = "setup.exe", updateContent = "新增模板中心", isforceUpdate = force };
 
-            cloud.Server.NewestClientVersion = Release("1.2.0.0", true);
+            cloud.Server.NewestClientVersion = cloud.Release("1.2.0.0", true);
             var newer = Check();
             Assert.True(newer.CheckedUpdate().Result);
             Assert.Equal((VersionInfoViewModel.VesionState.Updated, "1.2.0.0"), (newer.State, newer.MaxVersion));
             Assert.Contains("新增模板中心", newer.UpdateInfoText);
 
-            cloud.Server.NewestClientVersion = Release("1.0.0.0", true);
+            cloud.Server.NewestClientVersion = cloud.Release("1.0.0.0", true);
             var same = Check();
             Assert.False(same.CheckedUpdate().Result);
             Assert.Equal((VersionInfoViewModel.VesionState.MaxVersion, "1.0.0.0"), (same.State, same.MaxVersion));

@@ -36,6 +36,11 @@ namespace RelationshipDepict.Tests
         public void Dispose() => Server.Dispose();
 
         /// <summary>
+        /// A client release as the stand-in publishes it (NewestClientVersion) when started with --release (and --force).
+        /// </summary>
+        public object Release(string version, bool force) => new { version, updateTime = "2026-12-01", url = Server.BrainWebSite + "/files/setup", fileName = "setup.exe", updateContent = "新增模板中心", isforceUpdate = force };
+
+        /// <summary>
         /// Password sign-in filling SystemContext.User as the login view model does.
         /// </summary>
         public static UserToken SignIn(string mobile, string password)

@@ -54,9 +54,13 @@ namespace RelationshipDepict.Tests
 
         public static string NewId() => Guid.NewGuid().ToString();
 
-        public static ThinkingChartDto Chart(string userId, string diagramId = null, string name = "chart")
+        public static ThinkingChartDto Chart(string userId, string diagramId = null, string name = "chart", int state = 0, string bindUser = null, bool hasSynergy = false)
         {
-            var chart = new ThinkingChartDto { Id = NewId(), DiagramId = diagramId ?? NewId(), Name = name, UserId = userId, Createtime = DateTime.Now, Modifytime = DateTime.Now };
+            var chart = new ThinkingChartDto
+            {
+                Id = NewId(), DiagramId = diagramId ?? NewId(), Name = name, UserId = userId, State = state, BindUser = bindUser,
+                HasSynergy = hasSynergy, Createtime = DateTime.Now, Modifytime = DateTime.Now
+            };
             Service.AddChart(chart);
             return chart;
         }

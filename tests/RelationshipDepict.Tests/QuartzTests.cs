@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using EvroNix.Quartz;
 using Miverio.IA.Client.Common;
 using Quartz;
@@ -30,24 +29,28 @@ namespace RelationshipDepict.Tests
             var stale = Remind(DateTime.Now.AddDays(-5));
             service.SynchRemindTimes(user, SystemContext.MachineCode, new List<string> { schedule.Id }, new List<RemindTimeDto> { due, later, stale });
             var alerts = new List<MessageRemindTimeModel>();
-            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, (sender, args) => { if (args.Argument is MessageRemindTimeModel m) alerts.Add(m); });
-
-            var scheduler = new StdSchedulerFactory().GetScheduler().Result;
-            IEnumerable<string> Pending() => scheduler.GetJobKeys(GroupMatcher<JobKey>.AnyGroup()).Result
-                .SelectMany(k => scheduler.GetTriggersOfJob(k).Result).Select(t => t.JobDataMap.GetString("remindTimeId")).ToList();
-            bool Reminded() => service.GetRemindTimeDataByLocalRId(user, SystemContext.MachineCode, due.Id).AlreadyReminded;
-
-            RemindTimeQuartzManager.Instance.ResumeSchedule();
-            for (int i = 0; i < 100 && !(Reminded() && Pending().SequenceEqual(new[] { later.Id })); i++)
+            MessageEventHandler onAlert = (sender, args) => { if (args.Argument is MessageRemindTimeModel m) alerts.Add(m); };
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
+            try
             {
-                Thread.Sleep(100);
-            }
+                var scheduler = new StdSchedulerFactory().GetScheduler().Result;
+                IEnumerable<string> Pending() => scheduler.GetJobKeys(GroupMatcher<JobKey>.AnyGroup()).Result
+                    .SelectMany(k => scheduler.GetTriggersOfJob(k).Result).Select(t => t.JobDataMap.GetString("remindTimeId")).ToList();
+                bool Reminded() => service.GetRemindTimeDataByLocalRId(user, SystemContext.MachineCode, due.Id).AlreadyReminded;
 
-            // The due reminder was alerted and marked; the later one waits; the stale one (five
-            // days back) was never scheduled.
-            Assert.True(Reminded());
-            Assert.Equal(("【review】已经开始", schedule.Id), (alerts.Single().Msg, alerts.Single().ScheduleId));
-            Assert.Equal(new[] { later.Id }, Pending());
+                RemindTimeQuartzManager.Instance.ResumeSchedule();
+                Cloud.Eventually(() => Reminded() && Pending().SequenceEqual(new[] { later.Id }));
+
+                // The due reminder was alerted and marked; the later one waits; the stale one (five
+                // days back) was never scheduled.
+                Assert.True(Reminded());
+                Assert.Equal(("【review】已经开始", schedule.Id), (alerts.Single().Msg, alerts.Single().ScheduleId));
+                Assert.Equal(new[] { later.Id }, Pending());
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
+            }
         }
     }
 }

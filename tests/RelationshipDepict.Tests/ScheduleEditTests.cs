@@ -21,20 +21,27 @@ namespace RelationshipDepict.Tests
     /// download, against the cloud stand-in and the temporary BrainMap.db.
     /// </summary>
     [Collection("SystemContext.User")]
-    public class ScheduleEditTests : IClassFixture<Cloud>
+    public class ScheduleEditTests : IClassFixture<Cloud>, IDisposable
     {
         private readonly Cloud cloud;
+        private readonly string mobile = Cloud.NewMobile();
+        private readonly string me;
         private readonly List<MessageRemindTimeModel> alerts = new List<MessageRemindTimeModel>();
+        private readonly MessageEventHandler onAlert;
 
         public ScheduleEditTests(Cloud cloud)
         {
             this.cloud = cloud;
+            me = cloud.Server.AddAccount(mobile, "pw", "Ann");
             SystemContext.MachineCode = LocalData.NewId();
-            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, (sender, args) =>
+            onAlert = (sender, args) =>
             {
                 if (args.Argument is MessageRemindTimeModel alert) lock (alerts) alerts.Add(alert);
-            });
+            };
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
         }
+
+        public void Dispose() => MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
 
         private MessageRemindTimeModel AlertFor(string scheduleId)
         {
@@ -51,8 +58,6 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void AScheduleEditedAndThenDeletedInItsDetailViewReachesTheCloud()
         {
-            string mobile = Cloud.NewMobile();
-            string me = cloud.Server.AddAccount(mobile, "pw", "Ann");
             Cloud.SignIn(mobile, "pw");
             SynchManage.Instance.Init();
             var created = new ScheduleDto { Id = LocalData.NewId(), Name = "周报", State = 1, Creator = me, CreateTime = DateTime.Now };
@@ -83,8 +88,6 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void ParticipantsChosenInThePickerReachTheCloudWithTheSchedule()
         {
-            string mobile = Cloud.NewMobile();
-            string me = cloud.Server.AddAccount(mobile, "pw", "Ann");
             string bob = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Bob");
             cloud.Server.AddFriend(me, bob);
             Cloud.SignIn(mobile, "pw");
@@ -110,8 +113,6 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void AReminderStoredBeforeTheStartFiresAfterTheSignIn()
         {
-            string mobile = Cloud.NewMobile();
-            string me = cloud.Server.AddAccount(mobile, "pw", "Ann");
             Cloud.SignIn(mobile, "pw");
             UserAccountManager.Instance.WriteData(new UserInfo { Login = SystemContext.User });
             var schedule = new ScheduleDto { Id = LocalData.NewId(), Name = "晨会", Creator = me };
@@ -131,8 +132,6 @@ namespace RelationshipDepict.Tests
         [Fact]
         public void ADownloadedReminderFires()
         {
-            string mobile = Cloud.NewMobile();
-            string me = cloud.Server.AddAccount(mobile, "pw", "Ann");
             string bob = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Bob");
             string localId = LocalData.NewId();
             cloud.Server.SaveSchedule(bob, JObject.FromObject(new

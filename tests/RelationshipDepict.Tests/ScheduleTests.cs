@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using EvroNix.DataSynchronization;
 using EvroNix.Schedules.ReadOnly;
 using EvroNix.Schedules.ReadOnly.Util;
@@ -29,20 +28,6 @@ namespace RelationshipDepict.Tests
             SynchManage.Instance.Init();
         }
 
-        private static T Eventually<T>(Func<T> read) where T : class
-        {
-            for (int i = 0; i < 100; i++)
-            {
-                var value = read();
-                if (value != null)
-                {
-                    return value;
-                }
-                Thread.Sleep(50);
-            }
-            return null;
-        }
-
         [Fact]
         public void AQuickCreatedScheduleLandsInTheLocalDatabaseAndTheUploadQueue()
         {
@@ -57,7 +42,8 @@ namespace RelationshipDepict.Tests
             Assert.Contains(SynchManage.Instance.ScheduleConsumeQueue, q => q.Schedule.Id == dto.Id && q.OperationEnum == ScheduleOperateEnum.创建事项);
             Assert.Contains(dto.Id, LocalData.Service.GetScheduleQueues(user).Single().ScheduleJson);
             Assert.Equal("周报", SynchManage.Instance.FindScheduleById(dto.Id).Name);
-            var stored = Eventually(() => LocalData.Service.GetScheduleDtoByScheduleId(dto.Id));
+            Assert.True(Cloud.Eventually(() => LocalData.Service.GetScheduleDtoByScheduleId(dto.Id) != null));
+            var stored = LocalData.Service.GetScheduleDtoByScheduleId(dto.Id);
             Assert.Equal(user, stored.Participants.Single().UserId);
         }
 
@@ -70,7 +56,8 @@ namespace RelationshipDepict.Tests
 
             Assert.False(string.IsNullOrEmpty(dto.Id));
             Assert.False(dto.IsRevertFromDeleted);
-            Assert.True(Eventually(() => LocalData.Service.GetScheduleDtoByScheduleId(dto.Id)).IsDeleted);
+            Assert.True(Cloud.Eventually(() => LocalData.Service.GetScheduleDtoByScheduleId(dto.Id) != null));
+            Assert.True(LocalData.Service.GetScheduleDtoByScheduleId(dto.Id).IsDeleted);
         }
 
         [Fact]

@@ -110,17 +110,16 @@ namespace RelationshipDepict.Tests
         {
             Assert.True(Cloud.Eventually(HeartbeatRan));
             SystemContext.Product.InstalledVersion = new Version(1, 0, 0, 0);
-            object Release(string version, bool force) => new { version, updateTime = "2026-12-01", url = cloud.Server.BrainWebSite + "/files/setup", fileName = "setup.exe", updateContent = "新增模板中心", isforceUpdate = force };
             var upgrades = new ConcurrentQueue<string>();
             MessageEventHandler handler = (s, e) => upgrades.Enqueue(((UpgradeInfoModel)e.Argument).VerUpgrade);
             MessageEventBus.Instance.Subscribe(MessageTokens.AppUpgrade, handler);
             try
             {
-                cloud.Server.NewestClientVersion = Release("9.1.0.0", false);
+                cloud.Server.NewestClientVersion = cloud.Release("9.1.0.0", false);
                 Thread.Sleep(3 * SynchManage.HeartBeatInterval);
                 Assert.Empty(upgrades);
 
-                cloud.Server.NewestClientVersion = Release("9.2.0.0", true);
+                cloud.Server.NewestClientVersion = cloud.Release("9.2.0.0", true);
                 Assert.True(Cloud.Eventually(() => upgrades.Contains("9.2.0.0")));
             }
             finally
