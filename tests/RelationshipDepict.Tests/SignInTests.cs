@@ -102,9 +102,6 @@ namespace RelationshipDepict.Tests
             Assert.Equal("账号或密码错误", login.Message);
         }
 
-        /// <summary>
-        /// The cloud's release as the stand-in publishes it when started with --release (and --force).
-        /// </summary>
         [Fact]
         public void TheHeartbeatAsksForAnUpgradeOnlyForAForcedRelease()
         {
