@@ -30,7 +30,7 @@ namespace RelationshipDepict.ReadOnly
         /// </summary>
         public void SetSingSeleced()
         {
-            RadDiagram diagram = FindDiagram();
+            RadDiagram diagram = this.ParentOfType<RadDiagram>();
             diagram?.DeselectAll();
             if (Content is OrgTeamViewModel node)
             {
@@ -77,7 +77,7 @@ namespace RelationshipDepict.ReadOnly
             {
                 if (editor != null && node.Content is TextInfoModel txt && editor.Text != txt.SubjectText)
                 {
-                    (FindDiagram() as OrgChartDiagram)?.Source?.RenameItem?.Invoke(txt, editor.Text);
+                    (this.ParentOfType<RadDiagram>() as OrgChartDiagram)?.Source?.RenameItem?.Invoke(txt, editor.Text);
                 }
                 node.IsInEditMode = false;
             }
@@ -111,21 +111,11 @@ namespace RelationshipDepict.ReadOnly
                 return;
             }
             dragStart = null;
-            List<OrgTeamViewModel> nodes = (FindDiagram() as OrgChartDiagram)?.Source?.SelectedItems.ToList();
+            List<OrgTeamViewModel> nodes = (this.ParentOfType<RadDiagram>() as OrgChartDiagram)?.Source?.SelectedItems.ToList();
             if (nodes != null && nodes.Contains(node))
             {
                 DragDrop.DoDragDrop(this, DropData.Create(nodes, DragFormat.节点), DragDropEffects.Move);
             }
-        }
-
-        private RadDiagram FindDiagram()
-        {
-            DependencyObject current = this;
-            while (current != null && !(current is RadDiagram))
-            {
-                current = (current is Visual ? VisualTreeHelper.GetParent(current) : null) ?? LogicalTreeHelper.GetParent(current);
-            }
-            return current as RadDiagram;
         }
     }
 
@@ -175,7 +165,7 @@ namespace RelationshipDepict.ReadOnly
         public void RefreshPosition()
         {
             OutlineViewModel outline = Content as OutlineViewModel;
-            OrgChartDiagram diagram = outline == null ? null : FindOrgChart();
+            OrgChartDiagram diagram = outline == null ? null : this.ParentOfType<OrgChartDiagram>();
             if (diagram?.Source == null)
             {
                 return;
@@ -214,16 +204,6 @@ namespace RelationshipDepict.ReadOnly
             }
             outline.Position = Position;
             HasRefreshPosition = true;
-        }
-
-        private OrgChartDiagram FindOrgChart()
-        {
-            DependencyObject current = this;
-            while (current != null && !(current is OrgChartDiagram))
-            {
-                current = (current is Visual ? VisualTreeHelper.GetParent(current) : null) ?? LogicalTreeHelper.GetParent(current);
-            }
-            return current as OrgChartDiagram;
         }
     }
 
