@@ -26,9 +26,8 @@ namespace RelationshipDepict.ReadOnly
             }
             set
             {
-                bool exists = items.ContainsKey(key);
                 items[key] = value;
-                OnChanged(exists ? NotifyCollectionChangedAction.Replace : NotifyCollectionChangedAction.Add);
+                OnChanged();
             }
         }
 
@@ -40,7 +39,7 @@ namespace RelationshipDepict.ReadOnly
         public void Add(TKey key, TValue value)
         {
             items.Add(key, value);
-            OnChanged(NotifyCollectionChangedAction.Add);
+            OnChanged();
         }
 
         public void Add(KeyValuePair<TKey, TValue> item)
@@ -54,7 +53,7 @@ namespace RelationshipDepict.ReadOnly
             {
                 return false;
             }
-            OnChanged(NotifyCollectionChangedAction.Reset);
+            OnChanged();
             return true;
         }
 
@@ -66,7 +65,7 @@ namespace RelationshipDepict.ReadOnly
         public void Clear()
         {
             items.Clear();
-            OnChanged(NotifyCollectionChangedAction.Reset);
+            OnChanged();
         }
 
         public bool ContainsKey(TKey key) => items.ContainsKey(key);
@@ -76,7 +75,7 @@ namespace RelationshipDepict.ReadOnly
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
 
-        private void OnChanged(NotifyCollectionChangedAction action)
+        private void OnChanged()
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Count)));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item[]"));
