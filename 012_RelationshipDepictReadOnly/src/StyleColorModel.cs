@@ -26,11 +26,5 @@ namespace RelationshipDepict.ReadOnly
         /// 是否着色
         /// </summary>
         public bool HasColor { get; set; } = true;
-
-        /// <summary>
-        /// 着色时的画刷，不着色时为透明
-        /// </summary>
-        [Newtonsoft.Json.JsonIgnore]
-        public Brush Brush => new SolidColorBrush(HasColor ? Color : Colors.Transparent);
     }
 }
