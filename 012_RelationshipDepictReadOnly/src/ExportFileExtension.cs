@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using EvroNix.Controls;
 
 namespace RelationshipDepict.ReadOnly
 {
@@ -22,11 +23,7 @@ namespace RelationshipDepict.ReadOnly
         {
             BitmapSource image = Render(diagram, isRelease, title, content, footer);
             BitmapEncoder encoder = CreateEncoder(Path.GetExtension(fileName));
-            encoder.Frames.Add(BitmapFrame.Create(image));
-            using (FileStream stream = File.Create(fileName))
-            {
-                encoder.Save(stream);
-            }
+            BitmapImageExtensions.BitmapSourceToImageFile(image, fileName, encoder);
         }
 
         public static void ExportPDF(FrameworkElement diagram, bool isRelease, string fileName, string title, string content, string footer)
