@@ -27,7 +27,6 @@ namespace RelationshipDepict.ReadOnly
     {
         private string _SubjectName;
         private bool _IsChanged;
-        private bool _IsBusy;
 
         /// <summary>
         /// 复制的数据（剪贴板不可用时也能粘贴）
@@ -95,12 +94,6 @@ namespace RelationshipDepict.ReadOnly
         {
             get { return _IsChanged; }
             set { _IsChanged = value; OnPropertyChanged("IsChanged"); }
-        }
-
-        public bool IsBusy
-        {
-            get { return _IsBusy; }
-            set { _IsBusy = value; OnPropertyChanged("IsBusy"); }
         }
 
         /// <summary>
@@ -627,9 +620,17 @@ namespace RelationshipDepict.ReadOnly
             }
         }
 
+        /// <summary>
+        /// 可删除的节点：允许删除、不是根节点、不是虚拟节点
+        /// </summary>
+        private static bool IsDeletable(OrgTeamViewModel t)
+        {
+            return t.CanDelete && t.Level != NodeLevelEnum.Root && !(t is VirtualModelNode);
+        }
+
         private bool CanDelete()
         {
-            return DiagramSource != null && DiagramSource.SelectedItems.Any(t => t.CanDelete && t.Level != NodeLevelEnum.Root && !(t is VirtualModelNode));
+            return DiagramSource != null && DiagramSource.SelectedItems.Any(IsDeletable);
         }
 
         /// <summary>
@@ -642,7 +643,7 @@ namespace RelationshipDepict.ReadOnly
             {
                 return;
             }
-            List<OrgTeamViewModel> selected = DiagramSource.SelectedItems.Where(t => t.CanDelete && t.Level != NodeLevelEnum.Root && !(t is VirtualModelNode)).ToList();
+            List<OrgTeamViewModel> selected = DiagramSource.SelectedItems.Where(IsDeletable).ToList();
             OrgTeamViewModel focus = selected.FirstOrDefault()?.ParentNode;
             List<OrgTeamViewModel> nodes = new List<OrgTeamViewModel>();
             foreach (var item in selected)
@@ -730,7 +731,7 @@ namespace RelationshipDepict.ReadOnly
             {
                 return;
             }
-            List<OrgTeamViewModel> nodes = DiagramSource.SelectedItems.Where(t => !(t is VirtualModelNode)).ToList();
+            List<OrgTeamViewModel> nodes = StyledNodes();
             HasSelect = nodes.Count > 0;
             StyleDataEnum = nodes.Any(t => t.Content is TextInfoModel) ? DataEnum.主题 : DataEnum.无;
             FontSource = Font.CreateCommon(nodes.Select(t => t.Styles[Constant.FontKey] as Font).Where(t => t != null).ToList());
