@@ -60,28 +60,11 @@ namespace EvroNix.DataSynchronization
         }
 
         /// <summary>
-        /// 以云端资料更新（资料、头像或在线状态）
+        /// 同步数据
         /// </summary>
         public void SyncData(ISyncDtoBase dtoBase)
         {
-            switch (dtoBase)
-            {
-                case FriendInfoDto info:
-                    Phone = info.Mobile;
-                    NikeName = info.NickName;
-                    ModifyTime = info.ModifyTime;
-                    if (!string.IsNullOrEmpty(info.AvatarOSSUrl))
-                    {
-                        AvatarUrl = info.AvatarOSSUrl;
-                    }
-                    break;
-                case FriendPicDto pic:
-                    SetPicValue(pic);
-                    break;
-                case BrainUserStateDto state:
-                    SetOnlineState(state.IsUserLogin);
-                    break;
-            }
+
         }
 
         public void SetPicValue(ISyncDtoBase dtoBase)
