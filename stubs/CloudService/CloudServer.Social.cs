@@ -103,13 +103,6 @@ namespace CloudService
                     return Ok(Ids(json, "accountIds").Where(accounts.ContainsKey).Select(id => UserInfo(accounts[id])));
                 case "friend/getfriendpicinfo":
                     return Ok(Ids(json, "accountIds").Where(pictures.ContainsKey).Select(id => new { AccountId = id, OssTag = PictureTag(id), OssUrl = BrainWebSite + "/pictures/" + id }));
-                case "heartbeat/getfriendsstate":
-                    return Ok(new
-                    {
-                        FriendModifyTime = account.FriendTime,
-                        BrainUserStateModelList = Ids(json, "accountIds").Where(accounts.ContainsKey)
-                            .Select(id => new { AccountId = id, IsUserLogin = online.ContainsValue(id), UserInfoModifyTime = accounts[id].ModifyTime })
-                    });
                 case "friend/searchfriend":
                     string key = Arg(request, body, "searchKey");
                     other = accounts.Values.FirstOrDefault(a => a.Mobile == key || a.Id == key);

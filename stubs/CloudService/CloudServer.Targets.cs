@@ -31,16 +31,6 @@ namespace CloudService
             bool manages = role == 10 || role == 20;
             switch (action)
             {
-                case "brainversionheartbeat/getversionstate":
-                    return Ok(new { VersionModifyTime = account.VersionTime, AuthorityModifyTime = account.AuthorityTime });
-                case "brainversion/getallversion":
-                    return Ok(new { VersionModifyTime = account.VersionTime, targetDatas = TargetsOf(account).Select(t => TargetData(t, account)) });
-                case "brainversionheartbeat/getversionread":
-                    return Ok(new { TargetDtos = ReadState(account, Ids(json, "targetIds")) });
-                case "brainversion/getversionreaddata":
-                    JObject read = ReadState(account, new List<string> { targetId }).SelectMany(t => t["Versions"].Children<JObject>())
-                        .FirstOrDefault(v => (string)v["VersionId"] == Arg(request, body, "VersionId"));
-                    return read == null ? Fail(400, "400", "版本不存在") : Ok(read);
                 case "brainversion/setversionread":
                     JObject version = TargetsOf(account).SelectMany(t => t.Versions).FirstOrDefault(v => (string)v["VersionId"] == Arg(request, body, "versionId"));
                     if (version == null)
@@ -222,20 +212,6 @@ namespace CloudService
         private JObject Invite(string code)
         {
             return invites.FirstOrDefault(i => (string)i["InviteCode"] == code && (DateTime)i["EndDateTime"] > DateTime.Now);
-        }
-
-        /// <summary>
-        /// BrainTargetReadDto of the account's targets among targetIds: who of the other participants has read each version.
-        /// </summary>
-        private List<JObject> ReadState(Account account, List<string> targetIds)
-        {
-            return TargetsOf(account).Where(t => targetIds.Contains(t.Id)).Select(t => new JObject { ["TargetId"] = t.Id, ["Versions"] = new JArray(t.Versions.Select(v =>
-            {
-                List<string> all = t.Participants.Keys.Where(id => id != (string)v["Creator"]).ToList();
-                List<string> readers = Ids(v, "ReadAccountIds").Where(all.Contains).ToList();
-                List<string> unread = all.Except(readers).ToList();
-                return JObject.FromObject(new { VersionId = (string)v["VersionId"], AllCount = all.Count, UnReadCount = unread.Count, AllAccountIds = all, UnReadAccountIds = unread, ReadAccountIds = readers });
-            })) }).ToList();
         }
     }
 }
