@@ -16,8 +16,6 @@ namespace CloudService
         /// BrainInviteResultDto.
         /// </summary>
         private readonly List<JObject> invites = new List<JObject>();
-        private readonly List<JObject> clientRecords = new List<JObject>();
-        private readonly List<JObject> feedbacks = new List<JObject>();
 
         /// <summary>
         /// The signed-in account's target, version-read, invite and schedule routes (controller/action); null: not one of them.
