@@ -58,10 +58,7 @@ namespace CloudService
                     {
                         return Ok(new { IsSuccess = false, Msg = "没有添加参与人的权限" });
                     }
-                    target.Participants[accountId] = (int)json["AuthorityType"];
-                    target.Former.Remove(accountId);
-                    DateTime added = Touch(target, true);
-                    accounts[accountId].VersionTime = target.Joined[accountId] = added;
+                    DateTime added = Join(target, accountId, (int)json["AuthorityType"]);
                     return Ok(new { IsSuccess = true, ModifyTime = added, Participant = new { personId = accountId, authority = target.Participants[accountId], IsSendTo = false } });
                 case "brainauthority/authortitydelete":
                     accountId = (string)json["AccountId"];
@@ -143,9 +140,7 @@ namespace CloudService
                     }
                     if (!target.Participants.ContainsKey(account.Id))
                     {
-                        target.Participants[account.Id] = (int)invite["Role"];
-                        target.Former.Remove(account.Id);
-                        account.VersionTime = target.Joined[account.Id] = Touch(target, true);
+                        Join(target, account.Id, (int)invite["Role"]);
                     }
                     return Ok(new { IsSuccess = true, Msg = string.Empty, InviteInfoData = invite });
 
@@ -205,6 +200,18 @@ namespace CloudService
                 target.ModifyTime = now;
             }
             return now;
+        }
+
+        /// <summary>
+        /// Puts the account on the target with the role (no longer a former participant); the time of the change.
+        /// </summary>
+        private DateTime Join(Target target, string accountId, int role)
+        {
+            target.Participants[accountId] = role;
+            target.Former.Remove(accountId);
+            DateTime joined = Touch(target, true);
+            accounts[accountId].VersionTime = target.Joined[accountId] = joined;
+            return joined;
         }
 
         private JObject Invite(string code)
