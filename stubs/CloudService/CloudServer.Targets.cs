@@ -16,8 +16,6 @@ namespace CloudService
         /// BrainInviteResultDto.
         /// </summary>
         private readonly List<JObject> invites = new List<JObject>();
-        private readonly List<JObject> clientRecords = new List<JObject>();
-        private readonly List<JObject> feedbacks = new List<JObject>();
 
         /// <summary>
         /// The signed-in account's target, version-read, invite and schedule routes (controller/action); null: not one of them.
@@ -31,16 +29,6 @@ namespace CloudService
             bool manages = role == 10 || role == 20;
             switch (action)
             {
-                case "brainversionheartbeat/getversionstate":
-                    return Ok(new { VersionModifyTime = account.VersionTime, AuthorityModifyTime = account.AuthorityTime });
-                case "brainversion/getallversion":
-                    return Ok(new { VersionModifyTime = account.VersionTime, targetDatas = TargetsOf(account).Select(t => TargetData(t, account)) });
-                case "brainversionheartbeat/getversionread":
-                    return Ok(new { TargetDtos = ReadState(account, Ids(json, "targetIds")) });
-                case "brainversion/getversionreaddata":
-                    JObject read = ReadState(account, new List<string> { targetId }).SelectMany(t => t["Versions"].Children<JObject>())
-                        .FirstOrDefault(v => (string)v["VersionId"] == Arg(request, body, "VersionId"));
-                    return read == null ? Fail(400, "400", "版本不存在") : Ok(read);
                 case "brainversion/setversionread":
                     JObject version = TargetsOf(account).SelectMany(t => t.Versions).FirstOrDefault(v => (string)v["VersionId"] == Arg(request, body, "versionId"));
                     if (version == null)
@@ -70,10 +58,7 @@ namespace CloudService
                     {
                         return Ok(new { IsSuccess = false, Msg = "没有添加参与人的权限" });
                     }
-                    target.Participants[accountId] = (int)json["AuthorityType"];
-                    target.Former.Remove(accountId);
-                    DateTime added = Touch(target, true);
-                    accounts[accountId].VersionTime = target.Joined[accountId] = added;
+                    DateTime added = Join(target, accountId, (int)json["AuthorityType"]);
                     return Ok(new { IsSuccess = true, ModifyTime = added, Participant = new { personId = accountId, authority = target.Participants[accountId], IsSendTo = false } });
                 case "brainauthority/authortitydelete":
                     accountId = (string)json["AccountId"];
@@ -155,9 +140,7 @@ namespace CloudService
                     }
                     if (!target.Participants.ContainsKey(account.Id))
                     {
-                        target.Participants[account.Id] = (int)invite["Role"];
-                        target.Former.Remove(account.Id);
-                        account.VersionTime = target.Joined[account.Id] = Touch(target, true);
+                        Join(target, account.Id, (int)invite["Role"]);
                     }
                     return Ok(new { IsSuccess = true, Msg = string.Empty, InviteInfoData = invite });
 
@@ -219,23 +202,21 @@ namespace CloudService
             return now;
         }
 
+        /// <summary>
+        /// Puts the account on the target with the role (no longer a former participant); the time of the change.
+        /// </summary>
+        private DateTime Join(Target target, string accountId, int role)
+        {
+            target.Participants[accountId] = role;
+            target.Former.Remove(accountId);
+            DateTime joined = Touch(target, true);
+            accounts[accountId].VersionTime = target.Joined[accountId] = joined;
+            return joined;
+        }
+
         private JObject Invite(string code)
         {
             return invites.FirstOrDefault(i => (string)i["InviteCode"] == code && (DateTime)i["EndDateTime"] > DateTime.Now);
-        }
-
-        /// <summary>
-        /// BrainTargetReadDto of the account's targets among targetIds: who of the other participants has read each version.
-        /// </summary>
-        private List<JObject> ReadState(Account account, List<string> targetIds)
-        {
-            return TargetsOf(account).Where(t => targetIds.Contains(t.Id)).Select(t => new JObject { ["TargetId"] = t.Id, ["Versions"] = new JArray(t.Versions.Select(v =>
-            {
-                List<string> all = t.Participants.Keys.Where(id => id != (string)v["Creator"]).ToList();
-                List<string> readers = Ids(v, "ReadAccountIds").Where(all.Contains).ToList();
-                List<string> unread = all.Except(readers).ToList();
-                return JObject.FromObject(new { VersionId = (string)v["VersionId"], AllCount = all.Count, UnReadCount = unread.Count, AllAccountIds = all, UnReadAccountIds = unread, ReadAccountIds = readers });
-            })) }).ToList();
         }
     }
 }
