@@ -276,28 +276,18 @@ namespace EvroNix.Quartz
             SystemContext.AppDataChangedEvent += SystemContext_AppDataChangedEvent;
         }
 
-        /// <summary>
-        /// Called before the auto sign-in: the reminders stored for the user are scheduled once the
-        /// user is signed in (each sign-in reloads them).
-        /// </summary>
         public async void PreLoad()
         {
-            SystemContext.AppDataChangedEvent -= PreLoadSignedIn;
-            SystemContext.AppDataChangedEvent += PreLoadSignedIn;
-        }
-
-        private void PreLoadSignedIn(UserStatueExecuteEnum obj)
-        {
-            if (obj == UserStatueExecuteEnum.Login)
-            {
-                Start();
-            }
         }
 
         private void SystemContext_AppDataChangedEvent(UserStatueExecuteEnum obj)
         {
             switch (obj)
             {
+                case UserStatueExecuteEnum.Login:
+                    // Each sign-in schedules the reminders stored for the user.
+                    Start();
+                    break;
                 case UserStatueExecuteEnum.RefreshData:
                     // Reading scheduler here builds it when it is still null, so the else branch
                     // is only taken if the factory returns null. IsNeedStart defers the start to
