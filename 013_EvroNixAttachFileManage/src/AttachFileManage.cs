@@ -4,12 +4,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Threading.Tasks;
+using EvroNix.DataSynchronization;
 using EvroNix.Web.Contract;
 using EvroNix.Web.Contract.Dto;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core;
+using Miverio.IA.Infrastructure.Core.Security;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.WebApiClient.Model;
 using RelationshipDepict.Dto;
@@ -136,21 +137,12 @@ namespace EvroNix.AttachFileManage
                 Extension = fileInfo.Extension,
                 FilePath = localFileName,
                 FileSize = fileInfo.Length,
-                MD5 = FileHash(MD5.Create(), localFileName),
-                SHA1 = FileHash(System.Security.Cryptography.SHA1.Create(), localFileName),
+                MD5 = Md5Helper.GetFileMd5Hash(localFileName),
+                SHA1 = HashCodeHelper.FileHashCode(localFileName, HashCodeHelper.HashType.SHA1),
                 CreateTime = DateTime.Now,
                 ShowTime = DateTime.Now,
                 CreateUserId = SystemContext.User?.UserID
             };
-        }
-
-        private static string FileHash(HashAlgorithm algorithm, string fileName)
-        {
-            using (algorithm)
-            using (var stream = File.OpenRead(fileName))
-            {
-                return Convert.ToHexString(algorithm.ComputeHash(stream)).ToLowerInvariant();
-            }
         }
 
         /// <summary>
@@ -234,7 +226,7 @@ namespace EvroNix.AttachFileManage
         /// </summary>
         public UploadFinishResultDto SetUploadFinish(BrainFileStorageDto dto)
         {
-            if (!IsSignedIn())
+            if (!SynchManage.IsSignedIn)
             {
                 return null;
             }
@@ -359,7 +351,7 @@ namespace EvroNix.AttachFileManage
         /// </summary>
         public bool DeleteFileFromCould(string masterDiagramId, string cloudFileId)
         {
-            if (string.IsNullOrEmpty(cloudFileId) || !IsSignedIn())
+            if (string.IsNullOrEmpty(cloudFileId) || !SynchManage.IsSignedIn)
             {
                 return false;
             }
@@ -368,7 +360,7 @@ namespace EvroNix.AttachFileManage
 
         public List<RecycleFileDto> GetTargetFileRecycleList(string masterDiagramId)
         {
-            if (!IsSignedIn())
+            if (!SynchManage.IsSignedIn)
             {
                 return new List<RecycleFileDto>();
             }
@@ -377,7 +369,7 @@ namespace EvroNix.AttachFileManage
 
         public bool ClearRecycleByRecycleIds(List<string> recycleIds)
         {
-            if (!IsSignedIn())
+            if (!SynchManage.IsSignedIn)
             {
                 return false;
             }
@@ -386,7 +378,7 @@ namespace EvroNix.AttachFileManage
 
         public bool RecoveryTargetFile(string masterDiagramId, sbyte objectType, List<string> recycleIds)
         {
-            if (!IsSignedIn())
+            if (!SynchManage.IsSignedIn)
             {
                 return false;
             }
@@ -402,15 +394,10 @@ namespace EvroNix.AttachFileManage
         }
         #endregion
 
-        private static bool IsSignedIn()
-        {
-            return SystemContext.User != null && !string.IsNullOrWhiteSpace(SystemContext.User.AccessToken);
-        }
-
         private static Dictionary<string, string> Headers()
         {
             var headers = new Dictionary<string, string>();
-            if (IsSignedIn())
+            if (SynchManage.IsSignedIn)
             {
                 headers.Add("Authorization", AuthenticationHeader.CreateAuthenticationHeader(SystemContext.User.AccessToken));
             }

@@ -86,7 +86,7 @@ namespace EvroNix.DataSynchronization
         private Timer heartBeatTimer;
         private string notifiedVersion;
 
-        private static bool IsSignedIn => SystemContext.User != null && !string.IsNullOrWhiteSpace(SystemContext.User.AccessToken);
+        public static bool IsSignedIn => SystemContext.User != null && !string.IsNullOrWhiteSpace(SystemContext.User.AccessToken);
 
         #region 启动、暂停、清理
         /// <summary>

@@ -46,8 +46,6 @@ namespace EvroNix.Partner
 
         private static string UserId => SystemContext.User?.UserID;
 
-        private static bool IsSignedIn => SystemContext.User != null && !string.IsNullOrWhiteSpace(SystemContext.User.AccessToken);
-
         private static Dictionary<string, string> Headers()
         {
             return new Dictionary<string, string> { { "Authorization", AuthenticationHeader.CreateAuthenticationHeader(SystemContext.User.AccessToken) } };
@@ -101,15 +99,6 @@ namespace EvroNix.Partner
             DataChanged?.Invoke();
         }
 
-        /// <summary>
-        /// 重新同步云端好友到本地并读出
-        /// </summary>
-        private void Refresh()
-        {
-            SynchManage.Instance.SynchronSvcFriends(null);
-            LoadLocal();
-        }
-
         #region 好友接口
         /// <summary>
         /// 按账号或手机号查找用户
@@ -120,7 +109,7 @@ namespace EvroNix.Partner
             {
                 return ResultModel<PartnerDetailModel>.Fail("请输入手机号或账号");
             }
-            if (!IsSignedIn)
+            if (!SynchManage.IsSignedIn)
             {
                 return ResultModel<PartnerDetailModel>.Fail("请先登录");
             }
@@ -159,7 +148,7 @@ namespace EvroNix.Partner
             bool added = WebApiClient.Post<bool>(WebApiUrl.AddFriend, null, new AddFriendDto { FriendId = friendId, GroupId = groupId }, Headers());
             if (added)
             {
-                Refresh();
+                InitData();
             }
             return added;
         }
@@ -172,7 +161,7 @@ namespace EvroNix.Partner
             bool updated = WebApiClient.Post<bool>(WebApiUrl.UpdateFriendNickName, null, new UpdateFriendNickNameDto { FriendId = friendId, toNickName = remark }, Headers());
             if (updated)
             {
-                Refresh();
+                InitData();
             }
             return updated;
         }
@@ -184,7 +173,7 @@ namespace EvroNix.Partner
         {
             bool moved = friendIds.Aggregate(true, (all, id) =>
                 WebApiClient.Post<bool>(WebApiUrl.UpdateFriendTeam, null, new UpdateFriendTeamDto { FriendId = id, toTeamId = groupId }, Headers()) && all);
-            Refresh();
+            InitData();
             return moved;
         }
 
@@ -194,7 +183,7 @@ namespace EvroNix.Partner
         public bool DeleteFriends(List<string> friendIds)
         {
             bool deleted = friendIds.Aggregate(true, (all, id) => SynchManage.Instance.DeleteFriend(id).HasValue && all);
-            Refresh();
+            InitData();
             return deleted;
         }
 
@@ -206,7 +195,7 @@ namespace EvroNix.Partner
             bool renamed = SynchManage.Instance.UpdateGroupName(new UpdateFriendGroupDto { groupId = groupId, groupName = name });
             if (renamed)
             {
-                Refresh();
+                InitData();
             }
             return renamed;
         }
@@ -219,7 +208,7 @@ namespace EvroNix.Partner
             FriendGroupDto group = SynchManage.Instance.AddGroupName();
             if (group != null)
             {
-                Refresh();
+                InitData();
             }
             return group?.Id;
         }
@@ -278,7 +267,7 @@ namespace EvroNix.Partner
                 return false;
             }
             verify.ActionState = 1;
-            Refresh();
+            InitData();
             return true;
         }
 
