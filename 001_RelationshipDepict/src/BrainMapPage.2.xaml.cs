@@ -1163,7 +1163,7 @@ namespace RelationshipDepict
                                  {
                                      // The password dialog closes only when the removal result is
                                      // true.
-                                     Windowbase.Close();
+                                     vm.Windowbase?.Close();
                                  }
                              }
 
@@ -2079,7 +2079,7 @@ namespace RelationshipDepict
                 sr.Dispose();
             }
             //获取最新版本的存储数据：
-            var content2 = VersionAndContent.OrderBy(a => a.Key)?.FirstOrDefault().Value;
+            var content2 = VersionAndContent.OrderByDescending(a => a.Key)?.FirstOrDefault().Value;
             //取出节点部分和连线部分
             if (!string.IsNullOrWhiteSpace(content2))
             {
@@ -2433,6 +2433,10 @@ namespace RelationshipDepict
                 }
 
                 bool isSuccess = RelationshipDepictProxy.Instance.ExportChart(taskId, exportTempDataDir);
+                if (!isSuccess)
+                {
+                    throw new Exception("导出图表数据失败");
+                }
                 progress.ProgressValue += 45;
                 return isSuccess;
             });
