@@ -30,7 +30,7 @@ namespace RelationshipDepict
             this.Dispatcher.Invoke(() =>
             {
                 myProgressBar.Value = 99.0;
-                timer.Stop();
+                timer?.Stop();
                 this.Close();
             });            
         }
