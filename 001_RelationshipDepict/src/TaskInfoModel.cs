@@ -379,6 +379,7 @@ namespace RelationshipDepict
         /// <summary>
         /// 协同情况下取消协作
         /// </summary>
+        [JsonIgnore]
         public Action<object> JoinOutTaskCommandExecute { get; set; }
 
         /// <summary>
