@@ -167,19 +167,20 @@ namespace RelationshipDepict.View
                         Process.GetCurrentProcess().Kill();
                         return;
                     }
-                    if (DisposeState || concel) return;
+                    if (DisposeState || concel)
+                    {
+                        dispatcherTimer.Stop();
+                        return;
+                    }
                     try
                     {
                         Windowbase?.Close();
                         ProcessHelper.RunProcessInNewWindow(localPath, IsForeceUpdate ? "2" : "1");
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        if (exception != null)
-                        {
-                            ExceptionHelper.Show(exception);
-                            return;
-                        }
+                        ExceptionHelper.Show(ex);
+                        return;
                     }
                 }
                 );
