@@ -3,8 +3,7 @@ namespace Miverio.IA.Client.Auth
     /// <summary>
     /// Holds the permission keys that controls pass as AuthKey to look up their rights. Each value
     /// equals its own member name through nameof, so renaming a member changes the key string it
-    /// matches. Brain_ReadStatue_ReadTable takes the name of Brain_SendrecentVersion_ReadTable, so
-    /// both members hold the same key string and look up the same permission entry.
+    /// matches.
     /// </summary>
     public class Const
     {
@@ -56,7 +55,7 @@ namespace Miverio.IA.Client.Auth
         /// <summary>
         /// 脑图菜单-查看状态
         /// </summary>
-        public static readonly string Brain_ReadStatue_ReadTable = nameof(Brain_SendrecentVersion_ReadTable);
+        public static readonly string Brain_ReadStatue_ReadTable = nameof(Brain_ReadStatue_ReadTable);
 
         /// <summary>
         /// 脑图菜单-导入银行数据
