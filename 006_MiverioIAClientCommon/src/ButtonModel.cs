@@ -60,7 +60,7 @@ namespace Miverio.IA.Client.Common
                 if (value != this._command)
                 {
                     this._command = value;
-                    OnPropertyChanged(" Command");
+                    OnPropertyChanged("Command");
                 }
             }
         }
