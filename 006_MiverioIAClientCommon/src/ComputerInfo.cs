@@ -46,7 +46,7 @@ namespace Miverio.IA.Client.Common
         }
 
         /// <summary>
-        /// Returns an IPv4 address, or null if no interface has one. A null result is not cached,
+        /// Returns a non-loopback IPv4 address, or null if no interface has one. A null result is not cached,
         /// so each such call rescans. Break leaves only the inner loop, so a later interface with
         /// an IPv4 address replaces an earlier one.
         /// </summary>
@@ -60,7 +60,7 @@ namespace Miverio.IA.Client.Common
             {
                 foreach (var ip in item.GetIPProperties().UnicastAddresses)
                 {
-                    if (ip.Address.AddressFamily == AddressFamily.InterNetwork)
+                    if (ip.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(ip.Address))
                     {
                         InternalIP = ip.Address;
                         break;
