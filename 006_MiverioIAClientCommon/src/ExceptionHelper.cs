@@ -48,9 +48,9 @@ namespace Miverio.IA.Client.Common
         public static void Show(this Exception ex, string message = null)
         {
             string msg = string.Empty;
-            // Only unrecognised exceptions reach the error dialog. The recognised kinds have
-            // already been handled or logged.
-            if (!CommonExceptionHandle(ex, ref msg))
+            // Unrecognised exceptions and endpoint or communication failures reach the error dialog.
+            // Lost network and service faults have already been handled or logged.
+            if (!CommonExceptionHandle(ex, ref msg) || !(ex is NetworkLostException || ex is FaultException<ExceptionDetail>))
             {
                 MessageEventBus.Instance.Publish(MessageTokens.ShowError, null, new MessageEventArgs()
                 {
