@@ -122,7 +122,7 @@ namespace Miverio.IA.Client.Common
         /// <summary>
         /// 样式删除后的广播事件
         /// </summary>
-        public static readonly MessageToken StyleDeleteEvent = new MessageToken(Guid.Parse("8ef29b08-8604-4403-99f8-bcbf94acd3bb"));
+        public static readonly MessageToken StyleDeleteEvent = new MessageToken(Guid.Parse("804d7fc7-e76f-4534-b226-8bb91a9e048b"));
         /// <summary>
         /// 切换场景:当删除了一个样式，如果这个样式里是默认样式，那么要执行切换，此时发送广播，让相应的
         /// 场景切换默认样式，并进行保存
