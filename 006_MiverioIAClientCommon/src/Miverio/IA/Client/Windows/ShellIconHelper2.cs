@@ -21,6 +21,9 @@ namespace Miverio.IA.Client.Windows
            uint cbFileInfo,
            uint uFlags);
 
+        [DllImport("user32", SetLastError = true)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         /// <summary>
         /// Same as GetIcon. This class keeps no cache, so each call asks the shell again.
         /// </summary>
@@ -43,7 +46,14 @@ namespace Miverio.IA.Client.Windows
                 if (SHGetFileInfo(path, 0,ref shinfo, (uint)Marshal.SizeOf(shinfo),(uint)( SHGFI.SHGFI_ICON |SHGFI.SHGFI_USEFILEATTRIBUTES)).Equals(IntPtr.Zero))
                     return null;
                 Icon icon = Icon.FromHandle(shinfo.hIcon);
-                return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                try
+                {
+                    return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DestroyIcon(shinfo.hIcon);
+                }
             }
             catch (Exception ex)
             {
