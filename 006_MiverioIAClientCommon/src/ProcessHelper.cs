@@ -15,6 +15,7 @@ namespace Miverio.IA.Client.Common
             processStartInfo.CreateNoWindow = false;
 
             Process process = Process.Start(processStartInfo);
+            if (process == null) return true;
             // A timeout of zero or less waits with no limit. After a timeout the process keeps
             // running, and Close only releases the handle.
             if (timeout > 0)
