@@ -27,7 +27,7 @@ namespace Miverio.IA.Client.Common
                 }
                 // Trim drops the trailing newline a spreadsheet copy ends with, so no empty last
                 // row is produced.
-                string[] strseparator = getstr.Trim().Split('\n');
+                string[] strseparator = getstr.TrimEnd('\r', '\n').Split('\n');
                 string[] strsplit = mergesame_t(strseparator[0]).Split('\t');
                 int rowcount = strseparator.Length;
                 int colowcount = strsplit.Length;
