@@ -37,7 +37,7 @@ namespace Miverio.IA.Client.IconResource.SvgConverters
 
                     if (originalDrawingGroup.Transform != null)
                     {
-                        originalDrawingGroup.Transform.TransformBounds(new Rect(-ox, -oy, 0, 0));
+                        originalDrawingGroup.Transform = new TransformGroup { Children = new TransformCollection { originalDrawingGroup.Transform, new TranslateTransform(-ox, -oy) } };
                     }
                     else
                     {
