@@ -68,10 +68,23 @@ namespace Miverio.IA.Client.IconResource.SvgConverters
         {
             // Cleared first so entries whose icons are no longer in the list do not survive a full
             // rebuild.
+            var previous = new Dictionary<string, byte[]>(IconXamlDic);
             IconXamlDic.Clear();
-            foreach (var model in svgViewModels)
+            try
             {
-                ReBuildSVGPanel(model);
+                foreach (var model in svgViewModels)
+                {
+                    ReBuildSVGPanel(model);
+                }
+            }
+            catch
+            {
+                IconXamlDic.Clear();
+                foreach (var entry in previous)
+                {
+                    IconXamlDic[entry.Key] = entry.Value;
+                }
+                throw;
             }
         }
         /// <summary>
