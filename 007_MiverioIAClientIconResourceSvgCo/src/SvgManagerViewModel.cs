@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -40,16 +41,17 @@ namespace Miverio.IA.Client.IconResource.SvgConverters
         SvgConverterManager manager = new SvgConverterManager();
         private void Init()
         {
-            // Loading runs off the UI thread; GetAllData marshals the UI work back through the
-            // dispatcher.
+            // Cache loading runs off the UI thread; the resource merge and GetAllData marshal the
+            // UI work back through the dispatcher.
             Task.Factory.StartNew(() =>
             {
-                manager.ResourceInit();
+                SystemContext.MainWindow.Dispatcher.Invoke(() => manager.ResourceInit());
                 // The cache must be loaded before GetAllData so GetIconPanel can find existing
                 // panels.
                 manager.GetAllPanel();
                 GetAllData();
-            });
+            }).ContinueWith(t => SystemContext.MainWindow.Dispatcher.BeginInvoke(new Action(() => { throw t.Exception; })),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
         private void GetAllData()
         {
