@@ -89,7 +89,7 @@ namespace Miverio.IA.Client.Navigation {
 
         public int GetLength() {
             //函数功能：获取队列长度
-            return (_Rear - _Front + _MaxSize) % _MaxSize;
+            return _Front == -1 ? _Rear + 1 : (_Rear - _Front + _MaxSize) % _MaxSize;
         }
 
         private int _MaxSize; //队列类最大容量
