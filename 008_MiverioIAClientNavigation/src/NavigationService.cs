@@ -650,16 +650,19 @@ namespace Miverio.IA.Client.Navigation
         /// </summary>
         private static void process_Exited(object sender, EventArgs e)
         {
-            foreach (var key in _OutAppList.Keys)
+            ViewModelBase.InvokeOnUIThread(() =>
             {
-                if (_OutAppList[key].Equals(sender))
+                foreach (var key in _OutAppList.Keys)
                 {
-                    _OutAppList.Remove(key);
-                    _OutAppInfoList[key].Item3.Dispose();
-                    _OutAppInfoList.Remove(key);
-                    break;
+                    if (_OutAppList[key].Equals(sender))
+                    {
+                        _OutAppList.Remove(key);
+                        _OutAppInfoList[key].Item3.Dispose();
+                        _OutAppInfoList.Remove(key);
+                        break;
+                    }
                 }
-            }
+            });
         }
         /// <summary>
         /// Only the last child with the same frame name is checked. Navigating to the same model is
