@@ -89,11 +89,13 @@ namespace Miverio.IA.LogService.LogLocal.Implementation
             var anyException = ex;
             while (anyException != null)
             {
-                if (ex is AggregateException)
+                if (anyException is AggregateException)
                 {
                     // Each inner exception of an aggregate is summarised recursively and joined
                     // with a newline and a tab.
-                    resultBuilder.AppendLine(GetBrifeFromAggregateException(ex as AggregateException));
+                    resultBuilder.AppendLine(GetBrifeFromAggregateException(anyException as AggregateException));
+                    // The aggregate's InnerException is its first inner exception, already summarised above.
+                    break;
                 }
                 else
                 {
