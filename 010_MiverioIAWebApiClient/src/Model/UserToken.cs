@@ -68,14 +68,14 @@ namespace Miverio.IA.WebApiClient.Model
                 AccessTokenExpiration = null;
                 return;
             }
-            // Epoch is shifted to local time, so the result is a local time, for example 3600
+            // Epoch is in UTC and the sum is converted to local time, for example 3600
             // gives 01:00 UTC shown in local time.
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // Converts seconds to 100-nanosecond ticks; the long literal keeps the multiplication
             // from overflowing int.
             long t = timeStamp * 10000000L;
             TimeSpan toNow = new TimeSpan(t);
-            AccessTokenExpiration = startTime.Add(toNow);
+            AccessTokenExpiration = startTime.Add(toNow).ToLocalTime();
         }
 
         public static event Action<object> ViewContentChangedEvent;
