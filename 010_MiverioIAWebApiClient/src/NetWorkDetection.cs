@@ -33,9 +33,9 @@ namespace Miverio.IA.WebApiClient
         }
         private void Doworke(object state)
         {
-            // Milliseconds. Only an exception counts as a failure; a reply with a non-success
-            // status changes nothing.
-            int timeout = 12;
+            // Milliseconds, below the 5-second check interval so a ping ends before the next
+            // check starts. An exception or a reply with a non-success status counts as a failure.
+            int timeout = 3000;
             try
             {
                 // The host is the AppContext setting "networkdetectionhost" when the program sets it.
@@ -63,6 +63,11 @@ namespace Miverio.IA.WebApiClient
                         //网络异常
                         BrainSignalRClient.Instance.Restart();
                     }
+                }
+                else
+                {
+                    Number++;
+                    IsNetDisconnected = true;
                 }
             }
             catch (Exception)
