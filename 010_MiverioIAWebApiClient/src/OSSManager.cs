@@ -176,6 +176,8 @@ namespace Miverio.IA.WebApiClient
                     throw new MiverioException("有文件正在上传");
                 }
 
+                uploadId = null;
+
                 // An object already at the target path counts as uploaded: its ETag is returned
                 // and nothing is sent. This early return still passes through the finally block,
                 // which clears working.
@@ -210,7 +212,7 @@ namespace Miverio.IA.WebApiClient
 
                 // 分片上传。
                 List<PartETag> partETags = new List<PartETag>();
-                using (var fs = File.Open(localFileName, FileMode.Open))
+                using (var fs = File.Open(localFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     for (var i = 0; i < partCount; i++)
                     {
@@ -251,7 +253,7 @@ namespace Miverio.IA.WebApiClient
                 // A missing-upload error, such as after StopUpload aborts the upload id, ends with
                 // null rather than an exception, so callers must handle a null tuple.
                 OssException ossEx = ex as OssException;
-                if (ossEx != null && ossEx.ErrorCode == "NotSuchUpload")
+                if (ossEx != null && ossEx.ErrorCode == "NoSuchUpload")
                 {
                     return null;
                 }
@@ -273,8 +275,9 @@ namespace Miverio.IA.WebApiClient
         /// <param name="OssPath"></param>
         public void StopUpload(string OssPath)
         {
-            // Does nothing unless an upload is running, so calling it when idle is harmless.
-            if (working == false)
+            // Does nothing unless a multipart upload with an upload id is running, so calling it
+            // when idle is harmless.
+            if (working == false || uploadId == null)
             {
                 return;
             }
@@ -312,18 +315,19 @@ namespace Miverio.IA.WebApiClient
                 throw new MiverioException("有文件正在上传");
             }
 
-            // An existing object is returned without uploading; working is cleared here because
-            // this return is outside the try/finally.
-            if (ossStsClient.DoesObjectExist(BucketName, OssPath))
-            {
-                working = false;
-                return new Tuple<string, string>(ossStsClient.GetObjectMetadata(BucketName, OssPath).ETag, OssPath);
-            }
-
-            var checkpointDir = localFileName.Substring(0, localFileName.LastIndexOf('\\'));
+            uploadId = null;
             UploadObjectRequest request = null;
             try
             {
+                // An existing object is returned without uploading; working is cleared here and
+                // again by the finally block.
+                if (ossStsClient.DoesObjectExist(BucketName, OssPath))
+                {
+                    working = false;
+                    return new Tuple<string, string>(ossStsClient.GetObjectMetadata(BucketName, OssPath).ETag, OssPath);
+                }
+
+                var checkpointDir = localFileName.Substring(0, localFileName.LastIndexOf('\\'));
                 request = new UploadObjectRequest(BucketName, OssPath, localFileName)
                 {
                     PartSize = 8 * 1024 * 1024,
@@ -331,6 +335,8 @@ namespace Miverio.IA.WebApiClient
                     CheckpointDir = checkpointDir
                 };
 
+                tranferedBytes = 0;
+                totalBytes = new FileInfo(localFileName).Length;
                 request.StreamTransferProgress += StreamProgressCallback;
                 // 断点续传上传。
                 return new Tuple<string, string>(ossStsClient.ResumableUploadObject(request).ETag, OssPath);
@@ -371,7 +377,7 @@ namespace Miverio.IA.WebApiClient
         {
             // The bytes are counted even when no one is listening, so the totals are right if a
             // listener is attached partway through.
-            tranferedBytes += args.TransferredBytes;
+            tranferedBytes += args.IncrementTransferred;
 
             if (FileUploadProgressEvent != null)
             {
