@@ -55,9 +55,12 @@ namespace Miverio.IA.WebApiClient
                     // SetOssFold creates those folder markers first.
                     string path = string.Format(SetOssFold(oSSManager, data.ClientVersion) + data.LogName + ".txt");
                     var tuple = oSSManager.StartUpload(fileInfo.FullName, path);
-                    // StartUpload may return null, in which case reading Item1 here throws.
-                    data.LogTag = tuple.Item1;
-                    data.Logurl = tuple.Item2;
+                    // StartUpload may return null, in which case the log fields are left unset.
+                    if (tuple != null)
+                    {
+                        data.LogTag = tuple.Item1;
+                        data.Logurl = tuple.Item2;
+                    }
                 }
             }
 
