@@ -348,8 +348,8 @@ namespace Miverio.IA.WebApiClient
                     }
                 }
 
-                // The target url goes last, as redirecturl, and the values are joined as they are.
-                string fullUrl = MainWebSiteAdress + "/autologin?subjectid=" + loginTokenInfo.UserId + "&logintoken=" + loginToken + "&redirecturl=" + url;
+                // The target url goes last, as redirecturl, and is escaped as a query value.
+                string fullUrl = MainWebSiteAdress + "/autologin?subjectid=" + loginTokenInfo.UserId + "&logintoken=" + loginToken + "&redirecturl=" + Uri.EscapeDataString(url ?? string.Empty);
 
                 ProcessStartInfo psi = new ProcessStartInfo { FileName = fullUrl, UseShellExecute = true };
 
@@ -604,10 +604,9 @@ namespace Miverio.IA.WebApiClient
             {
                 try
                 {
-                    // Reading tResult.Result throws when the download failed or was cancelled. The
-                    // empty catch keeps that exception, and any thrown by the callback, out of the
-                    // completion event.
-                    completed?.Invoke(e.Cancelled, tResult.Result, e.Error);
+                    // The result is read only when the download succeeded. The empty catch keeps
+                    // any exception thrown by the callback out of the completion event.
+                    completed?.Invoke(e.Cancelled, (e.Cancelled || e.Error != null) ? null : tResult.Result, e.Error);
                 }
                 catch (Exception)
                 {
