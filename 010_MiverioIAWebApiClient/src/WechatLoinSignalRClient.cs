@@ -94,8 +94,11 @@ namespace Miverio.IA.WebApiClient
                 LogLocalFactory.LogError("【SignalR】WechatLoinSignalRClient.SignalRInit方法，StartAsync连接失败！", ex);
                 AppDataChanged(WechatLoinSignalRStatue.Error, null, new MiverioException("【SignalR】WechatLoinSignalRClient.SignalRInit方法，StartAsync连接失败！"));
                 // A synchronous failure retries once by starting the same hub again; if hub was
-                // never built this throws out of the constructor.
-                ReConnectionSignalR();
+                // never built there is nothing to retry.
+                if (hub != null)
+                {
+                    ReConnectionSignalR();
+                }
             }
         }
 
