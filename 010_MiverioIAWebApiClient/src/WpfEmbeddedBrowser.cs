@@ -26,8 +26,8 @@ namespace Miverio.IA.WebApiClient
         public Action ComplatedAsync;
         public async Task<BrowserResult> InvokeAsync(BrowserOptions options, CancellationToken cancellationToken = default(CancellationToken))
         {
-            // Starts at 0 with a maximum of 1, so the wait ends only when the redirect handler
-            // releases it.
+            // Starts at 0 with a maximum of 1, so the wait ends when the redirect handler
+            // releases it or the token is cancelled.
             var signal = new SemaphoreSlim(0, 1);
             _options = options;
             // A WPF control, so this must run on the UI (STA) thread.
@@ -57,7 +57,14 @@ namespace Miverio.IA.WebApiClient
                 signal.Release();
             };
             webBrowser.Source = new Uri(_options.StartUrl);
-            await signal.WaitAsync();
+            try
+            {
+                await signal.WaitAsync(cancellationToken);
+            }
+            catch (OperationCanceledException)
+            {
+                InitAsync?.Invoke(null);
+            }
             return result;
         }
         private bool BrowserIsNavigatingToRedirectUri(System.Uri uri)
