@@ -29,16 +29,16 @@ namespace RelationshipDepict.ReadOnly
         {
             try
             {
-                if (reader.Value == null)
+                if (reader.Value == null && reader.TokenType != JsonToken.StartObject)
                     return null;
-                var reValueStr = reader.Value.ToString();
+                var reValueStr = reader.TokenType == JsonToken.StartObject ? JObject.Load(reader).ToString() : reader.Value.ToString();
                 JObject jo = JObject.Parse(reValueStr);
                 JToken type = null;
                 if (jo.TryGetValue("type", out type))
                 {
                     // A type name that does not resolve gives a null type, so the text is
                     // deserialized without a target type.
-                    return JsonConvert.DeserializeObject(reValueStr, ResolveContentType(type.ToString()));
+                    return JsonConvert.DeserializeObject((jo["dto"] ?? jo).ToString(), ResolveContentType(type.ToString()));
                 }
                 return JsonConvert.DeserializeObject(reValueStr);
             }
