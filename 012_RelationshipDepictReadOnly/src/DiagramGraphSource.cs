@@ -588,13 +588,13 @@ namespace RelationshipDepict.ReadOnly
         public Link AddLinkItem(Object model, OrgTeamViewModel source, OrgTeamViewModel target, Boolean IsUserStyle = true)
         {
             var converter = LinkConverters.FirstOrDefault(T => T.CheckKey(model));
-            // The converter from FirstOrDefault is used without a null check, and the link's
-            // Source and Target are set before the null test below.
-            Link link = converter.Converter(model);
+            // A missing converter or a null result from it yields no link, and the link's
+            // Source and Target are set only after that test.
+            Link link = converter?.Converter(model);
+            if (link == null) return null;
             link.Source = source;
             link.Target = target;
 
-            if (link == null) return null;
             SetLineIndex(link);
 
             if (IsUserStyle)
@@ -805,9 +805,9 @@ namespace RelationshipDepict.ReadOnly
                             var shapes = item.Children.Where(T => !(T.Content is VirtualNodeInfoModel)).Select(T => Diagram.GetShape((T as OrgTeamViewModel).Id)).OrderBy(T => T.X).ToList();
                             // Moves the point straight down to one extendY below the root's bottom
                             // edge, onto the first row of children, so the child under the cursor
-                            // can be found. The new Y is 2*Y - Bottom + 80. For example, with Y =
-                            // 150 and Bottom = 200, the point moves to Y = 180.
-                            mousePoint.Offset(0, mousePoint.Y - shape.Bounds.Bottom + extendY);
+                            // can be found. The new Y is Bottom + 80. For example, with Y =
+                            // 150 and Bottom = 200, the point moves to Y = 280.
+                            mousePoint.Offset(0, shape.Bounds.Bottom - mousePoint.Y + extendY);
 
                             var childShape = shapes.FirstOrDefault(T => T.Bounds.Contains(mousePoint));
 
@@ -1059,8 +1059,8 @@ namespace RelationshipDepict.ReadOnly
                             }
                             else
                             {
-                                endShape = shapes.LastOrDefault(T => T.Y > mousePoint.Y);
-                                startShape = shapes.FirstOrDefault(T => T.Y < mousePoint.Y);
+                                endShape = shapes.LastOrDefault(T => T.Y < mousePoint.Y);
+                                startShape = shapes.FirstOrDefault(T => T.Y > mousePoint.Y);
 
                                 if (endShape == startShape)
                                 {
@@ -1283,8 +1283,8 @@ namespace RelationshipDepict.ReadOnly
                             {
                                 // Unlike the other two directions, this branch does not clear
                                 // startShape when it equals endShape.
-                                endShape = shapes.LastOrDefault(T => T.Y > mousePoint.Y);
-                                startShape = shapes.FirstOrDefault(T => T.Y < mousePoint.Y);
+                                endShape = shapes.LastOrDefault(T => T.Y < mousePoint.Y);
+                                startShape = shapes.FirstOrDefault(T => T.Y > mousePoint.Y);
                             }
 
 
@@ -1717,9 +1717,8 @@ namespace RelationshipDepict.ReadOnly
         #region 添加节点
         public OrgTeamViewModel AddNodeItem(Object parentNode, Object model, Boolean IsUseStyle = true)
         {
-            // As with links, the converter is used without a null check, so a model with no
-            // matching converter throws here.
-            var converter = NodeConverters.FirstOrDefault(T => T.CheckKey(model));
+            // A model with no matching converter falls back to DefaultConverter.
+            var converter = GetConverter(model);
             var node = converter.Converter(model);
             if (node == null) return null;
             node.IsExpandedChanged += OnNodeIsExpandedChanged;
