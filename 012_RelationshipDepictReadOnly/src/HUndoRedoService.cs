@@ -372,8 +372,9 @@ namespace RelationshipDepict.ReadOnly
                     else
                     {
                         command.Execute(state);
-                        // Commands executed during an undo or redo are not recorded.
-                        if (!((IUndoRedoService)this).IsActive)
+                        // Commands executed during an undo or redo, or while an open scope has
+                        // collecting disabled, are not recorded.
+                        if (!((IUndoRedoService)this).IsActive && this.TransactionScope == null)
                         {
                             this.ProcessCommand(command);
                         }
