@@ -59,7 +59,7 @@ namespace RelationshipDepict.ReadOnly
                             }
                         }
                     }
-                    if (!(x is OutlineNodeShape))
+                    if (!(x is OutlineNodeShape) && x.IsEnabled && x.Visibility == Visibility.Visible)
                     {
                         return x.Bounds.Contains(point, x.RenderTransformOrigin, x.RotationAngle);
                     }
@@ -86,7 +86,7 @@ namespace RelationshipDepict.ReadOnly
         {
             return Graph.Shapes.Where(x =>
             {
-                if (x.IsEnabled)
+                if (x.IsEnabled && x.Visibility == Visibility.Visible)
                 {
                     var outline = x as OutlineNodeShape;
 
