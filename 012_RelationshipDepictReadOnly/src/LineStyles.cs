@@ -85,9 +85,14 @@ namespace RelationshipDepict.ReadOnly
 
         public ICopyModel GetDeepCopyData()
         {
-            // This is a shallow clone, so HStroke and the ConnectionPoints list stay shared with
-            // the source.
-            return this.MemberwiseClone() as ICopyModel;
+            // The ConnectionPoints list and HStroke are copied, so the copy shares neither with the source.
+            LineStyles copy = (LineStyles)this.MemberwiseClone();
+            if (ConnectionPoints != null)
+            {
+                copy.ConnectionPoints = new List<Point>(ConnectionPoints);
+            }
+            copy.HStroke = HStroke == null ? null : new StyleColorModel(HStroke.Color, HStroke.HasColor);
+            return copy;
         }
     }
 }
