@@ -30,6 +30,8 @@ namespace RelationshipDepict.ReadOnly
                 JObject jo;
                 if (reader.Value == null)
                     jo = JObject.Load(reader);
+                else if (!reader.Value.ToString().TrimStart().StartsWith("{"))
+                    return reader.Value;
                 else
                     jo = JObject.Parse(reader.Value.ToString());
                 JToken type = null;
@@ -84,7 +86,7 @@ namespace RelationshipDepict.ReadOnly
         /// </summary>
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            JObject jObject = JObject.FromObject(value);
+            JToken jObject = JToken.FromObject(value);
             jObject.WriteTo(writer);
         }
     }
