@@ -910,6 +910,7 @@ namespace RelationshipDepict.ReadOnly
             this.shapeDic.Clear();
             this.shapeVmDic.Clear();
             this.layoutTypeBasedConnectors.Clear();
+            PopulateConnectorCollections();
             // Throws if CommandBindingSource is null.
             this.CommandBindingSource.Clear();
             this.CustomCommandBindings.Clear();
