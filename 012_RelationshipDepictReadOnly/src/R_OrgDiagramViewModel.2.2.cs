@@ -61,10 +61,14 @@ namespace RelationshipDepict.ReadOnly
 
             //第一次执行do方法时初始化，redo时不重新初始化
             Dictionary<string, string> scheduleIdDic = new Dictionary<string, string>();
+            int runVersion = 0;
             // The do delegate is async. The undo service only sees it return at the first await,
             // so any node after an upload may still be changing when ExecuteCommand returns.
             UndoableDelegateCommand updateCommand = new UndoableDelegateCommand(UpdateItem, async (redo) =>
               {
+                  int version = ++runVersion;
+                  try
+                  {
 
 
 
@@ -130,6 +134,10 @@ namespace RelationshipDepict.ReadOnly
                                               {
                                                   ((IAttachFileService)ThinkingMapServiceProxy.Instance).DeleteAttachFile(fileInfo.Id);
                                                   await UploadFileToCloudAsync(fileInfo, text);
+                                                  if (version != runVersion)
+                                                  {
+                                                      return;
+                                                  }
                                               }
                                           }
                                       }
@@ -215,6 +223,10 @@ namespace RelationshipDepict.ReadOnly
                                           {
                                               ((IAttachFileService)ThinkingMapServiceProxy.Instance).DeleteAttachFile(fileInfo.Id);
                                               await UploadFileToCloudAsync(fileInfo, text);
+                                              if (version != runVersion)
+                                              {
+                                                  return;
+                                              }
                                           }
                                       }
                                   }
@@ -225,17 +237,23 @@ namespace RelationshipDepict.ReadOnly
                           #endregion
                       }
                   }
-                  // Undo does not check what the do step actually changed. A node skipped by the
-                  // collaborator-conflict path still gets HasSchedule cleared and a Delete pushed.
+                  }
+                  catch (Exception e)
+                  {
+                      ExceptionHelper.Show(e, "添加失败");
+                  }
+                  // Undo acts on a plain item only when this command created its schedule, as
+                  // recorded in scheduleIdDic, so a node skipped by the collaborator-conflict path is left alone.
                   return;
               }, undo =>
               {
+                  runVersion++;
 
                   foreach (OrgTeamViewModel OrgModel in nodes)
                   {
                       if (OrgModel.Content is TextInfoModel text)
                       {
-                          if (currentClassify == "添加事项")
+                          if (currentClassify == "添加事项" && scheduleIdDic.ContainsKey(text.Id))
                           {
                               text.HasSchedule = false;
                               // The revert flag is reset so a later fresh add is not reported as a
@@ -678,8 +696,10 @@ namespace RelationshipDepict.ReadOnly
                                 }), System.Windows.Threading.DispatcherPriority.Background);
                                 DiagramLoaded?.Invoke(this);
                             }
-                            catch (Exception )
+                            catch (Exception e)
                             {
+                                ExceptionHelper.Show(e, "应用模板失败");
+                                return;
 
 
                             }
