@@ -41,17 +41,18 @@ namespace RelationshipDepict.ReadOnly
             {
                 Dictionary<int, ObjectStyleModel> dic = new Dictionary<int, ObjectStyleModel>();
                 // Each First call throws InvalidOperationException when the diagram has no node or
-                // no outgoing link at that level, so a theme can be saved only when all these
-                // levels are present; the catch below shows that as a save failure.
+                // no outgoing link at that level; missing outline nodes and normal-level links fall
+                // back to the normal node and first-level link styles, and the catch below shows any
+                // other gap as a save failure.
                 dic.Add((int)NodeLevelEnum.Root, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Root).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.Root).Styles, NodeLevelEnum.Root));
                 dic.Add((int)NodeLevelEnum.First, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.First).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First).Styles, NodeLevelEnum.First));
-                dic.Add((int)NodeLevelEnum.Normal, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.Normal).Styles, NodeLevelEnum.Normal));
+                dic.Add((int)NodeLevelEnum.Normal, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal).Styles, (this.DiagramSource.InternalLinks.FirstOrDefault(t => t.Source.Level == NodeLevelEnum.Normal) ?? this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First)).Styles, NodeLevelEnum.Normal));
                 // The Freedom entry takes its node and link styles from the First level, so the
                 // saved theme gives free nodes the same look as first-level nodes.
                 dic.Add((int)NodeLevelEnum.Freedom, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.First).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First).Styles, NodeLevelEnum.Freedom));
                 // Outline nodes have no links of their own here, so the Outline entry pairs the
                 // outline node style with the Normal level's link style.
-                dic.Add((int)NodeLevelEnum.Outline, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Outline).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.Normal).Styles, NodeLevelEnum.Outline));
+                dic.Add((int)NodeLevelEnum.Outline, this.GetObjectStyleModel((this.DiagramSource.InternalItems.FirstOrDefault(t => t.Level == NodeLevelEnum.Outline) ?? this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal)).Styles, (this.DiagramSource.InternalLinks.FirstOrDefault(t => t.Source.Level == NodeLevelEnum.Normal) ?? this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First)).Styles, NodeLevelEnum.Outline));
 
                 ObservableDictionary<string, object> DiagramStyles = new ObservableDictionary<string, object>();
                 StyleDiagramModel diagramStyleModel = new StyleDiagramModel()
