@@ -344,8 +344,8 @@ namespace RelationshipDepict.ReadOnly
                                 if (node.Content is TextInfoModel textInfo)
                                 {
                                     // A participant popup on a node with no participants is closed
-                                    // at once; a null Participants list would throw here.
-                                    if (textInfo.Participants.Count == 0)
+                                    // at once, including when the Participants list is null.
+                                    if (textInfo.Participants == null || textInfo.Participants.Count == 0)
                                     {
                                         item.IsOpen = false;
                                         return;
@@ -530,12 +530,16 @@ namespace RelationshipDepict.ReadOnly
                             var oldModifier = text.ModifierId;
                             var command = new UndoableDelegateCommand(UpdateItem, redo =>
                             {
-                                // Redo only removes the participant and leaves ModifierId
+                                // Redo removes the participant and leaves ModifierId
                                 // unchanged, while undo still restores the ModifierId captured
                                 // beforehand.
                                 if (text.Participants.Contains(syncUser))
                                 {
                                     text.Participants.Remove(syncUser);//再设置人员
+                                }
+                                if (text.HasSchedule)
+                                {
+                                    PushScheduleChanged(text, ScheduleOperateEnum.DeleteSynUser);
                                 }
 
 
