@@ -400,7 +400,7 @@ namespace RelationshipDepict.ReadOnly
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void AddAttachFileCommandExecute(object sender, ExecutedRoutedEventArgs e)
+        private async void AddAttachFileCommandExecute(object sender, ExecutedRoutedEventArgs e)
         {
             var diagram = (sender as OrgChartDiagram);
             DiagramGraphSource diagramSource = (diagram.DataContext as DiagramGraphSource);
@@ -444,11 +444,11 @@ namespace RelationshipDepict.ReadOnly
                             return;
                         }
                         var localFileName = GetLocalFileName(fileInfo.Name, fileInfo.Extension);
-                        // The copy into the cache runs in the background, and the method does not
-                        // wait for it. The file record is built at once from the user's original
+                        // The copy into the cache runs in the background, and the method waits
+                        // for it before going on. The file record is built from the user's original
                         // file. Overwrite is false, but GetLocalFileName picked a path that did
                         // not exist when it was checked.
-                        Task.Run(() =>
+                        await Task.Run(() =>
                         {
                             File.Copy(dialog.FileName, localFileName, false);
                         });
@@ -496,7 +496,16 @@ namespace RelationshipDepict.ReadOnly
                                     // The schedule is notified only after the upload succeeds. If
                                     // the upload fails, the file stays in the node's list, but no
                                     // schedule change is pushed.
-                                    var isSuccess = await UploadFileToCloudAsync(file, node);
+                                    bool isSuccess;
+                                    try
+                                    {
+                                        isSuccess = await UploadFileToCloudAsync(file, node);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        ExceptionHelper.Show(ex, "上传附件失败!");
+                                        isSuccess = false;
+                                    }
                                     if (isSuccess)
                                     {
                                         PushScheduleChanged(node, ScheduleOperateEnum.AddSchedule);
