@@ -204,13 +204,16 @@ namespace RelationshipDepict.ReadOnly
         /// </summary>
         public void PersonStyleListLoadMore()
         {
-            var count = PersonStyleList.Count;
+            var count = Math.Min(PersonStyleList.Count, pEndIndex + 1);
             // end is an inclusive index. For example, with 10 items loaded, indexes 10 to 19 are
             // requested.
             var end = count + loadMoreCount - 1;
+            var added = new List<ThinkingMapStyleModel>();
             foreach (var item in ThinkingMapStyleCache.Instance.GetStyleByIndex(count, end, DataEnum.人员))
             {
-                PersonStyleList.Add(ThinkingMapStyleDtoToModel(item));
+                var model = ThinkingMapStyleDtoToModel(item);
+                PersonStyleList.Add(model);
+                added.Add(model);
             }
             // The diagram's default style is moved to the front. Any loaded copy with the same Id
             // is removed first, so it appears once.
@@ -230,6 +233,7 @@ namespace RelationshipDepict.ReadOnly
             PersonStyleList = new ObservableCollection<ThinkingMapStyleModel>(persons);
             SetPersonDefault();
             pEndIndex = end;
+            ShowLoadMore(added, DataEnum.人员, end - count);
         }
 
         /// <summary>
@@ -281,6 +285,7 @@ namespace RelationshipDepict.ReadOnly
             }
             SetPersonDefault();
             pEndIndex = endIndex;
+            ShowLoadMore(PersonStyleList, DataEnum.人员, endIndex);
         }
 
         /// <summary>
