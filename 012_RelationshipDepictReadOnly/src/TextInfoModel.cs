@@ -626,7 +626,7 @@ namespace RelationshipDepict.ReadOnly
             }
             // Produces "id;name;user"; null parts become empty, so with no reference the result is
             // ";;" and UpdateSchedule reads back three empty parts.
-            schedule.TargetQuote = String.Format($"{ReferenceDiagramId};{QuoteName};{ReferenceDiagranBindUser}");
+            schedule.TargetQuote = $"{ReferenceDiagramId};{QuoteName};{ReferenceDiagranBindUser}";
             schedule.IsOfflineOperation = IsOfflineOperation;
             schedule.LocalModifyTime = LocalModifyTime;
             schedule.CloudScheduleId = this.CloudScheduleId;
