@@ -129,9 +129,10 @@ namespace EvroNix.AttachFileManage
                     if (isCanceled == false && arg2 == null && !string.IsNullOrEmpty(currentDownloadFileName) && File.Exists(currentDownloadFileName + Suffix + TimeStamp))
                     {
                         FileInfo fileInfo = new FileInfo(currentDownloadFileName + Suffix + TimeStamp);
-                        // MoveTo throws if a file already exists at the final name; the catch
-                        // returns and the finally deletes the temp file.
-                        fileInfo.MoveTo(currentDownloadFileName);
+                        // An existing file at the final name is replaced once the download is
+                        // complete; if the rename fails, the catch returns and the finally deletes
+                        // the temp file.
+                        fileInfo.MoveTo(currentDownloadFileName, true);
                         var args = new FileProgressArgs { FileFinishState = FileFinishStates.Success, FileName = currentDownloadFileName };
                         CompletedActionEvent?.Invoke(this, args);
                         Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent,
