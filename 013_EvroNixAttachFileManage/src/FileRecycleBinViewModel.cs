@@ -113,9 +113,12 @@ namespace EvroNix.AttachFileManage
                         {
                             return;
                         }
-                        // The returned result is not checked here, so the steps below run even if
-                        // the recycle entry was not removed.
-                        AttachFileManage.Instance.ClearRecycleByRecycleIds(new List<string>() { recycleFile.RecycleId });
+                        // If the server refuses the removal, nothing is removed locally and no usage
+                        // event is recorded.
+                        if (!AttachFileManage.Instance.ClearRecycleByRecycleIds(new List<string>() { recycleFile.RecycleId }))
+                        {
+                            return;
+                        }
                         // Looks up the attachment by cloud id plus name so it can also be dropped
                         // from the diagram's file list.
                         FileInfoDTO fileInfo = AttachFileServiceProxy.Instance.GetAttachFileByCloudIdAndName(recycleFile.CloudFileId, recycleFile.Name);
