@@ -57,7 +57,8 @@ namespace EvroNix.Controls.Behavior
                     case EventTypes.Visibility:
                         // The callback runs on every Visibility change, including Hidden and
                         // Collapsed, so it checks for Visible before taking focus.
-                        System.ComponentModel.DependencyPropertyDescriptor.FromProperty(UIElement.VisibilityProperty, typeof(TextBox)).AddValueChanged(tb, delegate (object o, System.EventArgs ex)
+                        System.ComponentModel.DependencyPropertyDescriptor descriptor = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(UIElement.VisibilityProperty, typeof(TextBox));
+                        System.EventHandler handler = delegate (object o, System.EventArgs ex)
                         {
                             if (tb.Visibility == Visibility.Visible)
                             {
@@ -66,7 +67,17 @@ namespace EvroNix.Controls.Behavior
                                 tb.SelectionLength = tb.Text.Length;
                                 tb.SelectedText = tb.Text;
                             }
-                        });
+                        };
+                        descriptor.AddValueChanged(tb, handler);
+                        tb.Loaded += delegate
+                        {
+                            descriptor.RemoveValueChanged(tb, handler);
+                            descriptor.AddValueChanged(tb, handler);
+                        };
+                        tb.Unloaded += delegate
+                        {
+                            descriptor.RemoveValueChanged(tb, handler);
+                        };
                         break;
                 }
             }
