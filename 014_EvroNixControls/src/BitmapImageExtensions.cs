@@ -293,7 +293,10 @@ namespace EvroNix.Controls
             try
             {
                 ms = new System.IO.MemoryStream(Bytes);  //采用流来搞定
-                return new Bitmap((System.IO.Stream)ms);
+                Bitmap result = new Bitmap((System.IO.Stream)ms);
+                // The Bitmap keeps reading from ms, so ms stays open for its lifetime.
+                ms = null;
+                return result;
             }
             catch (ArgumentNullException exc)//丢出异常
             {
@@ -301,7 +304,8 @@ namespace EvroNix.Controls
             }
             finally
             {
-                ms.Close();
+                if (ms != null)
+                    ms.Close();
             }
         }
 
@@ -313,7 +317,8 @@ namespace EvroNix.Controls
         public static Bitmap BitmapFromSource(BitmapSource bs)
         {
             Bitmap bitmap;
-            using (MemoryStream outStream = new MemoryStream())
+            // outStream is not disposed here because the Bitmap keeps reading from it.
+            MemoryStream outStream = new MemoryStream();
             {
                 // BMP is uncompressed and lossless, so the GDI+ Bitmap gets the same pixels as the
                 // source.
