@@ -200,7 +200,7 @@ namespace EvroNix.Controls
                         TabListBoxSource.Add(new ListBoxHeaderItem()
                         { 
                             TaskId= item.Id, 
-                            HeaderName = item.Header.ToString()
+                            HeaderName = itemHeadName
                         });
                     }
                 }
@@ -229,11 +229,14 @@ namespace EvroNix.Controls
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
                 HTabItem item = GetDropDownItem(e.NewItems[0]);
-                TabListBoxSource.Add(new ListBoxHeaderItem()
+                if (item != null)
                 {
-                    TaskId = item.Id,
-                    HeaderName = item.Header?.ToString()
-                });
+                    TabListBoxSource.Add(new ListBoxHeaderItem()
+                    {
+                        TaskId = item.Id,
+                        HeaderName = item.Header?.ToString()
+                    });
+                }
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
@@ -323,7 +326,7 @@ namespace EvroNix.Controls
                         TabListBoxSource.Add(new ListBoxHeaderItem()
                         {
                             TaskId = item.Id,
-                            HeaderName = item.Header.ToString()
+                            HeaderName = item.Header?.ToString()
                         });
                     }
                 }
