@@ -46,11 +46,11 @@ namespace EvroNix.Controls
             int yinit = 0;
             int ow = originalImage.Width;//原图的宽和高
             int oh = originalImage.Height;
-            // Auto turns into W or H by comparing whole-number ratios of source size to target
+            // Auto turns into W or H by comparing the ratios of source size to target
             // size. With a 1000x500 source and a 100x100 target, 10 > 5, so the width rules.
             if (mode == "Auto")
             { //自动决定模式
-                if (originalImage.Width / width > originalImage.Height / height)
+                if ((double)originalImage.Width / width > (double)originalImage.Height / height)
                 {
                     mode = "W"; //按宽度优先
                 }
