@@ -586,6 +586,7 @@ namespace EvroNix.Controls
                 switch (TextRule)
                 {
                     case TextRuleTypes.None:
+                        IsValidated = true;
                         break;
                     case TextRuleTypes.Digital:
                         // double.TryParse uses the current culture and default number styles.
@@ -711,7 +712,7 @@ namespace EvroNix.Controls
                     istext3Right = true;
                 }
             }
-            IsValidated = istext1Right && istext2Right && istext3Right;
+            IsValidated = (string.IsNullOrWhiteSpace(Text) && !IsNecessary) || (istext1Right && istext2Right && istext3Right);
             // 长度理应越写越长
             if (e.Changes.First().AddedLength > 0)
             {
@@ -835,7 +836,7 @@ namespace EvroNix.Controls
             {
                 istext1Right = false;
             }
-            IsValidated = istext1Right && istext2Right && istext3Right;
+            IsValidated = (string.IsNullOrWhiteSpace(Text) && !IsNecessary) || (istext1Right && istext2Right && istext3Right);
             // 长度理应越写越长
             if (e.Changes.First().AddedLength > 0)
             {
