@@ -787,11 +787,13 @@ namespace EvroNix.DataSynchronization
                             { "userId",userId},
                         };
                     var result = WebApiClient.Post<JoinBrainInviteResultDto>(WebApiUrl.JoinBrainByInviteCode, queryParaDic, null, postHeader);
-                    // Records the joined version ID in JoinWaitDown only after the server call
-                    // returns. A failed call adds nothing, and the method then returns the "邀请码无效"
-                    // result from the end.
-                    JoinWaitDown.Add(result.InviteInfoData.VersionID);
-                    return result;
+                    // Records the joined version ID in JoinWaitDown only after a successful join
+                    // with invite data. A failed join adds nothing; the server's result is returned,
+                    // or the "邀请码无效" result from the end when no result comes back.
+                    if (result != null && result.IsSuccess && result.InviteInfoData != null)
+                        JoinWaitDown.Add(result.InviteInfoData.VersionID);
+                    if (result != null)
+                        return result;
                 }
                 catch (Exception e)
                 {
