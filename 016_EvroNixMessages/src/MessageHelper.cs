@@ -79,20 +79,30 @@ namespace EvroNix.Messages
                                     MessageEventBus.Instance.Publish(
                                         MessageTokens.MessageChangeRead, null, new MessageEventArgs { Argument = model.DiagramId });
 
-                                    // Connect has no timeout, so this blocks the UI thread until a
-                                    // server named BrainMapPipe accepts.
-                                    using (var pipeClient = new NamedPipeClientStream("BrainMapPipe"))
+                                    // Connect has no timeout, so the write runs off the UI thread
+                                    // and waits there until a server named BrainMapPipe accepts.
+                                    Task.Run(() =>
                                     {
-                                        pipeClient.Connect();
-                                        using (StreamWriter writer = new StreamWriter(pipeClient))
+                                        try
                                         {
-                                            writer.AutoFlush = true;
-                                            writer.WriteLine("show");
+                                            using (var pipeClient = new NamedPipeClientStream("BrainMapPipe"))
+                                            {
+                                                pipeClient.Connect();
+                                                using (StreamWriter writer = new StreamWriter(pipeClient))
+                                                {
+                                                    writer.AutoFlush = true;
+                                                    writer.WriteLine("show");
+                                                }
+                                            }
                                         }
-                                        // Advancing after a handled item moves to the next one or
-                                        // closes on the last.
-                                        alert.NextExecute();
-                                    }
+                                        catch (Exception ex)
+                                        {
+                                            ExceptionHelper.CatchAndLog(ex);
+                                        }
+                                    });
+                                    // Advancing after a handled item moves to the next one or
+                                    // closes on the last.
+                                    alert.NextExecute();
                                 }
                                 else if (alert?.CurrentShowData is MessageAlertRemindTimeModel msg)
                                 {
