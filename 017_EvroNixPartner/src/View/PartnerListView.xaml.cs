@@ -157,6 +157,7 @@ namespace EvroNix.Partner.View
 
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (PartnerList == null) return;
             Filter();
         }
         /// <summary>
