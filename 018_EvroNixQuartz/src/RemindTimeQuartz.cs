@@ -28,7 +28,8 @@ namespace EvroNix.Quartz
                 var machineCode = context.Trigger.JobDataMap.GetString("machineCode");
                 var remindTimeId = context.Trigger.JobDataMap.GetString("remindTimeId");
                 // Minutes left until the item starts or ends, worked out when the job was
-                // scheduled late; 0 for jobs scheduled at their exact remind time.
+                // scheduled late (-1 when that moment had already passed); 0 for jobs scheduled at
+                // their exact remind time.
                 var delayTime = context.Trigger.JobDataMap.GetIntValue("delayTime");
                 RemindTimeDto remindTimeDto = ThinkingMapServiceProxy.Instance.GetRemindTimeDataByLocalRId(userId, machineCode, remindTimeId);
                 if (remindTimeDto == null)
@@ -210,9 +211,9 @@ namespace EvroNix.Quartz
                 {
                     delayMin = (int)TimeSpan.FromTicks(remindTimeDto.DelayTime).TotalMinutes;
                 }
-                // Still 0 means the moment itself has come, so the text says it has already
-                // started or ended.
-                if (delayMin == 0)
+                // Still 0, or below 0 when the moment had already passed at scheduling, means the
+                // moment itself has come, so the text says it has already started or ended.
+                if (delayMin <= 0)
                 {
                     messageRemindTimeModel.Msg = "【" + scheduleDto.Name + "】已经" + str;
                     messageRemindTimeModel.RemindMsg = str;
@@ -433,9 +434,9 @@ namespace EvroNix.Quartz
                         // 20.
                         startTime = startTime.AddTicks(remindTime.DelayTime);
                         var del = startTime.Subtract(DateTime.Now);
-                        // Negative or partial minutes go to 0, so a moment already past reads as
+                        // Negative or partial minutes go to -1, so a moment already past reads as
                         // "already started or ended".
-                        delayMin = (int)del.TotalMinutes <= 0 ? 0 : (int)del.TotalMinutes;
+                        delayMin = (int)del.TotalMinutes <= 0 ? -1 : (int)del.TotalMinutes;
                     }
                     if (remindTime.ActionStatus == 3 || remindTime.ActionStatus == 4 || remindTime.ActionStatus == 5)
                     {
