@@ -33,6 +33,8 @@ namespace EvroNix.Schedules.Controls
             {
                 var temp = (this.DataContext as IScheduleTime).GetScheduleTimeModel();
                 OneDate = temp.OneDate;
+                EndDate = GetTimeNull();
+                EndTime = null;
                 BeginDate = temp.BeginDate;
                 EndDate = temp.EndDate;
                 // Clearing to null before assigning makes the change callback run even when the
