@@ -421,6 +421,7 @@ namespace EvroNix.Schedules.View
         }
 
         private bool Refreshing { get; set; }
+        private readonly object refreshLock = new object();
 
         public override void Initialized()
         {
@@ -495,7 +496,8 @@ namespace EvroNix.Schedules.View
                 {
                     if (SystemContext.User?.UserID == null)
                         return;
-
+                    lock (refreshLock)
+                    {
                     Stopwatch sw = Stopwatch.StartNew();
 
                     List<SyncScheduleModel> allschedules = new List<SyncScheduleModel>();
@@ -533,6 +535,7 @@ namespace EvroNix.Schedules.View
 
                     sw.Stop();
                     LogLocalFactory.LogInfo($"重新刷新首页事项列表全量数据耗时{sw.ElapsedMilliseconds}");
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -547,25 +550,28 @@ namespace EvroNix.Schedules.View
 
         private void ScheduleListRefreshHandle(object sender, MessageEventArgs args)
         {
-            // Sets Refreshing without checking it, so an incremental update can run while a full
-            // refresh is in progress and both replace AllScheduleList.
+            // Sets Refreshing without checking it, so an incremental update can start while a full
+            // refresh is in progress; the lock makes the two replace AllScheduleList in turn.
             Refreshing = true;
             Task.Run(() =>
             {
                 try
                 {
-                    Stopwatch sw = Stopwatch.StartNew();
-
-                    // Before the first full load there is nothing to patch, so incremental updates
-                    // are dropped.
-                    if (AllScheduleList == null)
-                        return;
-                    var ids = args?.Argument as List<string>;
-                    if (ids != null)
+                    lock (refreshLock)
                     {
-                        SyncSchedules(ids);
-                        sw.Stop();
-                        LogLocalFactory.LogInfo($"增量刷新{ids.Count}个数据耗时{sw.ElapsedMilliseconds}");
+                        Stopwatch sw = Stopwatch.StartNew();
+
+                        // Before the first full load there is nothing to patch, so incremental updates
+                        // are dropped.
+                        if (AllScheduleList == null)
+                            return;
+                        var ids = args?.Argument as List<string>;
+                        if (ids != null)
+                        {
+                            SyncSchedules(ids);
+                            sw.Stop();
+                            LogLocalFactory.LogInfo($"增量刷新{ids.Count}个数据耗时{sw.ElapsedMilliseconds}");
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -593,9 +599,10 @@ namespace EvroNix.Schedules.View
             var exists = schedules.ToDictionary(K => K.Id, V => V);
             foreach (var model in syncSchedules)
             {
-                // Deleted records pass through so they can remove existing rows; non-deleted ones
-                // must be accepted and started, matching the full refresh rule.
-                if (model.IsDeleted || (model.HasAccept && model.State != (int)ScheduleStates.NotStart))
+                // Deleted records and records already in the list pass through so they can remove
+                // or update existing rows; other ones must be accepted and started, matching the
+                // full refresh rule.
+                if (model.IsDeleted || exists.ContainsKey(model.Id) || (model.HasAccept && model.State != (int)ScheduleStates.NotStart))
                 {
                     SetScheduleGroupName(model);
                     SetScheduleGroupSortTime(model);
@@ -611,9 +618,9 @@ namespace EvroNix.Schedules.View
                         // is left as the current instance.
                         if (model.LocalModifyTime != current.LocalModifyTime || model.ModifyTime != current.ModifyTime)
                         {
-                            // A changed record the user no longer creates or takes part in is
-                            // removed instead of updated.
-                            if (model.Creator == SystemContext.User?.UserID || model.Participants.Exists(T => T.Creator == SystemContext.User?.UserID || T.UserId == SystemContext.User?.UserID))
+                            // A changed record the user no longer creates or takes part in, or that
+                            // is no longer accepted and started, is removed instead of updated.
+                            if ((model.Creator == SystemContext.User?.UserID || model.Participants.Exists(T => T.Creator == SystemContext.User?.UserID || T.UserId == SystemContext.User?.UserID)) && model.HasAccept && model.State != (int)ScheduleStates.NotStart)
                             {
                                 modifyScheduleModels.Add(current, model);
                                 schedules.Remove(current);
@@ -852,11 +859,9 @@ namespace EvroNix.Schedules.View
                     {
                         if (item.StateChangeTime == null)
                             continue;//如果状态发生改变时间有问题就不添加
-                        // Compares only the day of the year, not the year, so an item finished on
-                        // the same calendar day of an earlier year also counts as today; non-All
-                        // filters keep done and aborted items only on that day and skip the date
-                        // rules below.
-                        if (item.StateChangeTime.Value.DayOfYear != DateTime.Now.DayOfYear)
+                        // Compares whole dates, so non-All filters keep done and aborted items only
+                        // on the day their state changed and skip the date rules below.
+                        if (item.StateChangeTime.Value.Date != DateTime.Now.Date)
                             continue;//完成时间不是当天，就过滤掉
                         list.Add(item);
                         continue;
@@ -881,45 +886,44 @@ namespace EvroNix.Schedules.View
                         list.Add(item);
                         break;
                     case ScheduleTimeFilterEnum.Today:
-                        // Today keeps anything dated on or before today by day of year, so overdue
-                        // items stay visible; because the year is ignored, a date in late December
-                        // of last year compares as later than early January and drops out.
-                        if (item.OneDate != null && item.OneDate.Value.DayOfYear <= DateTime.Now.DayOfYear)
+                        // Today keeps anything dated on or before today by full date, so overdue
+                        // items stay visible across the year boundary.
+                        if (item.OneDate != null && item.OneDate.Value.Date <= DateTime.Now.Date)
                         {
                             list.Add(item);
                         }
-                        else if (item.EndDate != null && item.StartDate != null && item.StartDate.Value.DayOfYear <= DateTime.Now.DayOfYear && item.EndDate.Value.DayOfYear >= DateTime.Now.DayOfYear)
+                        else if (item.EndDate != null && item.StartDate != null && item.StartDate.Value.Date <= DateTime.Now.Date && item.EndDate.Value.Date >= DateTime.Now.Date)
                         {
                             list.Add(item);
                         }
-                        else if (item.EndDate != null && item.EndDate.Value.DayOfYear <= DateTime.Now.DayOfYear)
+                        else if (item.EndDate != null && item.EndDate.Value.Date <= DateTime.Now.Date)
                         {
                             list.Add(item);
                         }
-                        else if (item.StartDate != null && item.StartDate.Value.DayOfYear == DateTime.Now.DayOfYear)
+                        else if (item.StartDate != null && item.StartDate.Value.Date == DateTime.Now.Date)
                         {
                             list.Add(item);
                         }
                         break;
                     case ScheduleTimeFilterEnum.Three:
                         // Three covers today plus the next two days, e.g. on day 100 it keeps days
-                        // up to 102, plus anything earlier; AddDays(2) near year end wraps to a
-                        // small day number, so the upper bound fails across New Year.
+                        // up to 102, plus anything earlier; whole dates are compared, so the upper
+                        // bound holds across New Year.
                         if (item.OneDate != null
-                            && (item.OneDate.Value.DayOfYear <= DateTime.Now.DayOfYear
-                            || (item.OneDate.Value.DayOfYear >= DateTime.Now.DayOfYear && item.OneDate.Value.DayOfYear <= DateTime.Now.AddDays(2).DayOfYear)))
+                            && (item.OneDate.Value.Date <= DateTime.Now.Date
+                            || (item.OneDate.Value.Date >= DateTime.Now.Date && item.OneDate.Value.Date <= DateTime.Now.AddDays(2).Date)))
                         {
                             list.Add(item);
                         }
                         else if (item.EndDate != null
-                            && (item.EndDate.Value.DayOfYear <= DateTime.Now.DayOfYear
-                            || (item.EndDate.Value.DayOfYear >= DateTime.Now.DayOfYear && item.EndDate.Value.DayOfYear <= DateTime.Now.AddDays(2).DayOfYear)))
+                            && (item.EndDate.Value.Date <= DateTime.Now.Date
+                            || (item.EndDate.Value.Date >= DateTime.Now.Date && item.EndDate.Value.Date <= DateTime.Now.AddDays(2).Date)))
                         {
                             list.Add(item);
                         }
                         else if (item.StartDate != null
-                            && (item.StartDate.Value.DayOfYear <= DateTime.Now.DayOfYear
-                            || (item.StartDate.Value.DayOfYear >= DateTime.Now.DayOfYear && item.StartDate.Value.DayOfYear <= DateTime.Now.AddDays(2).DayOfYear)))
+                            && (item.StartDate.Value.Date <= DateTime.Now.Date
+                            || (item.StartDate.Value.Date >= DateTime.Now.Date && item.StartDate.Value.Date <= DateTime.Now.AddDays(2).Date)))
                         {
                             list.Add(item);
                         }
@@ -928,20 +932,20 @@ namespace EvroNix.Schedules.View
                         // Same rule as Three with a six day window, e.g. day 100 keeps up to day
                         // 106.
                         if (item.OneDate != null
-                            && (item.OneDate.Value.DayOfYear <= DateTime.Now.DayOfYear
-                            || (item.OneDate.Value.DayOfYear >= DateTime.Now.DayOfYear && item.OneDate.Value.DayOfYear <= DateTime.Now.AddDays(6).DayOfYear)))
+                            && (item.OneDate.Value.Date <= DateTime.Now.Date
+                            || (item.OneDate.Value.Date >= DateTime.Now.Date && item.OneDate.Value.Date <= DateTime.Now.AddDays(6).Date)))
                         {
                             list.Add(item);
                         }
                         else if (item.EndDate != null
-                            && (item.EndDate.Value.DayOfYear <= DateTime.Now.DayOfYear
-                            || (item.EndDate.Value.DayOfYear >= DateTime.Now.DayOfYear && item.EndDate.Value.DayOfYear <= DateTime.Now.AddDays(6).DayOfYear)))
+                            && (item.EndDate.Value.Date <= DateTime.Now.Date
+                            || (item.EndDate.Value.Date >= DateTime.Now.Date && item.EndDate.Value.Date <= DateTime.Now.AddDays(6).Date)))
                         {
                             list.Add(item);
                         }
                         else if (item.StartDate != null
-                            && (item.StartDate.Value.DayOfYear <= DateTime.Now.DayOfYear
-                            || (item.StartDate.Value.DayOfYear >= DateTime.Now.DayOfYear && item.StartDate.Value.DayOfYear <= DateTime.Now.AddDays(6).DayOfYear)))
+                            && (item.StartDate.Value.Date <= DateTime.Now.Date
+                            || (item.StartDate.Value.Date >= DateTime.Now.Date && item.StartDate.Value.Date <= DateTime.Now.AddDays(6).Date)))
                         {
                             list.Add(item);
                         }
