@@ -41,6 +41,10 @@ namespace EvroNix.Schedules.ReadOnly.Controls
                 // Order matters. A non-null BeginDate or EndDate clears OneDate in its change
                 // callback, so a model with both a whole-day date and a range ends up as a range.
                 OneDate = obj.OneDate;
+                // The end is emptied first so the begin values are not clamped against the end
+                // left in the control.
+                EndDate = GetTimeNull();
+                EndTime = null;
                 BeginDate = obj.BeginDate;
                 EndDate = obj.EndDate;
                 // WPF raises a change callback only when the value actually changes. Writing null
