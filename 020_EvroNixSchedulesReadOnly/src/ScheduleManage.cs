@@ -68,13 +68,13 @@ namespace EvroNix.Schedules.ReadOnly
         /// <param name="percentage">百分比</param>
         public static void BtnState_Click(ref ScheduleStates states, ref int percentage)
         {
-            // Clicks cycle the state. Undone and Progress go to None at 100%, and Done goes to
+            // Clicks cycle the state. Undone and Progress go to Done at 100%, and Done goes to
             // Undone at 0%. Abort goes to Undone with its percentage unchanged. None and any other
             // state are left as they are.
             switch (states)
             {
                 case ScheduleStates.Undone:
-                    states = ScheduleStates.None;
+                    states = ScheduleStates.Done;
                     percentage = 100;
                     break;
                 case ScheduleStates.Done:
@@ -82,7 +82,7 @@ namespace EvroNix.Schedules.ReadOnly
                     percentage = 0;
                     break;
                 case ScheduleStates.Progress:
-                    states = ScheduleStates.None;
+                    states = ScheduleStates.Done;
                     percentage = 100;
                     break;
                 case ScheduleStates.Abort:
