@@ -192,8 +192,8 @@ namespace EvroNix.Schedules.ReadOnly.View
                         dto.StartDate = dateSpan.Start.Date;
                         // The exclusive end is turned into the last covered date. For example, a
                         // slot ending 8 Mar 00:00 gives EndDate = 7 Mar, and a timed end of 8 Mar
-                        // 10:00 gives EndDate = 7 Mar with EndTime 10:00.
-                        dto.EndDate = dateSpan.End.Date.AddDays(-1);
+                        // 10:00 gives EndDate = 8 Mar with EndTime 10:00.
+                        dto.EndDate = dateSpan.End.TimeOfDay.TotalSeconds != 0 ? dateSpan.End.Date : dateSpan.End.Date.AddDays(-1);
                         // A zero time of day means the slot sits on a day boundary, so no time is
                         // set and the task stays date-only.
                         if (dateSpan.Start.TimeOfDay.TotalSeconds != 0)
@@ -536,6 +536,11 @@ namespace EvroNix.Schedules.ReadOnly.View
             if (FilterStates != null && FilterStates.Count > 0)
             {
                 syncSchedules = syncSchedules.Where(t => !FilterStates.Contains(t.State)).ToList();
+            }
+            // The page's hide-finished option also hides finished tasks.
+            if (IsHideFinish)
+            {
+                syncSchedules = syncSchedules.Where(t => t.State != TaskStates.TaskFinish).ToList();
             }
 
             foreach (var item in syncSchedules)
