@@ -75,6 +75,7 @@ namespace EvroNix.Schedules.ReadOnly.View
         }
 
         bool Refreshing { get; set; } = false;
+        private readonly object refreshLock = new object();
         RadTreeView treeView;
 
         private Visibility _TodayHeaderVisibility;
@@ -388,6 +389,8 @@ namespace EvroNix.Schedules.ReadOnly.View
                     {
                         return;
                     }
+                    lock (refreshLock)
+                    {
                     Stopwatch stopwatch = Stopwatch.StartNew();
 
                     List<SyncScheduleModel> allmodes = new List<SyncScheduleModel>();
@@ -424,6 +427,7 @@ namespace EvroNix.Schedules.ReadOnly.View
 
                     stopwatch.Stop();
                     LogLocalFactory.LogInfo($"重新刷新首页事项列表全量数据耗时{stopwatch.ElapsedMilliseconds}");
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -449,16 +453,19 @@ namespace EvroNix.Schedules.ReadOnly.View
             {
                 try
                 {
-                    Stopwatch stopwatch = Stopwatch.StartNew();
-                    if (AllScheduleList == null)
+                    lock (refreshLock)
                     {
-                        return;
-                    }
-                    if (args?.Argument is List<string> scheduleIds)
-                    {
-                        SyncSchedules(scheduleIds);
-                        stopwatch.Stop();
-                        LogLocalFactory.LogInfo($"增量刷新{scheduleIds.Count}个数据耗时{stopwatch.ElapsedMilliseconds}");
+                        Stopwatch stopwatch = Stopwatch.StartNew();
+                        if (AllScheduleList == null)
+                        {
+                            return;
+                        }
+                        if (args?.Argument is List<string> scheduleIds)
+                        {
+                            SyncSchedules(scheduleIds);
+                            stopwatch.Stop();
+                            LogLocalFactory.LogInfo($"增量刷新{scheduleIds.Count}个数据耗时{stopwatch.ElapsedMilliseconds}");
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -763,10 +770,9 @@ namespace EvroNix.Schedules.ReadOnly.View
                         {
                             continue;
                         }
-                        // Only DayOfYear is compared here and in the date cases below, so the year
-                        // takes no part. A task finished on the same calendar day of an earlier
-                        // year counts as finished today.
-                        if (syncSchedule.StateChangeTime.Value.DayOfYear != DateTime.Now.DayOfYear)
+                        // Whole dates are compared here and in the date cases below, so the year
+                        // takes part.
+                        if (syncSchedule.StateChangeTime.Value.Date != DateTime.Now.Date)
                         {
                             continue;
                         }
@@ -792,22 +798,22 @@ namespace EvroNix.Schedules.ReadOnly.View
                         // Today keeps a single-day task whose day is today or earlier, a ranged
                         // task that covers today, a task whose end is today or earlier, and a task
                         // that starts today. A task that only starts later is left out.
-                        if (syncSchedule.OneDate.HasValue && syncSchedule.OneDate.Value.DayOfYear <= DateTime.Now.DayOfYear)
+                        if (syncSchedule.OneDate.HasValue && syncSchedule.OneDate.Value.Date <= DateTime.Now.Date)
                         {
                             models.Add(syncSchedule);
                             break;
                         }
-                        if (syncSchedule.EndDate.HasValue && syncSchedule.StartDate.HasValue && syncSchedule.StartDate.Value.DayOfYear <= DateTime.Now.DayOfYear && syncSchedule.EndDate.Value.DayOfYear >= DateTime.Now.DayOfYear)
+                        if (syncSchedule.EndDate.HasValue && syncSchedule.StartDate.HasValue && syncSchedule.StartDate.Value.Date <= DateTime.Now.Date && syncSchedule.EndDate.Value.Date >= DateTime.Now.Date)
                         {
                             models.Add(syncSchedule);
                             break;
                         }
-                        if (syncSchedule.EndDate.HasValue && syncSchedule.EndDate.Value.DayOfYear <= DateTime.Now.DayOfYear)
+                        if (syncSchedule.EndDate.HasValue && syncSchedule.EndDate.Value.Date <= DateTime.Now.Date)
                         {
                             models.Add(syncSchedule);
                             break;
                         }
-                        if (syncSchedule.StartDate.HasValue && syncSchedule.StartDate.Value.DayOfYear == DateTime.Now.DayOfYear)
+                        if (syncSchedule.StartDate.HasValue && syncSchedule.StartDate.Value.Date == DateTime.Now.Date)
                         {
                             models.Add(syncSchedule);
                             break;
@@ -816,20 +822,20 @@ namespace EvroNix.Schedules.ReadOnly.View
 
                         break;
                     case ScheduleTimeFilterEnum.Three:
-                        // The condition reduces to "day of year is at most today plus 2", because
+                        // The condition reduces to "date is at most today plus 2", because
                         // a day cannot be both after and before today. Past days also pass. With
                         // today on day 100, days 1 to 102 pass and day 103 does not.
-                        if (syncSchedule.OneDate.HasValue && !(syncSchedule.OneDate.Value.DayOfYear > DateTime.Now.DayOfYear && (syncSchedule.OneDate.Value.DayOfYear < DateTime.Now.DayOfYear || syncSchedule.OneDate.Value.DayOfYear > DateTime.Now.AddDays(2).DayOfYear)))
+                        if (syncSchedule.OneDate.HasValue && !(syncSchedule.OneDate.Value.Date > DateTime.Now.Date && (syncSchedule.OneDate.Value.Date < DateTime.Now.Date || syncSchedule.OneDate.Value.Date > DateTime.Now.AddDays(2).Date)))
                         {
                             models.Add(syncSchedule);
                             break;
                         }
-                        if (syncSchedule.EndDate.HasValue && !(syncSchedule.EndDate.Value.DayOfYear > DateTime.Now.DayOfYear && (syncSchedule.EndDate.Value.DayOfYear < DateTime.Now.DayOfYear || syncSchedule.EndDate.Value.DayOfYear > DateTime.Now.AddDays(2).DayOfYear)))
+                        if (syncSchedule.EndDate.HasValue && !(syncSchedule.EndDate.Value.Date > DateTime.Now.Date && (syncSchedule.EndDate.Value.Date < DateTime.Now.Date || syncSchedule.EndDate.Value.Date > DateTime.Now.AddDays(2).Date)))
                         {
                             models.Add(syncSchedule);
                             break;
                         }
-                        if (syncSchedule.StartDate.HasValue && !(syncSchedule.StartDate.Value.DayOfYear > DateTime.Now.DayOfYear && (syncSchedule.StartDate.Value.DayOfYear < DateTime.Now.DayOfYear || syncSchedule.StartDate.Value.DayOfYear > DateTime.Now.AddDays(2).DayOfYear)))
+                        if (syncSchedule.StartDate.HasValue && !(syncSchedule.StartDate.Value.Date > DateTime.Now.Date && (syncSchedule.StartDate.Value.Date < DateTime.Now.Date || syncSchedule.StartDate.Value.Date > DateTime.Now.AddDays(2).Date)))
                         {
                             models.Add(syncSchedule);
                             break;
@@ -839,17 +845,17 @@ namespace EvroNix.Schedules.ReadOnly.View
                     case ScheduleTimeFilterEnum.Seven:
                         // Same form as the three-day case, with a bound of today plus 6. With
                         // today on day 100, any day up to 106 passes.
-                        if (syncSchedule.OneDate.HasValue && !(syncSchedule.OneDate.Value.DayOfYear > DateTime.Now.DayOfYear && (syncSchedule.OneDate.Value.DayOfYear < DateTime.Now.DayOfYear || syncSchedule.OneDate.Value.DayOfYear > DateTime.Now.AddDays(6).DayOfYear)))
+                        if (syncSchedule.OneDate.HasValue && !(syncSchedule.OneDate.Value.Date > DateTime.Now.Date && (syncSchedule.OneDate.Value.Date < DateTime.Now.Date || syncSchedule.OneDate.Value.Date > DateTime.Now.AddDays(6).Date)))
                         {
                             models.Add(syncSchedule);
                             break;
                         }
-                        if (syncSchedule.EndDate.HasValue && !(syncSchedule.EndDate.Value.DayOfYear > DateTime.Now.DayOfYear && (syncSchedule.EndDate.Value.DayOfYear < DateTime.Now.DayOfYear || syncSchedule.EndDate.Value.DayOfYear > DateTime.Now.AddDays(6).DayOfYear)))
+                        if (syncSchedule.EndDate.HasValue && !(syncSchedule.EndDate.Value.Date > DateTime.Now.Date && (syncSchedule.EndDate.Value.Date < DateTime.Now.Date || syncSchedule.EndDate.Value.Date > DateTime.Now.AddDays(6).Date)))
                         {
                             models.Add(syncSchedule);
                             break;
                         }
-                        if (syncSchedule.StartDate.HasValue && !(syncSchedule.StartDate.Value.DayOfYear > DateTime.Now.DayOfYear && (syncSchedule.StartDate.Value.DayOfYear < DateTime.Now.DayOfYear || syncSchedule.StartDate.Value.DayOfYear > DateTime.Now.AddDays(6).DayOfYear)))
+                        if (syncSchedule.StartDate.HasValue && !(syncSchedule.StartDate.Value.Date > DateTime.Now.Date && (syncSchedule.StartDate.Value.Date < DateTime.Now.Date || syncSchedule.StartDate.Value.Date > DateTime.Now.AddDays(6).Date)))
                         {
                             models.Add(syncSchedule);
                             break;
