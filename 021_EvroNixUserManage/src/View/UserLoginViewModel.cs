@@ -444,9 +444,9 @@ namespace EvroNix.UserManage.View
         }
 
         /// <summary>
-        /// Same flow as Login, but with no password. Both try blocks catch everything without
-        /// logout, state events or a message, so a failed WeChat sign-in leaves the window as it
-        /// was.
+        /// Same flow as Login, but with no password. A failure inside the callback is handled as
+        /// in Login. The outer try block catches everything without logout, state events or a
+        /// message.
         /// </summary>
         public void LoginForWeChat(string rediskey)
         {
@@ -524,8 +524,19 @@ namespace EvroNix.UserManage.View
                         this.Windowbase?.Close();
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        WebApiClient.LogOut(logintoken);
+                        UserAccountManager.Instance.UserLogout();
+                        SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginViewFail);
+                        SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginView);
+                        SystemContext.AppDataChanged(UserStatueExecuteEnum.PortableDiskVertify2Fail);
+                        MessageEventBus.Instance.Publish(MessageTokens.OpenLoginWindow);
+
+                        if (!this.DisposeState)
+                        {
+                            ExceptionHelper.Show(ex, ex.Message);
+                        }
                     }
                 });
             }
