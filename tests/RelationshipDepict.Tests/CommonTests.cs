@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ServiceModel;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 using Xunit;
@@ -31,6 +32,24 @@ namespace RelationshipDepict.Tests
             }
             Assert.Equal(new[] { TemporaryMessageEnum.NetWorkLost }, temporary);
             Assert.Equal(new object[] { other }, errors);
+        }
+
+        [Fact]
+        public void UnreachableServiceIsShownAsErrorWithItsFriendlyMessage()
+        {
+            var notFound = new EndpointNotFoundException("no endpoint");
+            var shown = new List<object>();
+            MessageEventHandler onError = (sender, args) => { if (args.Source == notFound) shown.Add(args.Argument); };
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowError, onError);
+            try
+            {
+                notFound.Show();
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowError, onError);
+            }
+            Assert.Equal(new object[] { "找不到服务或连接已断开！" }, shown);
         }
     }
 }
