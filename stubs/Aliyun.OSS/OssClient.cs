@@ -61,7 +61,7 @@ namespace Aliyun.OSS
             var path = Path.Combine(RootFolder, bucketName, UploadsFolder, uploadId ?? "");
             if (string.IsNullOrEmpty(uploadId) || !Directory.Exists(path))
             {
-                throw new OssException("NotSuchUpload", "分片上传不存在：" + uploadId);
+                throw new OssException("NoSuchUpload", "分片上传不存在：" + uploadId);
             }
             return path;
         }
