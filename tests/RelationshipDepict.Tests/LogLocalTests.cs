@@ -37,6 +37,17 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void AnAggregateIsSummarisedOnce()
+        {
+            var tag = Guid.NewGuid().ToString("N");
+            var aggregate = new AggregateException(new InvalidOperationException("first " + tag, new ArgumentException("cause " + tag)), new TimeoutException("second " + tag));
+            LogLocalFactory.LogError("aggregate " + tag, aggregate);
+            // The summary puts each later inner exception on a tabbed line; the appended stack text does not.
+            var summaries = TodayLog().Split("\tSystem.TimeoutException: second " + tag).Length - 1;
+            Assert.Equal(1, summaries);
+        }
+
+        [Fact]
         public void InfoIsWrittenOnlyWhenOpenLogInfoIsOne()
         {
             var off = Guid.NewGuid().ToString("N");
