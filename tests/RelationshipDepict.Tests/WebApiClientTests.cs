@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Threading;
 using EvroNix.UserManage;
 using EvroNix.Web.Contract;
 using Miverio.IA.Client.Common;
@@ -125,6 +126,18 @@ namespace RelationshipDepict.Tests
             var back = Path.Combine(Cloud.OssFolder, "back", "local.bin");
             oss.DownloadFileFromOss(back, uploaded.Item2);
             Assert.Equal(data, File.ReadAllBytes(back));
+        }
+
+        [Fact]
+        public void AFailedByteDownloadReachesTheCallbackWithItsError()
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                WebApiClient.DownBytes(cloud.Server.BrainWebSite + "/files/" + Guid.NewGuid().ToString("N"), null, (cancelled, bytes, e) => { error = e; done.Set(); });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            }
+            Assert.IsType<System.Net.WebException>(error);
         }
     }
 }
