@@ -91,6 +91,25 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void AnIgnoredCommandInsideATransactionIsNotRecorded()
+        {
+            var service = UndoService("Add Node");
+            var log = new List<string>();
+            using (service.BeginTransaction("Paste Items"))
+            {
+                service.ExecuteCommand(new UndoableDelegateCommand("Add Node", r => log.Add("node"), u => log.Remove("node")));
+                using (service.Ignore())
+                {
+                    service.ExecuteCommand(new UndoableDelegateCommand("Add Node", r => log.Add("placeholder"), u => log.Remove("placeholder")));
+                }
+            }
+            Assert.Single(service.UndoStack);
+
+            service.Undo();
+            Assert.Equal(new[] { "placeholder" }, log);
+        }
+
+        [Fact]
         public void TheUndoBufferKeepsTheNewestSteps()
         {
             var service = UndoService("Add Node");
