@@ -52,5 +52,35 @@ namespace RelationshipDepict.Tests
                 MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
             }
         }
+
+        /// <summary>
+        /// A reminder 30 minutes before a start that passed 10 minutes ago, loaded late (at sign-in).
+        /// </summary>
+        [Fact]
+        public void AReminderLoadedAfterItsItemStartedSaysItHasStarted()
+        {
+            var service = LocalData.Service;
+            string user = LocalData.NewId();
+            SystemContext.User = new AppUserInfo { UserID = user };
+            SystemContext.MachineCode = LocalData.NewId();
+            var schedule = new ScheduleDto { Id = LocalData.NewId(), Name = "standup" };
+            service.SynchSchedule(new List<ScheduleDto> { schedule });
+            var late = new RemindTimeDto { Id = LocalData.NewId(), ObjectId = schedule.Id, ObjectType = 2, ActionStatus = 1, RemindTime = DateTime.Now.AddMinutes(-40), DelayTime = TimeSpan.FromMinutes(30).Ticks };
+            service.SynchRemindTimes(user, SystemContext.MachineCode, new List<string> { schedule.Id }, new List<RemindTimeDto> { late });
+            var alerts = new List<MessageRemindTimeModel>();
+            MessageEventHandler onAlert = (sender, args) => { if (args.Argument is MessageRemindTimeModel m) lock (alerts) alerts.Add(m); };
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
+            try
+            {
+                RemindTimeQuartzManager.Instance.ResumeSchedule();
+
+                Assert.True(Cloud.Eventually(() => { lock (alerts) return alerts.Count > 0; }));
+                Assert.Equal("【standup】已经开始", alerts.Single().Msg);
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowMessageAlterEvent, onAlert);
+            }
+        }
     }
 }
