@@ -112,6 +112,22 @@ namespace RelationshipDepict.Tests
             Assert.Equal(File.ReadAllText(file.FilePath), File.ReadAllText(target));
         }
 
+        /// <summary>
+        /// The list's 下载 for an attachment whose local copy is there but out of date.
+        /// </summary>
+        [Fact]
+        public void DownloadReplacesAnOutdatedLocalCopy()
+        {
+            var file = Uploaded("plan", "the plan " + Guid.NewGuid());
+            string uploaded = File.ReadAllText(file.FilePath);
+            File.WriteAllText(file.FilePath, "an older plan");
+
+            AttachFileManage.Instance.DownloadFile(file);
+
+            Assert.True(Cloud.Eventually(() => file.FileLoadState != FileLoadStates.Downloading));
+            Assert.Equal(uploaded, File.ReadAllText(file.FilePath));
+        }
+
         [Fact]
         public void OfflineRecoveryAsksForTheNetworkAndChangesNothing()
         {
