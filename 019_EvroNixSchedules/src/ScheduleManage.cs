@@ -74,7 +74,7 @@ namespace EvroNix.Schedules
         }
 
         /// <summary>
-        /// Cycles completion: Undone and Progress become None at 100, Done becomes Undone at 0,
+        /// Cycles completion: Undone and Progress become Done at 100, Done becomes Undone at 0,
         /// Abort becomes Undone with percentage kept. Other states leave both unchanged.
         /// </summary>
         public static void BtnState_Click(ref ScheduleStates states, ref int percentage)
@@ -82,7 +82,7 @@ namespace EvroNix.Schedules
             switch (states)
             {
                 case ScheduleStates.Undone:
-                    states = ScheduleStates.None;
+                    states = ScheduleStates.Done;
                     percentage = 100;
                     break;
                 case ScheduleStates.Done:
@@ -90,7 +90,7 @@ namespace EvroNix.Schedules
                     percentage = 0;
                     break;
                 case ScheduleStates.Progress:
-                    states = ScheduleStates.None;
+                    states = ScheduleStates.Done;
                     percentage = 100;
                     break;
                 case ScheduleStates.Abort:

@@ -81,7 +81,7 @@ namespace RelationshipDepict.Tests
             var state = ScheduleStates.Undone;
             int percentage = 30;
             ScheduleManage.BtnState_Click(ref state, ref percentage);
-            Assert.Equal((ScheduleStates.None, 100), (state, percentage));
+            Assert.Equal((ScheduleStates.Done, 100), (state, percentage));
 
             state = ScheduleStates.Done;
             ScheduleManage.BtnState_Click(ref state, ref percentage);
