@@ -480,8 +480,9 @@ namespace EvroNix.Schedules.ReadOnly.View
         }
         /// <summary>
         /// Applies an incremental sync for the given ids. A deleted task, or one the user no longer
-        /// creates or takes part in, is removed. A changed task is replaced. A new relevant task is
-        /// added. Entries whose local and server modify times both match are skipped as unchanged.
+        /// creates or takes part in, or that is no longer accepted or is to-do, is removed. A
+        /// changed task is replaced. A new relevant task is added. Entries whose local and server
+        /// modify times both match are skipped as unchanged.
         /// </summary>
         private void SyncSchedules(List<string> scheduleIds)
         {
@@ -498,9 +499,9 @@ namespace EvroNix.Schedules.ReadOnly.View
 
             foreach (var scheduleModel in newModel)
             {
-                // Unaccepted or to-do tasks are skipped unless deleted, so a deletion still
-                // removes a task that was listed before.
-                if (!scheduleModel.IsDeleted && (!scheduleModel.HasAccept || scheduleModel.State == (int)ScheduleStates.ToDo))
+                // Unaccepted or to-do tasks are skipped unless deleted or already listed, so a
+                // deletion or change still removes a task that was listed before.
+                if (!scheduleModel.IsDeleted && !Modle_IdWithScheduleId.ContainsKey(scheduleModel.Id) && (!scheduleModel.HasAccept || scheduleModel.State == (int)ScheduleStates.ToDo))
                 {
                     continue;
                 }
@@ -519,7 +520,7 @@ namespace EvroNix.Schedules.ReadOnly.View
                     {
                         continue;
                     }
-                    if (scheduleModel.Creator == SystemContext.User?.UserID || scheduleModel.Participants.Exists(T => T.Creator == SystemContext.User?.UserID || T.UserId == SystemContext.User?.UserID))
+                    if ((scheduleModel.Creator == SystemContext.User?.UserID || scheduleModel.Participants.Exists(T => T.Creator == SystemContext.User?.UserID || T.UserId == SystemContext.User?.UserID)) && scheduleModel.HasAccept && scheduleModel.State != (int)ScheduleStates.ToDo)
                     {
                         modifyScheduleModels.Add(model, scheduleModel);
                         models.Remove(model);
