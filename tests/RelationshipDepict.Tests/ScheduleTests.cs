@@ -92,5 +92,17 @@ namespace RelationshipDepict.Tests
             ScheduleManage.BtnState_Click(ref state, ref percentage);
             Assert.Equal((ScheduleStates.Undone, 40), (state, percentage));
         }
+
+        [Fact]
+        public void TheReadOnlyStateButtonFinishesAnItemInProgressAndReopensIt()
+        {
+            var state = ScheduleStates.Progress;
+            int percentage = 40;
+            EvroNix.Schedules.ReadOnly.ScheduleManage.BtnState_Click(ref state, ref percentage);
+            Assert.Equal((ScheduleStates.Done, 100), (state, percentage));
+
+            EvroNix.Schedules.ReadOnly.ScheduleManage.BtnState_Click(ref state, ref percentage);
+            Assert.Equal((ScheduleStates.Undone, 0), (state, percentage));
+        }
     }
 }
