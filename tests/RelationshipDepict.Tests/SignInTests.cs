@@ -103,6 +103,30 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void AFailedWeChatSignInIsToldAndLeavesTheUserSignedOut()
+        {
+            // Signed out as the tool bar signs out; the scanned key is one the cloud no longer knows.
+            SystemContext.IsLogined = false;
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.LoginOut);
+            SystemContext.User = new AppUserInfo();
+            var shown = new ConcurrentQueue<object>();
+            MessageEventHandler handler = (s, e) => shown.Enqueue(e.Argument);
+            MessageEventBus.Instance.Subscribe(MessageTokens.ShowError, handler);
+            try
+            {
+                new UserLoginViewModel().LoginExecuteForWechat(Guid.NewGuid().ToString("N"));
+
+                Assert.False(SystemContext.IsLogined);
+                Assert.Null(SystemContext.User.UserID);
+                Assert.NotEmpty(shown);
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.ShowError, handler);
+            }
+        }
+
+        [Fact]
         public void TheHeartbeatAsksForAnUpgradeOnlyForAForcedRelease()
         {
             Assert.True(Cloud.Eventually(HeartbeatRan));
