@@ -81,7 +81,7 @@ namespace RelationshipDepict.Tests
             var state = ScheduleStates.Undone;
             int percentage = 30;
             ScheduleManage.BtnState_Click(ref state, ref percentage);
-            Assert.Equal((ScheduleStates.None, 100), (state, percentage));
+            Assert.Equal((ScheduleStates.Done, 100), (state, percentage));
 
             state = ScheduleStates.Done;
             ScheduleManage.BtnState_Click(ref state, ref percentage);
@@ -91,6 +91,18 @@ namespace RelationshipDepict.Tests
             percentage = 40;
             ScheduleManage.BtnState_Click(ref state, ref percentage);
             Assert.Equal((ScheduleStates.Undone, 40), (state, percentage));
+        }
+
+        [Fact]
+        public void TheReadOnlyStateButtonFinishesAnItemInProgressAndReopensIt()
+        {
+            var state = ScheduleStates.Progress;
+            int percentage = 40;
+            EvroNix.Schedules.ReadOnly.ScheduleManage.BtnState_Click(ref state, ref percentage);
+            Assert.Equal((ScheduleStates.Done, 100), (state, percentage));
+
+            EvroNix.Schedules.ReadOnly.ScheduleManage.BtnState_Click(ref state, ref percentage);
+            Assert.Equal((ScheduleStates.Undone, 0), (state, percentage));
         }
     }
 }
