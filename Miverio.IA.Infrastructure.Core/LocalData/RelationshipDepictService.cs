@@ -10,7 +10,7 @@ using RelationshipDepict.Interface;
 namespace Miverio.IA.Infrastructure.Core.LocalData
 {
     /// <summary>
-    /// 本地数据服务：图表、发布、角色、附件（本文件），事项、提醒、设置、好友（RelationshipDepictService.2.cs）。
+    /// 本地数据服务：图表、发布、角色、附件（本文件），事项、提醒、设置、好友（RelationshipDepictService.Schedule.cs）。
     /// 图表的目标 Id 见视图 v_rs_chartmaster。
     /// </summary>
     public partial class RelationshipDepictService : IRelationshipDepict, IAttachFileService

@@ -16,7 +16,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The chart library (BrainMapPage.2) on paths that touch no WPF type: the views a chart opens
+    /// The chart library (BrainMapPageViewModel) on paths that touch no WPF type: the views a chart opens
     /// in, the chart tab the "+" builds and NavigationService.Navigate (which names Window) are WPF,
     /// so the steps around them are taken as the program takes them, with the page's own methods.
     /// </summary>

@@ -20,7 +20,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// 001's jobs on paths that touch no WPF type. The chart library's view model (BrainMapPage.2)
+    /// 001's jobs on paths that touch no WPF type. The chart library's view model (BrainMapPageViewModel)
     /// needs WPF from its constructor and its statics on, so its own methods are called on an
     /// instance made without running either, and its constants are read from metadata.
     /// </summary>
