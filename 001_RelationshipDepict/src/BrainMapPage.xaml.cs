@@ -124,10 +124,10 @@ namespace RelationshipDepict
         /// <summary>
         /// 收起或展开左侧历史列表
         /// </summary>
-        void ExpLeftPanle(bool isexp)
+        void ExpLeftPanle(bool collapse)
         {
             // True shrinks the panel to 0; false opens it to GetBwidth(true).
-            if (isexp)
+            if (collapse)
             {
                 Storyboard storyboard = new Storyboard();
                 DoubleAnimation doubleAnimation = new DoubleAnimation();
