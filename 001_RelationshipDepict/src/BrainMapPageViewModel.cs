@@ -339,9 +339,9 @@ namespace RelationshipDepict
             }
             else if (eventArgs is System.Windows.Controls.TextBox)
             {
-                System.Windows.Controls.TextBox americanTxb = eventArgs as System.Windows.Controls.TextBox;
+                System.Windows.Controls.TextBox pageTextBox = eventArgs as System.Windows.Controls.TextBox;
                 int number;
-                if (int.TryParse(americanTxb.Text, out number))
+                if (int.TryParse(pageTextBox.Text, out number))
                 {
                     int totalpage = Convert.ToInt16(Math.Ceiling((TotalCount * 1.0) / PageSize * 1.0));
                     // Typed numbers outside 1 to the page count are ignored without a message.

@@ -54,10 +54,10 @@ namespace Miverio.IA.Client.IconResource.SvgConverters
             pc.XmlnsDictionary.Add("svg", "http://sharpvectors.codeplex.com/runtime/");
             pc.XamlTypeMapper = new XamlTypeMapper(new string[0]);
             pc.XamlTypeMapper.AddMappingProcessingInstruction("http://sharpvectors.codeplex.com/runtime/", "SharpVectors.Runtime", "SharpVectors.Runtime");
-            using (MemoryStream mstate = new MemoryStream(bytes))
+            using (MemoryStream stream = new MemoryStream(bytes))
             {
                 // The stored markup must have a DrawingGroup as its root element.
-                DrawingGroup dg = XamlReader.Load(mstate, pc) as DrawingGroup;
+                DrawingGroup dg = XamlReader.Load(stream, pc) as DrawingGroup;
                 dc.DrawDrawing(dg);
                 dc.Close();
             }
@@ -69,9 +69,9 @@ namespace Miverio.IA.Client.IconResource.SvgConverters
             pc.XmlnsDictionary.Add("svg", "http://sharpvectors.codeplex.com/runtime/");
             pc.XamlTypeMapper = new XamlTypeMapper(new string[0]);
             pc.XamlTypeMapper.AddMappingProcessingInstruction("http://sharpvectors.codeplex.com/runtime/", "SharpVectors.Runtime", "SharpVectors.Runtime");
-            using (MemoryStream mstate = new MemoryStream(bytes))
+            using (MemoryStream stream = new MemoryStream(bytes))
             {
-                DrawingGroup dg = XamlReader.Load(mstate, pc) as DrawingGroup;
+                DrawingGroup dg = XamlReader.Load(stream, pc) as DrawingGroup;
                 return dg;
             }
         }

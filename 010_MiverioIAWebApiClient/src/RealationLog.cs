@@ -46,10 +46,10 @@ namespace Miverio.IA.WebApiClient
             string localpath = Path.Combine(Path.Combine(FileAndFolderConstants.LocalApplicationDataPath, "Log"), date + "_Log.txt");
             if (File.Exists(localpath))
             {
-                var ststofo = GetOssStsClient();
-                if (ststofo != null)
+                var stsInfo = GetOssStsClient();
+                if (stsInfo != null)
                 {
-                    OSSManager oSSManager = new OSSManager(ststofo.AccessKeyId, ststofo.AccessKeySecret, ststofo.SecurityToken, ststofo.EndPoint, ststofo.BucketName, ststofo.DeadlineTime);
+                    OSSManager oSSManager = new OSSManager(stsInfo.AccessKeyId, stsInfo.AccessKeySecret, stsInfo.SecurityToken, stsInfo.EndPoint, stsInfo.BucketName, stsInfo.DeadlineTime);
                     FileInfo fileInfo = new FileInfo(localpath);
                     // The log goes under realationlog/<client version>/ named by the GUID;
                     // SetOssFold creates those folder markers first.

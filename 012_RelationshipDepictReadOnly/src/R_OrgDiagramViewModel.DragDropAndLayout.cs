@@ -776,9 +776,9 @@ namespace RelationshipDepict.ReadOnly
                     using (GetUndoRedoService.BeginTransaction(""))
                     {
 
-                        OrgTeamViewModel gg = DiagramSource.AddNodeItem(currentNode, nodemode);
+                        OrgTeamViewModel newNode = DiagramSource.AddNodeItem(currentNode, nodemode);
                         ManualRelationLink link = new ManualRelationLink();
-                        DiagramSource.AddLinkItem(link, currentNode, gg);
+                        DiagramSource.AddLinkItem(link, currentNode, newNode);
 
                         // Undo collapses the parent only when this add was what expanded it.
                         bool isExp = currentNode.IsExpanded;
@@ -793,7 +793,7 @@ namespace RelationshipDepict.ReadOnly
                                         currentNode.IsExpanded = false;
                                 });
                         GetUndoRedoService.ExecuteCommand(pasteCommand);
-                        FocusOneNode(gg);
+                        FocusOneNode(newNode);
                     }
                 }
             }

@@ -166,11 +166,11 @@ namespace RelationshipDepict.ReadOnly
 
                         foreach (var add in needAddNodes)
                         {
-                            var item2 = DiagramSource.AddNodeItem(selectItem, add, false);
+                            var addedRoot = DiagramSource.AddNodeItem(selectItem, add, false);
                             // Children are built from the copied list under each added root before
                             // links are rebuilt, so the link lookups below can find the pasted
                             // items.
-                            InitChildNode(item2, nodes);
+                            InitChildNode(addedRoot, nodes);
 
                             // A new link from the target to each root is drawn only when the copy
                             // had its own top-level nodes; otherwise the copied links below supply
@@ -178,7 +178,7 @@ namespace RelationshipDepict.ReadOnly
                             if (addOutLine)
                             {
                                 var link = new ManualRelationLink();
-                                DiagramSource.AddLinkItem(link, selectItem, item2, true);
+                                DiagramSource.AddLinkItem(link, selectItem, addedRoot, true);
                             }
                         }
 
@@ -190,18 +190,18 @@ namespace RelationshipDepict.ReadOnly
                                 link.SourceId = selectItem.Id;
                             var sourceModel = DiagramSource.InternalItems.FirstOrDefault(t => t.Id == link.SourceId);
                             var targetModel = DiagramSource.InternalItems.FirstOrDefault(t => t.Id == link.TargetId);
-                            if (link.Content is ManualRelationLink item4)
+                            if (link.Content is ManualRelationLink manualLink)
                             {
                                 // int.MinValue tells the manual link converter to leave the link's
                                 // index at its default, so a pasted relation line is not given its
                                 // stored layer.
                                 link.Index = int.MinValue;
-                                item4.CapDirection = link.LineStyle.CapType;
-                                item4.StrokeThickness = link.LineStyle.StrokeThickness;
-                                item4.HStrokeColor = link.LineStyle.HStroke;
+                                manualLink.CapDirection = link.LineStyle.CapType;
+                                manualLink.StrokeThickness = link.LineStyle.StrokeThickness;
+                                manualLink.HStrokeColor = link.LineStyle.HStroke;
                             }
-                            var teHua = DiagramSource.AddLinkItem(link, sourceModel, targetModel, true);
-                            teHua.Styles["LineStyle"] = link.LineStyle;
+                            var addedLink = DiagramSource.AddLinkItem(link, sourceModel, targetModel, true);
+                            addedLink.Styles["LineStyle"] = link.LineStyle;
                         }
 
                         // Links are re-sorted once all of them for this target exist.

@@ -53,14 +53,14 @@ namespace EvroNix.Controls
             byte[] bytes = null;
             try
             {
-                Stream smarket = bmp.StreamSource;
-                if (smarket != null && smarket.Length > 0)
+                Stream stream = bmp.StreamSource;
+                if (stream != null && stream.Length > 0)
                 {
                     //设置当前位置
-                    smarket.Position = 0;
-                    using (BinaryReader br = new BinaryReader(smarket))
+                    stream.Position = 0;
+                    using (BinaryReader br = new BinaryReader(stream))
                     {
-                        bytes = br.ReadBytes((int)smarket.Length);
+                        bytes = br.ReadBytes((int)stream.Length);
                     }
                 }
             }

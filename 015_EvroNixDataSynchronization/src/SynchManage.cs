@@ -43,9 +43,9 @@ namespace EvroNix.DataSynchronization
                     // Keys are built as VersionId + "_" + TargetId, so the last segment is the
                     // target id. For example, "v1_t9" yields "t9", which is why these values are
                     // merged into targetIds.
-                    string[] vid = item.Split('_');
-                    string vid1 = vid.Last();
-                    versionIds.Add(vid1);
+                    string[] parts = item.Split('_');
+                    string targetId = parts.Last();
+                    versionIds.Add(targetId);
 
                 }
                 // Union also removes duplicates, so a target that is both requested and pending is

@@ -264,8 +264,8 @@ namespace EvroNix.Schedules.ReadOnly.Controls
         {
             // Raised before the drop-down closes, so MultiOk handlers read the pending IsCheck
             // values before PART_Popup_Closed resets any that differ from IsSelected.
-            var tempE = new RoutedEventArgs(MultiOkEvent, this);
-            this.RaiseEvent(tempE);
+            var okArgs = new RoutedEventArgs(MultiOkEvent, this);
+            this.RaiseEvent(okArgs);
             base.IsDropDownOpen = false;
         }
 

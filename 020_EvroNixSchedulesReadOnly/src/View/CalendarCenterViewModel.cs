@@ -259,13 +259,13 @@ namespace EvroNix.Schedules.ReadOnly.View
                                    // pushed record carries the edit time.
                                    dto.LocalModifyTime = DateTime.Now;
                                    ScheduleManage.PushScheduleChanged(dto, ScheduleOperateEnum.Modifying);
-                                   var cus = ScheduleDtoMapToAppointment(dto);
-                                   cus.OldSource = dto;
+                                   var appointment = ScheduleDtoMapToAppointment(dto);
+                                   appointment.OldSource = dto;
                                    // The saved item is removed and added again so the calendar
                                    // redraws it with its new dates and colour. InitData then
                                    // rebuilds the whole list from synced data.
                                    Appointments.Remove(app);
-                                   Appointments.Add(cus);
+                                   Appointments.Add(appointment);
                                    InitData();
                                    break;
                                case ScheduleDetailViewModel.BtnExecute.Quit:

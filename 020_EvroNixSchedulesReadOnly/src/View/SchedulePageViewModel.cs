@@ -495,20 +495,20 @@ namespace EvroNix.Schedules.ReadOnly.View
             List<SyncScheduleModel> models = AllScheduleList.ToList();
             // ToDictionary throws on duplicate Ids, so AllScheduleList must hold each Id only
             // once.
-            Dictionary<string, SyncScheduleModel> Modle_IdWithScheduleId = models.ToDictionary(K => K.Id, V => V);
+            Dictionary<string, SyncScheduleModel> modelsById = models.ToDictionary(K => K.Id, V => V);
 
             foreach (var scheduleModel in newModel)
             {
                 // Unaccepted or to-do tasks are skipped unless deleted or already listed, so a
                 // deletion or change still removes a task that was listed before.
-                if (!scheduleModel.IsDeleted && !Modle_IdWithScheduleId.ContainsKey(scheduleModel.Id) && (!scheduleModel.HasAccept || scheduleModel.State == (int)ScheduleStates.ToDo))
+                if (!scheduleModel.IsDeleted && !modelsById.ContainsKey(scheduleModel.Id) && (!scheduleModel.HasAccept || scheduleModel.State == (int)ScheduleStates.ToDo))
                 {
                     continue;
                 }
                 SetScheduleGroupName(scheduleModel);
                 SetScheduleGroupSortTime(scheduleModel);
 
-                if (Modle_IdWithScheduleId.TryGetValue(scheduleModel.Id, out SyncScheduleModel model))
+                if (modelsById.TryGetValue(scheduleModel.Id, out SyncScheduleModel model))
                 {
                     if (scheduleModel.IsDeleted)
                     {
@@ -569,10 +569,10 @@ namespace EvroNix.Schedules.ReadOnly.View
             if (deleteScheduleModels.Count > 0)
             {
                 List<ScheduleNode> delGroup = new List<ScheduleNode>();
-                Dictionary<string, ScheduleNode> Movel_IdWithViewModel = ScheduleNodeList.SelectMany(T => T.Children).ToDictionary(K => K.Id, V => V);
+                Dictionary<string, ScheduleNode> nodesById = ScheduleNodeList.SelectMany(T => T.Children).ToDictionary(K => K.Id, V => V);
                 foreach (var model in deleteScheduleModels)
                 {
-                    if (Movel_IdWithViewModel.TryGetValue(model.Id, out ScheduleNode viewModel))
+                    if (nodesById.TryGetValue(model.Id, out ScheduleNode viewModel))
                     {
                         viewModel.Parent.Children.Remove(viewModel);
                         if (viewModel.Parent.Children.Count == 0)
