@@ -63,7 +63,7 @@ namespace Miverio.IA.Client.IconResource.SvgConverters
             }
             return dv;
         }
-        internal DrawingGroup XamlStrToGrawingGroup(byte[] bytes)
+        internal DrawingGroup XamlStrToDrawingGroup(byte[] bytes)
         {
             ParserContext pc = new ParserContext();
             pc.XmlnsDictionary.Add("svg", "http://sharpvectors.codeplex.com/runtime/");

@@ -410,7 +410,7 @@ namespace EvroNix.Schedules.View
             switch (obj)
             {
                 case UserStatueExecuteEnum.SyncTargetAlignData:
-                    RefreshMcheduleList();
+                    RefreshScheduleList();
                     break;
                 case UserStatueExecuteEnum.ClearLocalData:
                     // Clearing the list makes the filter, view and command handlers return early
@@ -427,7 +427,7 @@ namespace EvroNix.Schedules.View
         {
             base.Initialized();
             TabListChangeCommand.Execute(0);
-            RefreshMcheduleList();
+            RefreshScheduleList();
         }
 
         public override void InitStationaryContent()
@@ -435,7 +435,7 @@ namespace EvroNix.Schedules.View
             base.InitStationaryContent();
             // Goal changes only set a flag; the refresh waits until the page is shown again.
             if (hasBrainMapStateChanged)
-                RefreshMcheduleList();
+                RefreshScheduleList();
             hasBrainMapStateChanged = false;
         }
 
@@ -483,7 +483,7 @@ namespace EvroNix.Schedules.View
         /// <summary>
         /// 刷新事项列表
         /// </summary>
-        public void RefreshMcheduleList()
+        public void RefreshScheduleList()
         {
             // Guard against overlapping full refreshes; the flag is read and set without a lock,
             // so it only reduces overlap from the UI thread.

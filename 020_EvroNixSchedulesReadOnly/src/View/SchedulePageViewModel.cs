@@ -64,7 +64,7 @@ namespace EvroNix.Schedules.ReadOnly.View
             switch (obj)
             {
                 case UserStatueExecuteEnum.SyncComplete:
-                    RefreshMcheduleList();
+                    RefreshScheduleList();
                     break;
                 case UserStatueExecuteEnum.WorkspaceChanged:
                     AllScheduleList = null;
@@ -314,7 +314,7 @@ namespace EvroNix.Schedules.ReadOnly.View
         {
             base.Initialized();
             TabListChangeCommand.Execute(0);
-            RefreshMcheduleList();
+            RefreshScheduleList();
         }
         /// <summary>
         /// Reloads on return only when a map state change was flagged, then clears the flag.
@@ -324,7 +324,7 @@ namespace EvroNix.Schedules.ReadOnly.View
             base.InitStationaryContent();
             if (hasBrainMapStateChanged)
             {
-                RefreshMcheduleList();
+                RefreshScheduleList();
             }
             hasBrainMapStateChanged = false;
         }
@@ -374,7 +374,7 @@ namespace EvroNix.Schedules.ReadOnly.View
         /// refresh is running is dropped, not queued. Refreshing is cleared in finally, even when
         /// the user is missing or an error is shown.
         /// </summary>
-        public void RefreshMcheduleList()
+        public void RefreshScheduleList()
         {
             if (Refreshing)
             {
