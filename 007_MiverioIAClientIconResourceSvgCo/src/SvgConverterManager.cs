@@ -25,14 +25,14 @@ namespace Miverio.IA.Client.IconResource.SvgConverters
             // line has no drawing to read.
             DrawingVisual subVisual = svgCanvas.GetCloneVisualChild();
             DrawingGroup dg = VisualTreeHelper.GetDrawing(subVisual);
-            using (MemoryStream mstate = new MemoryStream())
+            using (MemoryStream stream = new MemoryStream())
             {
-                XamlWriter.Save(dg, mstate);
+                XamlWriter.Save(dg, stream);
                 // Saving leaves the position at the end, so it is reset before the whole stream is
                 // copied into the array.
-                mstate.Seek(0, SeekOrigin.Begin);
-                byte[] bytes = new byte[mstate.Length];
-                mstate.Read(bytes, 0, bytes.Length);
+                stream.Seek(0, SeekOrigin.Begin);
+                byte[] bytes = new byte[stream.Length];
+                stream.Read(bytes, 0, bytes.Length);
                 return bytes;
             }
         }
