@@ -184,7 +184,7 @@ namespace Miverio.IA.Client.Auth
             // Owner is the default. It applies when the service returns no entries or none for the
             // current user.
             SynergyRoleType role = SynergyRoleType.Owner;
-            var roleDtos = ((ISynergy)ThinkingMapServiceProxy.Instance).GetSynergyRole(masterId);
+            var roleDtos = ThinkingMapServiceProxy.Instance.GetSynergyRole(masterId);
             if (roleDtos.Count > 0)
             {
                 var roleDto = roleDtos.FirstOrDefault(T => T.SynergyUserId == SystemContext.User.UserID);
@@ -235,7 +235,7 @@ namespace Miverio.IA.Client.Auth
         public void UpdateCurrentRole(string masterId)
         {
             SynergyRoleType role = SynergyRoleType.Owner;
-            var roleDtos = ((ISynergy)ThinkingMapServiceProxy.Instance).GetSynergyRole(masterId);
+            var roleDtos = ThinkingMapServiceProxy.Instance.GetSynergyRole(masterId);
             if (roleDtos.Count > 0)
             {
                 var roleDto = roleDtos.FirstOrDefault(T => T.SynergyUserId == SystemContext.User.UserID);

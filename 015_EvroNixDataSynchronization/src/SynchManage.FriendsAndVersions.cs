@@ -81,7 +81,7 @@ namespace EvroNix.DataSynchronization
                 {
                     // The refresh messages are published only when the local write reports
                     // success.
-                    if (((IFriend)ThinkingMapServiceProxy.Instance).SynchronFriends(friendGroups, friendItems, localAccountId))
+                    if (ThinkingMapServiceProxy.Instance.SynchronFriends(friendGroups, friendItems, localAccountId))
                     {
                         // Both partner views and the other friend view are told to reload. Neither
                         // message carries a payload.

@@ -155,7 +155,7 @@ namespace EvroNix.Schedules
                     Value = vaule
                 };
             }
-            ((ISetting)RelationshipServiceProxy.Instance).SaveUserSetting(setting);
+            RelationshipServiceProxy.Instance.SaveUserSetting(setting);
         }
 
         public static string GetSetting(string key)

@@ -158,7 +158,7 @@ namespace RelationshipDepict.Tests
         public void EncryptedChartOpensOnlyWithItsPassword()
         {
             var chart = LocalData.Chart(LocalData.NewId());
-            Assert.True(((IThinkingMap)service).UpdatePassword(chart.Id, "abc123"));
+            Assert.True(service.UpdatePassword(chart.Id, "abc123"));
             var check = new CheckPasswordViewModel();
             check.InitParm(new Dictionary<string, object> { { "type", "0" }, { "data", new TaskInfoModel { Id = chart.Id, Password = "abc123" } } });
             check.Initialized();
@@ -225,7 +225,7 @@ namespace RelationshipDepict.Tests
         public void PasswordResetNeedsTheSuperPasswordThenANewPasswordTypedTwice()
         {
             var chart = LocalData.Chart(LocalData.NewId());
-            ((IThinkingMap)service).UpdatePassword(chart.Id, "old-pass");
+            service.UpdatePassword(chart.Id, "old-pass");
             ResetPasswordViewModel Reset(string super, string password, string password2)
             {
                 var reset = new ResetPasswordViewModel();
@@ -236,7 +236,7 @@ namespace RelationshipDepict.Tests
             }
             Assert.Null(SystemContext.SuperPassword);
             Reset("anything", "new-pass", "new-pass").ConfirmCommand.Execute(null);
-            Assert.True(((IThinkingMap)service).CheckPassword(chart.Id, "old-pass"));
+            Assert.True(service.CheckPassword(chart.Id, "old-pass"));
 
             SystemContext.SuperPassword = "super-1";
             try
@@ -246,7 +246,7 @@ namespace RelationshipDepict.Tests
                 Assert.Equal("密码长度应为6到20个字符", Call<string>(Reset("super-1", "new", "new"), "ValidateInput"));
                 Assert.Equal("两次输入的密码不一致！", Call<string>(Reset("super-1", "new-pass", "new-pas2"), "ValidateInput"));
                 Reset("super-1", "new-pass", "new-pass").ConfirmCommand.Execute(null);
-                Assert.True(((IThinkingMap)service).CheckPassword(chart.Id, "new-pass"));
+                Assert.True(service.CheckPassword(chart.Id, "new-pass"));
             }
             finally
             {

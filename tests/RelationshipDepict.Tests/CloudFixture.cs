@@ -53,7 +53,7 @@ namespace RelationshipDepict.Tests
                 AccessTokenExpiration = token.AccessTokenExpiration, Phone = mobile, Password = password
             };
             SystemContext.User.Data["LoginToken"] = token;
-            ((IUser)LocalData.Service).SetLoginUserInfo(token.UserId);
+            LocalData.Service.SetLoginUserInfo(token.UserId);
             return token;
         }
 

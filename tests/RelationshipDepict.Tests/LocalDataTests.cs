@@ -164,7 +164,7 @@ namespace RelationshipDepict.Tests
 
             service.SaveUserSetting(new UserSettingDto { Id = LocalData.NewId(), Userid = user, Key = "view", Value = "week" });
             service.SaveUserSetting(new UserSettingDto { Id = LocalData.NewId(), Userid = user, Key = "view", Value = "month" });
-            Assert.Equal("month", ((ISetting)service).GetUserSetting("view", user).Value);
+            Assert.Equal("month", service.GetUserSetting("view", user).Value);
             Assert.Null(service.GetUserSetting("view", LocalData.NewId()));
         }
     }

@@ -143,7 +143,7 @@ namespace RelationshipDepict.Tests
             string carol = cloud.Server.AddAccount(Cloud.NewMobile(), "pw", "Carol");
             cloud.Server.AddFriend(me, carol);
 
-            Assert.True(Cloud.Eventually(() => ((IFriend)local).GetFriends(me).Any(f => f.UserId == carol)));
+            Assert.True(Cloud.Eventually(() => local.GetFriends(me).Any(f => f.UserId == carol)));
             Assert.Equal("Carol", (SynchManage.Instance.FindBySyncId(carol) as SyncUserModel)?.DisplayName);
         }
 

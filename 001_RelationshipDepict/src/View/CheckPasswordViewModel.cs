@@ -84,7 +84,7 @@ namespace RelationshipDepict.View
         {
             try
             {
-                bool flag = ((IThinkingMap)RelationshipDepictProxy.Instance).CheckPassword(TaskModel.Id, TaskModel.Password);
+                bool flag = RelationshipDepictProxy.Instance.CheckPassword(TaskModel.Id, TaskModel.Password);
                 if (flag)
                 {
                     // Only ever called with true; this dialog does not close itself on success.

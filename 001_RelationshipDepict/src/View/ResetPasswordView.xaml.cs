@@ -170,7 +170,7 @@ namespace RelationshipDepict.View
             {
                 // The service call runs on the calling thread; only the message boxes and closing
                 // the window are sent to the UI thread.
-                result = ((IThinkingMap)RelationshipDepictProxy.Instance).UpdatePassword(this.TaskModel.Id, this.TaskModel.Password);
+                result = RelationshipDepictProxy.Instance.UpdatePassword(this.TaskModel.Id, this.TaskModel.Password);
                 ViewModelBase.InvokeOnUIThread(() =>
                 {
                     if (result)

@@ -1634,7 +1634,7 @@ namespace EvroNix.Schedules.View
 
             // Only goals that have at least one item are asked for, and the result is limited
             // again to those ids.
-            var targetList = ((IThinkingMap)ThinkingMapServiceProxy.Instance).GetScheduleTargets(masterIds);
+            var targetList = ThinkingMapServiceProxy.Instance.GetScheduleTargets(masterIds);
             var validMasterIds = AllScheduleList.Where(T => !string.IsNullOrEmpty(T.MasterDiagramId))
                                             .GroupBy(T => T.MasterDiagramId).ToDictionary(K => K.Key, V => V.Key);
             AllTargetRelations = AutoMapperHelper.MapToList<TargetRelation>(targetList.Where(T => validMasterIds.ContainsKey(T.MasterId)).ToList());

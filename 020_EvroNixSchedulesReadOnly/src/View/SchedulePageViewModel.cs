@@ -1554,7 +1554,7 @@ namespace EvroNix.Schedules.ReadOnly.View
             int count = 0;
 
             var masterIds = AllScheduleList.Where(T => !string.IsNullOrEmpty(T.MasterDiagramId)).Select(T => T.MasterDiagramId).Distinct().ToList();
-            var currentTargets = ((IThinkingMap)ThinkingMapServiceProxy.Instance).GetScheduleTargets(masterIds);
+            var currentTargets = ThinkingMapServiceProxy.Instance.GetScheduleTargets(masterIds);
             var validMasterIds = AllScheduleList.Where(T => !string.IsNullOrEmpty(T.MasterDiagramId)).GroupBy(T => T.MasterDiagramId).ToDictionary(K => K.Key, V => V.Key);
             AllTargetRelations = AutoMapperHelper.MapToList<TargetRelation>(currentTargets.Where(T => validMasterIds.ContainsKey(T.MasterId)).ToList());
             if (IsHideArchive)

@@ -223,7 +223,7 @@ namespace RelationshipDepict.View.HomePage
         /// <param name="obj"></param>
         private void AppDataChangedEvent(UserStatueExecuteEnum obj)
         {
-            ((IUser)RelationshipDepictProxy.Instance).SetLoginUserInfo(SystemContext.User.UserID);
+            RelationshipDepictProxy.Instance.SetLoginUserInfo(SystemContext.User.UserID);
             // SetLoginUserInfo above needs a non-null SystemContext.User. The upload runs only
             // after the proxy knows the current user.
             UploadUnSyncedSchedules(false, obj);
