@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Miverio.IA.Client.Common;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface;
 
 namespace Miverio.IA.Client.Auth
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface;
 
 using EvroNix.Web.Contract;
 using Miverio.IA.WebApiClient;

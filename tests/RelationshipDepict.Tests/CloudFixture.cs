@@ -10,7 +10,6 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.WebApiClient.Model;
-using RelationshipDepict.Interface;
 
 namespace RelationshipDepict.Tests
 {

@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Common;
-using RelationshipDepict.Interface;
 using RelationshipDepict.ServiceProxy;
 using System;
 using System.Collections.Generic;

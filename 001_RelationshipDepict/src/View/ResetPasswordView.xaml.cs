@@ -2,7 +2,6 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.LogService.LogLocal;
-using RelationshipDepict.Interface;
 using RelationshipDepict.ServiceProxy;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.LogService.LogLocal;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface;
 using Telerik.Windows.Controls;
 using EvroNix.Schedules.ReadOnly;
 using EvroNix.Schedules.ReadOnly.Model;

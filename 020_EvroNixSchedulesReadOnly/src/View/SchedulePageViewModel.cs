@@ -13,7 +13,6 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.LogService.LogLocal;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface;
 using EvroNix.DataSynchronization;
 using EvroNix.Schedules.ReadOnly.Model;
 using EvroNix.Schedules.ReadOnly.Util;

@@ -23,7 +23,6 @@ using Newtonsoft.Json;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.ThinkingMap;
 using System.Windows;
-using RelationshipDepict.Interface;
 using RelationshipDepict.ServiceProxy;
 
 namespace RelationshipDepict.View.HomePage
