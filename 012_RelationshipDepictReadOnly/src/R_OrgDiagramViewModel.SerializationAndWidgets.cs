@@ -449,7 +449,7 @@ namespace RelationshipDepict.ReadOnly
             {
                 UserId = syncUser.SyncId,
                 ScheduleId = txt.ScheduleId,
-                UserRoleType = 20,
+                UserRoleType = ScheduleParticipantRole.Partic,
                 Creator = SystemContext.User?.UserID,
                 CreateTime = DateTime.Now,
  

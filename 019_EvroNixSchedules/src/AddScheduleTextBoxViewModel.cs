@@ -432,7 +432,7 @@ namespace EvroNix.Schedules
             {
                 UserId = sender.SyncId,
                 ScheduleId = Schedule.Id,
-                UserRoleType = (byte)20,
+                UserRoleType = ScheduleParticipantRole.Partic,
                 Creator = SystemContext.User?.UserID,
                 CreateTime = DateTime.Now,
             };

@@ -396,7 +396,7 @@ namespace EvroNix.Schedules.ReadOnly
             {
                 UserId = myself.SyncId,
                 ScheduleId = this.Schedule.Id,
-                UserRoleType = 20,
+                UserRoleType = ScheduleParticipantRole.Partic,
                 Creator = SystemContext.User?.UserID,
                 CreateTime = DateTime.Now
             };

@@ -55,7 +55,7 @@ namespace EvroNix.Schedules.ReadOnly.View
                 UserId = SystemContext.User?.UserID,
                 DisplayName = this.Creator?.DisplayName,
                 ScheduleId = this.Id,
-                UserRoleType = 20,
+                UserRoleType = ScheduleParticipantRole.Partic,
                 Creator = SystemContext.User?.UserID,
                 CreateTime = DateTime.Now,
             };
@@ -75,7 +75,7 @@ namespace EvroNix.Schedules.ReadOnly.View
                     UserId = item.UserId,
                     DisplayName = (SynchManage.Instance.FindBySyncId(item.UserId) as SyncUserModel)?.DisplayName,
                     ScheduleId = this.Id,
-                    UserRoleType = 20,
+                    UserRoleType = ScheduleParticipantRole.Partic,
                     Creator = SystemContext.User?.UserID,
                     CreateTime = DateTime.Now,
                 };
