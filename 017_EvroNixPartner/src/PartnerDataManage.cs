@@ -18,11 +18,6 @@ namespace EvroNix.Partner
     /// </summary>
     public class PartnerDataManage
     {
-        /// <summary>
-        /// 加好友验证消息的 DataState（MessageDataStateEnum.VerifyMessageData）
-        /// </summary>
-        private const int VerifyMessageData = 1;
-
         private static readonly PartnerDataManage _Instance = new PartnerDataManage();
         public static PartnerDataManage Instance => _Instance;
 
@@ -221,7 +216,7 @@ namespace EvroNix.Partner
         public List<VerifyModel> GetVerifyMessages()
         {
             return SynchManage.Instance.GetBrainMessageDtos()
-                .Where(m => m.DataState == VerifyMessageData && m.messageDto != null)
+                .Where(m => m.DataState == (int)MessageDataStateEnum.VerifyMessageData && m.messageDto != null)
                 .OrderByDescending(m => m.CreateTime)
                 .Select(m => new VerifyModel
                 {
@@ -241,7 +236,7 @@ namespace EvroNix.Partner
         private void AlertNewVerifies()
         {
             var verifies = SynchManage.Instance.GetBrainMessageDtoByMsgState()
-                .Where(m => m.DataState == VerifyMessageData && m.messageDto?.ActionState == 0 && !m.IsPopuped).ToList();
+                .Where(m => m.DataState == (int)MessageDataStateEnum.VerifyMessageData && m.messageDto?.ActionState == (int)MessageActionStateEnum.Default && !m.IsPopuped).ToList();
             foreach (var m in verifies)
             {
                 MessageEventBus.Instance.Publish(MessageTokens.ShowMessageAlterEvent, this, new MessageEventArgs
@@ -266,7 +261,7 @@ namespace EvroNix.Partner
             {
                 return false;
             }
-            verify.ActionState = 1;
+            verify.ActionState = (int)MessageActionStateEnum.Agree;
             InitData();
             return true;
         }
@@ -277,7 +272,7 @@ namespace EvroNix.Partner
             {
                 return false;
             }
-            verify.ActionState = 2;
+            verify.ActionState = (int)MessageActionStateEnum.Refuse;
             return true;
         }
 
@@ -291,7 +286,7 @@ namespace EvroNix.Partner
         /// </summary>
         public bool SetVerifyRead()
         {
-            return SynchManage.Instance.SetAllMessageReadState(UserId, VerifyMessageData);
+            return SynchManage.Instance.SetAllMessageReadState(UserId, (int)MessageDataStateEnum.VerifyMessageData);
         }
         #endregion
     }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using EvroNix.Messages;
 using EvroNix.Partner.Model;
 using EvroNix.Partner.PartnerDataManager.Commands.PartnerCommands;
 using EvroNix.Windows;
@@ -125,7 +126,7 @@ namespace EvroNix.Partner.View
         {
             var messages = await Task.Run(() => PartnerDataManage.Instance.GetVerifyMessages());
             VerifyMessageList = new ObservableCollection<VerifyModel>(messages);
-            HasUnread = messages.Any(m => m.MsgState == 0);
+            HasUnread = messages.Any(m => m.MsgState == (int)MessageReadStateEnum.UnRead);
         }
 
         /// <summary>
@@ -258,7 +259,7 @@ namespace EvroNix.Partner.View
 
         private async void AgreeCommandExecute(object obj)
         {
-            if (obj is VerifyModel verify && verify.ActionState == 0)
+            if (obj is VerifyModel verify && verify.ActionState == (int)MessageActionStateEnum.Default)
             {
                 await RunAsync(() => PartnerDataManage.Instance.Agree(verify), "同意失败");
             }
@@ -266,7 +267,7 @@ namespace EvroNix.Partner.View
 
         private async void RefuseExecuted(object obj)
         {
-            if (obj is VerifyModel verify && verify.ActionState == 0)
+            if (obj is VerifyModel verify && verify.ActionState == (int)MessageActionStateEnum.Default)
             {
                 await RunAsync(() => PartnerDataManage.Instance.Refuse(verify), "拒绝失败");
             }
