@@ -425,7 +425,6 @@ namespace EvroNix.DataSynchronization
 
                 if (!syncRelease.Version.alreadyDownload && SystemContext.User!=null&& !syncRelease.Version.IsCreateBySelf && syncRelease.Version.Creator != SystemContext.User.UserID && syncRelease.Version.Creator != SystemContext.MachineCode && !string.IsNullOrEmpty(syncRelease.Version.Creator))
                 {
-                    string sertemp = $"";
                     var user = (SyncUserModel)FindBySyncId(release.ReleaseUserId);
                     DesktopAlertArgs args = new DesktopAlertArgs
                     {
@@ -449,22 +448,18 @@ namespace EvroNix.DataSynchronization
                             args.UserName = user.AvatarName;
                         }
 
-                        sertemp += user.DisplayName;
                         args.Avatar = user.Avatar;
                         if (user != null)
                         {
-                            sertemp += args.UserName;
                             args.Avatar = user.Avatar;
                         }
                         if (release.IsMaster)
                         {
                             args.ActionName = "发布了";
-                            sertemp += $"发布了{release.MasterName}{release.Versions}";
                         }
                         else
                         {
                             args.ActionName = "提交了";
-                            sertemp += $"提交了{release.MasterName}{release.Versions}";
                         }
                         args.DiagramId = release.DiagramId;
                         MessageEventArgs messageEventArgs = new MessageEventArgs
