@@ -40,7 +40,7 @@ namespace Miverio.XMindAPI
                     var settings = new JsonSerializerSettings
                     {
                         TypeNameHandling = TypeNameHandling.None,
-                        MaxDepth = 512 //解法2 size 512
+                        MaxDepth = 512
                     };
                     xMindData = JsonConvert.DeserializeObject<XMindBase[]>(jsonData, settings);
                 }
