@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Miverio.IA.Client.Common;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface;
 
 namespace Miverio.IA.Client.Auth
 {
@@ -184,7 +183,7 @@ namespace Miverio.IA.Client.Auth
             // Owner is the default. It applies when the service returns no entries or none for the
             // current user.
             SynergyRoleType role = SynergyRoleType.Owner;
-            var roleDtos = ((ISynergy)ThinkingMapServiceProxy.Instance).GetSynergyRole(masterId);
+            var roleDtos = ThinkingMapServiceProxy.Instance.GetSynergyRole(masterId);
             if (roleDtos.Count > 0)
             {
                 var roleDto = roleDtos.FirstOrDefault(T => T.SynergyUserId == SystemContext.User.UserID);
@@ -235,7 +234,7 @@ namespace Miverio.IA.Client.Auth
         public void UpdateCurrentRole(string masterId)
         {
             SynergyRoleType role = SynergyRoleType.Owner;
-            var roleDtos = ((ISynergy)ThinkingMapServiceProxy.Instance).GetSynergyRole(masterId);
+            var roleDtos = ThinkingMapServiceProxy.Instance.GetSynergyRole(masterId);
             if (roleDtos.Count > 0)
             {
                 var roleDto = roleDtos.FirstOrDefault(T => T.SynergyUserId == SystemContext.User.UserID);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface;
 
 using EvroNix.Web.Contract;
 using Miverio.IA.WebApiClient;
@@ -81,7 +80,7 @@ namespace EvroNix.DataSynchronization
                 {
                     // The refresh messages are published only when the local write reports
                     // success.
-                    if (((IFriend)ThinkingMapServiceProxy.Instance).SynchronFriends(friendGroups, friendItems, localAccountId))
+                    if (ThinkingMapServiceProxy.Instance.SynchronFriends(friendGroups, friendItems, localAccountId))
                     {
                         // Both partner views and the other friend view are told to reload. Neither
                         // message carries a payload.

@@ -10,7 +10,6 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.WebApiClient.Model;
-using RelationshipDepict.Interface;
 
 namespace RelationshipDepict.Tests
 {
@@ -53,7 +52,7 @@ namespace RelationshipDepict.Tests
                 AccessTokenExpiration = token.AccessTokenExpiration, Phone = mobile, Password = password
             };
             SystemContext.User.Data["LoginToken"] = token;
-            ((IUser)LocalData.Service).SetLoginUserInfo(token.UserId);
+            LocalData.Service.SetLoginUserInfo(token.UserId);
             return token;
         }
 

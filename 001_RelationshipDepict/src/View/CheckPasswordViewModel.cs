@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Common;
-using RelationshipDepict.Interface;
 using RelationshipDepict.ServiceProxy;
 using System;
 using System.Collections.Generic;
@@ -84,7 +83,7 @@ namespace RelationshipDepict.View
         {
             try
             {
-                bool flag = ((IThinkingMap)RelationshipDepictProxy.Instance).CheckPassword(TaskModel.Id, TaskModel.Password);
+                bool flag = RelationshipDepictProxy.Instance.CheckPassword(TaskModel.Id, TaskModel.Password);
                 if (flag)
                 {
                     // Only ever called with true; this dialog does not close itself on success.

@@ -2,7 +2,6 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.LogService.LogLocal;
-using RelationshipDepict.Interface;
 using RelationshipDepict.ServiceProxy;
 using System;
 using System.Collections.Generic;
@@ -170,7 +169,7 @@ namespace RelationshipDepict.View
             {
                 // The service call runs on the calling thread; only the message boxes and closing
                 // the window are sent to the UI thread.
-                result = ((IThinkingMap)RelationshipDepictProxy.Instance).UpdatePassword(this.TaskModel.Id, this.TaskModel.Password);
+                result = RelationshipDepictProxy.Instance.UpdatePassword(this.TaskModel.Id, this.TaskModel.Password);
                 ViewModelBase.InvokeOnUIThread(() =>
                 {
                     if (result)
