@@ -288,22 +288,23 @@ namespace EvroNix.AttachFileManage
 
         #region 下载
         /// <summary>
-        /// 从云端下载到 filePath
+        /// 从云端下载到 filePath；listen 在下载开始前挂上，所以很快完成的下载也不会漏掉完成事件
         /// </summary>
-        public DownLoadFile DownloadFile(string filePath, string cloudFileId)
+        public DownLoadFile DownloadFile(string filePath, string cloudFileId, Action<DownLoadFile> listen = null)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             var download = new DownLoadFile();
             downloads[filePath] = download;
             download.CompletedActionEvent += (s, e) => downloads.TryRemove(filePath, out _);
+            listen?.Invoke(download);
             download.DownloadFile(filePath, cloudFileId);
             return download;
         }
 
         /// <summary>
-        /// 下载附件到缓存文件夹（没有本地路径时取一个），进度记在附件上
+        /// 下载附件到缓存文件夹（没有本地路径时取一个），进度记在附件上；listen 同样在下载开始前挂上
         /// </summary>
-        public DownLoadFile DownloadFile(AttachFileInfoModel file)
+        public DownLoadFile DownloadFile(AttachFileInfoModel file, Action<DownLoadFile> listen = null)
         {
             if (string.IsNullOrEmpty(file.FilePath))
             {
@@ -311,9 +312,11 @@ namespace EvroNix.AttachFileManage
                 UpdateAttachFile(file);
             }
             file.FileLoaded(FileLoadStates.Downloading);
-            var download = DownloadFile(file.FilePath, file.CloudFileId);
-            file.ListenTo(download);
-            return download;
+            return DownloadFile(file.FilePath, file.CloudFileId, download =>
+            {
+                file.ListenTo(download);
+                listen?.Invoke(download);
+            });
         }
 
         /// <summary>
@@ -326,14 +329,13 @@ namespace EvroNix.AttachFileManage
                 OpenFile(file.FilePath);
                 return;
             }
-            var download = DownloadFile(file);
-            download.CompletedActionEvent += (s, e) =>
+            DownloadFile(file, download => download.CompletedActionEvent += (s, e) =>
             {
                 if (e.FileFinishState == FileFinishStates.Success)
                 {
                     OpenFile(file.FilePath);
                 }
-            };
+            });
         }
 
         public void CancleDownLoad(string filePath, string cloudFileId)
