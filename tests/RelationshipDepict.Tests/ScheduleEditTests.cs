@@ -77,7 +77,9 @@ namespace RelationshipDepict.Tests
             Assert.True(Cloud.Eventually(() => cloud.Server.FindSchedule(created.Id)?.Value<bool?>("IsDeleted") == true && LocalData.Service.GetScheduleQueues(me).Count == 0));
             JObject cloudCopy = cloud.Server.FindSchedule(created.Id);
             Assert.Equal(("周报（改）", "周五前"), ((string)cloudCopy["Name"], (string)cloudCopy["Describe"]));
-            Assert.True(LocalData.Service.GetScheduleDtoByScheduleId(created.Id).IsDeleted);
+            // A heartbeat that pulled the edit while the delete was on its way can write the edit
+            // back; the next heartbeat brings the delete down again.
+            Assert.True(Cloud.Eventually(() => LocalData.Service.GetScheduleDtoByScheduleId(created.Id).IsDeleted));
         }
 
         /// <summary>
