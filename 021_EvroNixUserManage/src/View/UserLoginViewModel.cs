@@ -294,24 +294,31 @@ namespace EvroNix.UserManage.View
                 {
                     // logintoken is passed to LogOut even when the error came from the sign-in
                     // request itself.
-                    WebApiClient.LogOut(logintoken);
-                    UserAccountManager.Instance.UserLogout();
-                    SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginViewFail);
-                    SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginView);
-                    // These three state events are raised in this order on every failure path in
-                    // this method.
-                    SystemContext.AppDataChanged(UserStatueExecuteEnum.PortableDiskVertify2Fail);
-
-                    MessageEventBus.Instance.Publish(MessageTokens.OpenLoginWindow);
-
-                    if (!this.DisposeState)
-                    {
-                        ExceptionHelper.Show(ex, ex.Message);
-                    }
+                    SignInFailed(logintoken, ex);
                 }
             });
 
 
+        }
+
+        /// <summary>
+        /// A failed sign-in (password, token refresh or WeChat): the session is dropped, the three
+        /// state events are raised in this order, the login window opens and the error is shown.
+        /// </summary>
+        private void SignInFailed(UserToken logintoken, Exception ex)
+        {
+            WebApiClient.LogOut(logintoken);
+            UserAccountManager.Instance.UserLogout();
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginViewFail);
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginView);
+            SystemContext.AppDataChanged(UserStatueExecuteEnum.PortableDiskVertify2Fail);
+
+            MessageEventBus.Instance.Publish(MessageTokens.OpenLoginWindow);
+
+            if (!this.DisposeState)
+            {
+                ExceptionHelper.Show(ex, ex.Message);
+            }
         }
 
         /// <summary>
@@ -389,17 +396,7 @@ namespace EvroNix.UserManage.View
                 }
                 catch (Exception ex)
                 {
-                    WebApiClient.LogOut(logintoken);
-                    UserAccountManager.Instance.UserLogout();
-                    SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginViewFail);
-                    SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginView);
-                    SystemContext.AppDataChanged(UserStatueExecuteEnum.PortableDiskVertify2Fail);
-                    MessageEventBus.Instance.Publish(MessageTokens.OpenLoginWindow);
-
-                    if (!this.DisposeState)
-                    {
-                        ExceptionHelper.Show(ex, ex.Message);
-                    }
+                    SignInFailed(logintoken, ex);
                 }
             });
         }
@@ -526,17 +523,7 @@ namespace EvroNix.UserManage.View
                     }
                     catch (Exception ex)
                     {
-                        WebApiClient.LogOut(logintoken);
-                        UserAccountManager.Instance.UserLogout();
-                        SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginViewFail);
-                        SystemContext.AppDataChanged(UserStatueExecuteEnum.UserLoginView);
-                        SystemContext.AppDataChanged(UserStatueExecuteEnum.PortableDiskVertify2Fail);
-                        MessageEventBus.Instance.Publish(MessageTokens.OpenLoginWindow);
-
-                        if (!this.DisposeState)
-                        {
-                            ExceptionHelper.Show(ex, ex.Message);
-                        }
+                        SignInFailed(logintoken, ex);
                     }
                 });
             }
