@@ -44,15 +44,16 @@ namespace RelationshipDepict.ReadOnly
                 // no outgoing link at that level; missing outline nodes and normal-level links fall
                 // back to the normal node and first-level link styles, and the catch below shows any
                 // other gap as a save failure.
+                var normalLinkStyles = (this.DiagramSource.InternalLinks.FirstOrDefault(t => t.Source.Level == NodeLevelEnum.Normal) ?? this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First)).Styles;
                 dic.Add((int)NodeLevelEnum.Root, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Root).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.Root).Styles, NodeLevelEnum.Root));
                 dic.Add((int)NodeLevelEnum.First, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.First).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First).Styles, NodeLevelEnum.First));
-                dic.Add((int)NodeLevelEnum.Normal, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal).Styles, (this.DiagramSource.InternalLinks.FirstOrDefault(t => t.Source.Level == NodeLevelEnum.Normal) ?? this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First)).Styles, NodeLevelEnum.Normal));
+                dic.Add((int)NodeLevelEnum.Normal, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal).Styles, normalLinkStyles, NodeLevelEnum.Normal));
                 // The Freedom entry takes its node and link styles from the First level, so the
                 // saved theme gives free nodes the same look as first-level nodes.
                 dic.Add((int)NodeLevelEnum.Freedom, this.GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.First).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First).Styles, NodeLevelEnum.Freedom));
                 // Outline nodes have no links of their own here, so the Outline entry pairs the
                 // outline node style with the Normal level's link style.
-                dic.Add((int)NodeLevelEnum.Outline, this.GetObjectStyleModel((this.DiagramSource.InternalItems.FirstOrDefault(t => t.Level == NodeLevelEnum.Outline) ?? this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal)).Styles, (this.DiagramSource.InternalLinks.FirstOrDefault(t => t.Source.Level == NodeLevelEnum.Normal) ?? this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First)).Styles, NodeLevelEnum.Outline));
+                dic.Add((int)NodeLevelEnum.Outline, this.GetObjectStyleModel((this.DiagramSource.InternalItems.FirstOrDefault(t => t.Level == NodeLevelEnum.Outline) ?? this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal)).Styles, normalLinkStyles, NodeLevelEnum.Outline));
 
                 ObservableDictionary<string, object> DiagramStyles = new ObservableDictionary<string, object>();
                 StyleDiagramModel diagramStyleModel = new StyleDiagramModel()

@@ -269,11 +269,12 @@ namespace EvroNix.DataSynchronization
             DateTime dateTime = scheduleSnycDateTime == null ? DateTime.MinValue : scheduleSnycDateTime.Value;
             // A null heartbeat, or a null heartbeat modify time, keeps the last pulled time and
             // fetches the named targets up to now.
-            DateTime maxScheduleSnycDateTime = syncTimeData?.ScheduleModifyTime == null ? dateTime : syncTimeData.ScheduleModifyTime.Value;
+            DateTime? modifyTime = syncTimeData?.ScheduleModifyTime;
+            DateTime maxScheduleSnycDateTime = modifyTime ?? dateTime;
             // One second is added to the end so that items stamped exactly at the heartbeat's
             // modify time fall inside the window. For example, a modify time of 10:00:05 fetches
             // up to 10:00:06.
-            var dateTimeEnd = syncTimeData?.ScheduleModifyTime == null ? DateTime.Now : maxScheduleSnycDateTime.AddSeconds(1);
+            var dateTimeEnd = modifyTime == null ? DateTime.Now : maxScheduleSnycDateTime.AddSeconds(1);
             var scheduleList = GetSchedule(dateTime, dateTimeEnd, snergyTargetIds);
             if (scheduleList.Count > 0)
             {
@@ -287,7 +288,7 @@ namespace EvroNix.DataSynchronization
             // Returns the later of the newest fetched operation time and the heartbeat modify
             // time. With a modify time of 10:00:05 and items up to 10:00:03, it returns 10:00:05.
             // With an item at 10:00:05.5, it returns 10:00:05.5.
-            return syncTimeData?.ScheduleModifyTime != null && maxScheduleSnycDateTime <= syncTimeData.ScheduleModifyTime.Value ? syncTimeData.ScheduleModifyTime.Value : maxScheduleSnycDateTime;
+            return modifyTime != null && maxScheduleSnycDateTime <= modifyTime.Value ? modifyTime.Value : maxScheduleSnycDateTime;
         }
         public void PushScheduleToQueue(ScheduleDto dto, ScheduleOperateEnum operateEnum)
         {
