@@ -25,8 +25,8 @@ namespace Miverio.IA.Client.Common
                 {
                     return null;
                 }
-                // Trim drops the trailing newline a spreadsheet copy ends with, so no empty last
-                // row is produced.
+                // TrimEnd drops the trailing newline a spreadsheet copy ends with, so no empty last
+                // row is produced; the tabs of empty leading cells stay.
                 string[] strseparator = getstr.TrimEnd('\r', '\n').Split('\n');
                 string[] strsplit = mergesame_t(strseparator[0]).Split('\t');
                 int rowcount = strseparator.Length;
