@@ -170,7 +170,7 @@ namespace Miverio.IA.WebApiClient
         //订单服务相关
         public static readonly string CreateOrder = MainAddress + "Order/api/services/app/WPFOrders/CreateOrder";
         public static readonly string NoPayMyOrders = MainAddress + "Order/api/services/app/WPFOrders/NoPayMyOrders";
-        public static readonly string QueryMyOrders = MainAddress + "Order/api/services/app/WPFOrders/NoPayMyOrders";
+        public static readonly string QueryMyOrders = MainAddress + "Order/api/services/app/WPFOrders/QueryMyOrders";
         /// <summary>
         /// The payment routes go to the Payment service, not the Order service.
         /// </summary>
