@@ -174,10 +174,9 @@ namespace Miverio.XMindAPI
                     _type = ((JProperty)node.Parent).Name;
                     if (_type == "summaries")
                     {
-                        // Every summary in the array takes its parent from the first element's
-                        // topicId and range.
-                        _parentID = node.First["topicId"].ToString();
-                        _parentName = node.First["range"].ToString();
+                        // Each summary takes its parent from its own topicId and range.
+                        _parentID = item["topicId"].ToString();
+                        _parentName = item["range"].ToString();
                     }
                     else if (_type == "attached" || _type == "detached")
                     {

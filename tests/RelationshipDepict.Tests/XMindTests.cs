@@ -47,6 +47,16 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void EachSummaryTakesItsOwnTopicAndRange()
+        {
+            const string sheet = @"[{""id"":""s1"",""title"":""Sheet 1"",""rootTopic"":{""id"":""r"",""title"":""Root"",""children"":{""attached"":[
+  {""id"":""a"",""title"":""A"",""summaries"":[{""id"":""m1"",""range"":""(0,0)"",""topicId"":""t1""},{""id"":""m2"",""range"":""(1,1)"",""topicId"":""t2""}]}]}}}]";
+            var rows = new XMindFactory(MakeXMind(sheet)).XMindData();
+
+            Assert.Equal(new[] { ("t1", "(0,0)"), ("t2", "(1,1)") }, rows.Where(r => r.Type == "summaries").Select(r => (r.ParentID, r.ParentName)));
+        }
+
+        [Fact]
         public void DetachedTopicHasNoParent()
         {
             var floating = new XMindFactory(MakeXMind(Sheet)).XMindData().Single(r => r.ID == "d");
