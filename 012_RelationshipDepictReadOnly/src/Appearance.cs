@@ -190,9 +190,11 @@ namespace RelationshipDepict.ReadOnly
         /// <returns></returns>
         public ICopyModel GetDeepCopyData()
         {
-            // This is a shallow clone despite the summary, so HIconBackground and HIconStroke stay
-            // shared with the source.
-            return this.MemberwiseClone() as ICopyModel;
+            // HIconBackground and HIconStroke are copied, so the copy shares neither with the source.
+            Appearance copy = (Appearance)this.MemberwiseClone();
+            copy.HIconBackground = HIconBackground == null ? null : new StyleColorModel(HIconBackground.Color, HIconBackground.HasColor);
+            copy.HIconStroke = HIconStroke == null ? null : new StyleColorModel(HIconStroke.Color, HIconStroke.HasColor);
+            return copy;
         }
         /// <summary>
         /// 转换亲近度

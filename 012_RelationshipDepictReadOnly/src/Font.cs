@@ -150,9 +150,11 @@ namespace RelationshipDepict.ReadOnly
 
         public ICopyModel GetDeepCopyData()
         {
-            // MemberwiseClone is shallow, so HBackground and HForeground stay shared with the
-            // source.
-            return this.MemberwiseClone() as ICopyModel;
+            // HBackground and HForeground are copied, so the copy shares neither with the source.
+            Font copy = (Font)this.MemberwiseClone();
+            copy.HBackground = HBackground == null ? null : new StyleColorModel(HBackground.Color, HBackground.HasColor);
+            copy.HForeground = HForeground == null ? null : new StyleColorModel(HForeground.Color, HForeground.HasColor);
+            return copy;
         }
         /// <summary>
         /// 转换亲近度
