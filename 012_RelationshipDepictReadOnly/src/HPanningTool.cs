@@ -105,7 +105,9 @@ namespace RelationshipDepict.ReadOnly
 
         public override bool MouseUp(PointerArgs e)
         {
-            if (this.IsActive)
+            // A pan started from the subject node or the empty canvas ends here too, with the tool
+            // not active.
+            if (this.IsActive || this.isPanning)
             {
                 if (this.isPanning)
                 {
@@ -115,7 +117,10 @@ namespace RelationshipDepict.ReadOnly
                     this.Graph.PublishDiagramEvent(DiagramEvent.DiagramPanned, args);
                 }
                 this.isPanning = false;
-                this.ToolService.ActivatePrimaryTool();
+                if (this.IsActive)
+                {
+                    this.ToolService.ActivatePrimaryTool();
+                }
             }
             return base.MouseUp(e);
         }
