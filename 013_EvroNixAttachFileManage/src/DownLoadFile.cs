@@ -142,6 +142,11 @@ namespace EvroNix.AttachFileManage
                                 MessageImage = MessageImages.Success,
                             }, new MessageEventArgs());
                     }
+                    else
+                    {
+                        // A failed download (arg2 carries the network or server error) ends as Fail.
+                        CompletedActionEvent?.Invoke(this, new FileProgressArgs { FileFinishState = FileFinishStates.Fail, FileName = currentDownloadFileName });
+                    }
                 }
             }
             catch (Exception)

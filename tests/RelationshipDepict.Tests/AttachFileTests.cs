@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EvroNix.AttachFileManage;
@@ -126,6 +127,19 @@ namespace RelationshipDepict.Tests
 
             Assert.True(Cloud.Eventually(() => file.FileLoadState != FileLoadStates.Downloading));
             Assert.Equal(uploaded, File.ReadAllText(file.FilePath));
+        }
+
+        [Fact]
+        public void ADownloadThatFailsIsShownAsFailed()
+        {
+            var file = Uploaded("plan", "the plan " + Guid.NewGuid());
+            // The stored object goes, so the object store answers 404.
+            string url = new DownLoadFile().GetFileInfo(new List<string> { file.CloudFileId }).Single().OSSDownloadUrl;
+            File.Delete(Path.Combine(Cloud.OssFolder, "brainmap", url.Substring(url.IndexOf("/oss/") + 5)));
+
+            AttachFileManage.Instance.DownloadFile(file);
+
+            Assert.True(Cloud.Eventually(() => file.FileLoadState == FileLoadStates.DownloadFail));
         }
 
         [Fact]
