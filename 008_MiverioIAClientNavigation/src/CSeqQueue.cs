@@ -24,7 +24,7 @@ namespace Miverio.IA.Client.Navigation {
             set => _Data[index] = value;
         }
 
-        public CSeqQueue()
+        public CSeqQueue() : this(0)
         {
         }
 
