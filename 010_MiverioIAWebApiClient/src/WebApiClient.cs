@@ -237,7 +237,9 @@ namespace Miverio.IA.WebApiClient
             {
                 RefreshToken = RefreshToken,
                 Address = response.TokenEndpoint,
-                ClientId = "custom_wechat",
+                // A refresh token is good only for the client it was issued to: a password sign-in
+                // keeps its password, a WeChat sign-in has none.
+                ClientId = string.IsNullOrEmpty(SystemContext.User?.Password) ? "custom_wechat" : "https_wpf2",
                 ClientSecret = "secret",
                 Scope = "openid profile offline_access ctapi"
             }).GetAwaiter().GetResult();
