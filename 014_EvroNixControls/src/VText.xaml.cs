@@ -23,6 +23,10 @@ namespace EvroNix.Controls
 		private static double _fontsize13 = 0;
 		private static double _fontsize12 = 0;
 
+		/// <summary>
+		/// This control's own colour: the theme default, or the caller's colour when it is not black.
+		/// </summary>
+		private SolidColorBrush _foreground;
 		private string _defaultText;
 		private int _showWordsCount;
 		private Rect _defaultRect;
@@ -49,9 +53,9 @@ namespace EvroNix.Controls
 			if (_defaultForeground == null)
 				_defaultForeground = Application.Current.Resources["Vta_Brush_Text_Default"] as SolidColorBrush;
 			if (_fontsize12 == 0d)
-				_fontsize12 = (double)Application.Current.Resources["Vta_FontSize_Default"];
+				_fontsize12 = (double)Application.Current.Resources["Vta_FontSize_12"];
 			if (_fontsize13 == 0d)
-				_fontsize13 = (double)Application.Current.Resources["Vta_FontSize_Default"];
+				_fontsize13 = (double)Application.Current.Resources["Vta_FontSize_13"];
 			if (_fontsize14 == 0d)
 				_fontsize14 = (double)Application.Current.Resources["Vta_FontSize_Default"];
 			if (_fontsize16 == 0d)
@@ -178,74 +182,74 @@ namespace EvroNix.Controls
 			{
 				case BuiltInVTextStyleTypes.Text_Dark_13px:
 					this.FontSize = _fontsize13;
-					// A default foreground that differs from the dark brush counts as a caller
-					// colour and wins over the style's own brush.
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					// This control's colour, when it differs from the dark brush, counts as a
+					// caller colour and wins over the style's own brush.
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					break;
 				case BuiltInVTextStyleTypes.Reminder_Normal:
 					this.FontSize = _fontsize12;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _lightBrush;
 					break;
 				case BuiltInVTextStyleTypes.Reminder_Red:
 					this.FontSize = _fontsize12;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _errorBrush;
 					break;
 				case BuiltInVTextStyleTypes.Text_Light_13px:
 					this.FontSize = _fontsize13;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _lightBrush;
 					break;
 				case BuiltInVTextStyleTypes.Text_Light_14px:
 					this.FontSize = _fontsize14;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _lightBrush;
 					break;
 				case BuiltInVTextStyleTypes.Guide_Word:
 					this.FontSize = _fontsize12;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = Application.Current.Resources["Vta_Brush_Gray"] as SolidColorBrush;
 					break;
 				case BuiltInVTextStyleTypes.Title_Big:
 					this.FontSize = _fontsize16;
 					this.FontWeight = FontWeights.Bold;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _titleBrush;
 					break;
 				case BuiltInVTextStyleTypes.Title_Small_Dark:
 					this.FontSize = _fontsize14;
 					this.FontWeight = FontWeights.Bold;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _titleBrush;
 					break;
 				case BuiltInVTextStyleTypes.Title_Small_Light:
 					this.FontSize = _fontsize14;
 					this.FontWeight = FontWeights.Bold;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _lightBrush;
 					break;
 				default:
 					this.FontSize = _fontsize14;
-					if (_defaultForeground.Color != _darkBrush.Color)
-						this.Foreground = _defaultForeground;
+					if (_foreground.Color != _darkBrush.Color)
+						this.Foreground = _foreground;
 					else
 						this.Foreground = _darkBrush;
 					break;
@@ -383,14 +387,14 @@ namespace EvroNix.Controls
 		{
 			var c1 = new SolidColorBrush(Colors.Black).Color;
 			// Black is treated as no colour chosen and replaced by the theme default. Any other
-			// colour becomes the static default shared by every VText loaded afterwards.
+			// colour is this control's own, which its built-in style keeps.
 			if (((SolidColorBrush)this.Foreground).Color == c1)
 			{
-				this.Foreground = _defaultForeground;
+				this.Foreground = _foreground = _defaultForeground;
 			}
 			else
 			{
-				_defaultForeground = (SolidColorBrush)this.Foreground;
+				_foreground = (SolidColorBrush)this.Foreground;
 			}
 
 			this.SetBuiltInStyle();
@@ -405,7 +409,7 @@ namespace EvroNix.Controls
 				StarTextBlock.Visibility = Visibility.Visible;
 			}
 
-			if (this.IsCanSelected == false)
+			if (this.IsCanSelected == true)
 			{
 				CustomTextBox.Visibility = Visibility.Visible;
 				CustomTextBlock.Visibility = Visibility.Collapsed;
