@@ -54,11 +54,17 @@ namespace EvroNix.Controls
             try
             {
                 Stream stream = bmp.StreamSource;
-                if (stream != null && stream.Length > 0)
+                // A MemoryStream gives its bytes even once closed, as Byte2BitmapImage leaves it.
+                if (stream is MemoryStream memory)
+                {
+                    bytes = memory.ToArray();
+                }
+                else if (stream != null && stream.Length > 0)
                 {
                     //设置当前位置
                     stream.Position = 0;
-                    using (BinaryReader br = new BinaryReader(stream))
+                    // The reader leaves the image's own stream open.
+                    using (BinaryReader br = new BinaryReader(stream, System.Text.Encoding.UTF8, true))
                     {
                         bytes = br.ReadBytes((int)stream.Length);
                     }
