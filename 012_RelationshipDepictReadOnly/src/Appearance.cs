@@ -192,8 +192,8 @@ namespace RelationshipDepict.ReadOnly
         {
             // HIconBackground and HIconStroke are copied, so the copy shares neither with the source.
             Appearance copy = (Appearance)this.MemberwiseClone();
-            copy.HIconBackground = HIconBackground == null ? null : new StyleColorModel(HIconBackground.Color, HIconBackground.HasColor);
-            copy.HIconStroke = HIconStroke == null ? null : new StyleColorModel(HIconStroke.Color, HIconStroke.HasColor);
+            copy.HIconBackground = HIconBackground?.Copy();
+            copy.HIconStroke = HIconStroke?.Copy();
             return copy;
         }
         /// <summary>

@@ -152,8 +152,8 @@ namespace RelationshipDepict.ReadOnly
         {
             // HBackground and HForeground are copied, so the copy shares neither with the source.
             Font copy = (Font)this.MemberwiseClone();
-            copy.HBackground = HBackground == null ? null : new StyleColorModel(HBackground.Color, HBackground.HasColor);
-            copy.HForeground = HForeground == null ? null : new StyleColorModel(HForeground.Color, HForeground.HasColor);
+            copy.HBackground = HBackground?.Copy();
+            copy.HForeground = HForeground?.Copy();
             return copy;
         }
         /// <summary>

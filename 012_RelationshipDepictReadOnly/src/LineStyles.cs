@@ -91,7 +91,7 @@ namespace RelationshipDepict.ReadOnly
             {
                 copy.ConnectionPoints = new List<Point>(ConnectionPoints);
             }
-            copy.HStroke = HStroke == null ? null : new StyleColorModel(HStroke.Color, HStroke.HasColor);
+            copy.HStroke = HStroke?.Copy();
             return copy;
         }
     }

@@ -32,7 +32,7 @@ namespace RelationshipDepict.ReadOnly
         public ICopyModel GetDeepCopyData()
         {
             Outline copy = MemberwiseClone() as Outline;
-            copy.HStroke = HStroke == null ? null : new StyleColorModel(HStroke.Color, HStroke.HasColor);
+            copy.HStroke = HStroke?.Copy();
             return copy;
         }
 

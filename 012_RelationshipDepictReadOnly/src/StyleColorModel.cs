@@ -26,5 +26,10 @@ namespace RelationshipDepict.ReadOnly
         /// 是否着色
         /// </summary>
         public bool HasColor { get; set; } = true;
+
+        /// <summary>
+        /// A copy that shares nothing with this model, for the styles' deep copies.
+        /// </summary>
+        public StyleColorModel Copy() => new StyleColorModel(Color, HasColor);
     }
 }
